@@ -1,0 +1,20 @@
+using Prism;
+using Prism.Ioc;
+using com.jallarel.dotnet.stocksrf.services.interfaces;
+
+namespace com.jallarel.dotnet.stockrf.xamarin.android
+{
+    /// <summary>
+    /// Registers the Android implementations that the shared Prism app resolves through its
+    /// container.
+    /// </summary>
+    public class PlatformInitializer : IPlatformInitializer
+    {
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // Each resolve of IFileService gets the Android FileService type.
+            containerRegistry.Register<IFileService,
+                    com.jallarel.dotnet.stockrf.xamarin.android.services.FileService>();
+        }
+    }
+}

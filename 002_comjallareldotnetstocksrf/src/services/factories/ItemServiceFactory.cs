@@ -1,0 +1,58 @@
+using System;
+using com.jallarel.dotnet.stocksrf.services.implementations;
+
+namespace com.jallarel.dotnet.stocksrf.services.factories
+{
+    /// <summary>
+    /// Item Service Factory.
+    /// </summary>
+    public class ItemServiceFactory
+    {
+        /// <summary>
+        /// The current factory.
+        /// ex: Web
+        /// </summary>
+        private static ItemServiceFactory m_CurrentFactory = new ItemServiceFactory();
+
+        /// <summary>
+        /// Change the implementation.
+        /// </summary>
+        /// <param name="pNewFactory">The new factory.
+        /// ex: Web</param>
+        public static void ChangeImplementation(ItemServiceFactory pNewFactory)
+        {
+            // Rejecting null here means m_CurrentFactory is never null, so New can always call
+            // through it.
+            if (pNewFactory != null)
+            {
+                // Every later call to New uses this factory in place of the default one.
+                m_CurrentFactory = pNewFactory;
+            }
+            else
+            {
+                throw new ArgumentNullException();
+            }
+        }
+
+        /// <summary>
+        /// Create a new service.
+        /// </summary>
+        /// <returns>The service.</returns>
+        public static ItemService New()
+        {
+            // This goes through the virtual CreateNew, so a subclass passed to
+            // ChangeImplementation decides which service is built.
+            return m_CurrentFactory.CreateNew();
+        }
+
+        /// <summary>
+        /// Create the new service.
+        /// </summary>
+        /// <returns>The service.</returns>
+        protected virtual ItemService CreateNew()
+        {
+            // This is the default result when ChangeImplementation has never been called.
+            return new ItemService();
+        }
+    }
+}

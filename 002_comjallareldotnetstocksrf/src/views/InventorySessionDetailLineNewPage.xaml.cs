@@ -1,0 +1,48 @@
+using Xamarin.Forms.Xaml;
+
+using System.Xml.Schema;
+using System.Xml.Serialization;
+using Xamarin.Forms;
+
+using com.braralin.modulesdynCtl;
+
+using com.starlimsws.webservice;
+using com.jallarel.utils;
+using com.jallarel.models;
+using Prism.Navigation;
+
+
+
+using com.jallarel.models.Services;
+using Prism.Services;
+using com.jallarel.dotnet.stocksrf.views.apptabbedpage.inv;
+
+
+
+using com.jallarel.dotnet.stocksrf.domain.inventory;
+using com.jallarel.databaseutils;
+using com.jallarel.dotnet.stocksrf.views.controls;
+using com.jallarel.utils.logging;
+using com.jallarel.dotnet.stocksrf.views.controls.busyindicator;
+
+using Xamarin.Essentials;
+using Plugin.Permissions.Abstractions;
+using Plugin.Permissions;
+
+namespace com.jallarel.dotnet.stocksrf.views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class InventorySessionDetailLineNewPage : ContentPage
+    {
+        /// <summary>
+        /// Code-behind for the stock-count line entry screen; the partial class is completed by the
+        /// XAML-generated half, and compiled XAML means markup errors surface at build time.
+        /// </summary>
+        public InventorySessionDetailLineNewPage()
+        {
+            // Must run first in the constructor: it builds the controls declared in XAML, so any
+            // code touching named elements before it would find them null.
+            InitializeComponent();
+        }
+    }
+}
