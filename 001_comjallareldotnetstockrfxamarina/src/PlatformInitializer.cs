@@ -13,7 +13,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
             // Each resolve of IFileService gets the Android FileService type.
-            containerRegistry.Register<IFileService,
+            containerRegistry.Register<IFileInstallService,
                     com.jallarel.dotnet.stockrf.xamarin.android.services.FileService>();
         }
     }

@@ -2,7 +2,7 @@ using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using com.jallarel.dotnet.stocksrf.viewmodels;
+using com.jallarel.dotnet.stocksrf.custom.view_cells.utils;
 
 namespace com.jallarel.dotnet.stocksrf
 {

@@ -16,7 +16,7 @@ using Android.Support.V4.Content;
 
 namespace com.jallarel.dotnet.stockrf.xamarin.android.services
 {
-    public class FileService : IFileService
+    public class FileService : IFileInstallService
     {
         public event EventHandler<DownloadEventArgs> OnFileDownloaded;
 

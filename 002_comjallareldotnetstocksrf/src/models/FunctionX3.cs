@@ -17,7 +17,7 @@ namespace com.jallarel.dotnet.stocksrf.models
         public Func<Task> Function { get => m_Function; }
         public RoleRF Role { get => m_RoleRf; }
 
-        public FunctionX3(String pCode, Func<Task> pFunction, RoleRF pRoleRf)
+        public FunctionX3(String pCode, Func<Task> pFunction, RoleRF pRoleRf = null)
         {
             m_Code = pCode;
             m_Function = pFunction;

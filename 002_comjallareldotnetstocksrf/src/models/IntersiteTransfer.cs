@@ -1,6 +1,5 @@
 using System;
 using com.jallarel.dotnet.stockrf.webservices;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models
 {
@@ -86,7 +85,7 @@ namespace com.jallarel.dotnet.stocksrf.models
             WebService wsNumeroBP = new WebService("XNUMPREPA", paramBP);
             // Runs synchronously against the server before the number is read, so construction
             // blocks on the call.
-            WebServiceServerManager.Execute(wsNumeroBP);
+            VerticalApp.WebServiceServerManager.Execute(wsNumeroBP);
             m_Numero = wsNumeroBP.GetField("XNUMPREP");
             m_Utilisateur = pUser;
             m_SiteOrigine = pUser.Site;

@@ -2,7 +2,6 @@ using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf;
 using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.services;
-using StockRF.helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

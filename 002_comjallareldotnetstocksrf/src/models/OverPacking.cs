@@ -3,7 +3,6 @@ using com.jallarel.dotnet.stocksrf.services.interfaces;
 using StockRF;
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models
 {

@@ -2,7 +2,6 @@ using StockRF;
 using com.jallarel.dotnet.stockrf.webservices;
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models
 {

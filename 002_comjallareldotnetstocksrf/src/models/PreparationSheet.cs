@@ -1,7 +1,6 @@
 using StockRF;
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models
 {

@@ -4,7 +4,6 @@ using com.jallarel.dotnet.stocksrf.exceptions;
 using com.jallarel.dotnet.stockrf.webservices;
 using Xamarin.Forms;
 using com.jallarel.dotnet.stocksrf.helpers;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models
 {
@@ -392,7 +391,7 @@ namespace com.jallarel.dotnet.stocksrf.models
             vSubparam.Set("XSTU", (Article.UniteStock != null ? Article.UniteStock.Code : ""));
 
             WebService WSCall = new WebService("XVALCPTINV", vSubparam);
-            WebService result = WebServiceServerManager.Execute(WSCall);
+            WebService result = VerticalApp.WebServiceServerManager.Execute(WSCall);
         }
         #endregion
     }

@@ -60,6 +60,9 @@ namespace com.jallarel.dotnet.stocksrf.models
         {
             MemeSiContenantEgalUS = 0,
             SiContenantDifferentUS = 1,
+            // Names used by LocationChangeTransactionFactory for XTFDCDMOD 2 / other, as GetModesNvSSCCDeconditionnementFromInt maps them.
+            SSCCTrancheParDefaut = SiContenantDifferentUS,
+            Aucun = MemeSiContenantEgalUS,
         }
 
         public enum ModesDeSaisie

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using VerticalApp = Vertical.App;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.services.interfaces;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VerticalApp = Vertical.App;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.models.factories;

@@ -4,6 +4,7 @@ using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -4,10 +4,10 @@ using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.services.factories;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.services
 {
@@ -271,7 +271,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XQTYPAR", Convert.ToString(line.QuantiteConditionnement).Replace(",", "."));
             subProgSimpleParams.Set("XPCU", line.UniteConditionnement.Code);
             var webService = new WebService("XSALLNTRV", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
         }
 
         #endregion
@@ -330,7 +330,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             kFUDMParams.Set("XTRANSACRF", pTransactionRF);
 
             var webService = new WebService("XCTLDEST", kFUDMParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
 
             this.DestinationPallet = PalletFactory.New(webService.GetField("XPALDES"), pSite);
             this.DestinationLocation = LocationFactory.New(webService.GetField("XEMPDES"));
@@ -485,7 +485,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XSITE", User.Current.Site.Code);
             subProgSimpleParams.Set("XPRHNUM", preparationSheet.NumeroBonPreparation);
             var webService = new WebService("XSBQBPRE", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
         }
 
         public virtual void ManageWebServiceUnlock(PreparationSheet preparationSheet)
@@ -495,7 +495,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XSITE", User.Current.Site.Code);
             subProgSimpleParams.Set("XPRHNUM", preparationSheet.NumeroBonPreparation);
             var webService = new WebService("XSDBQBPRE", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
         }
 
         public virtual void ManageAppLock(PreparationSheet preparationSheet)
@@ -514,11 +514,11 @@ namespace com.jallarel.dotnet.stocksrf.services
             {
                 // The callback is the full unlock, so releasing this element also unlocks the
                 // sheet on the server.
-                LockService.LockElement(LockedElementFactory.New(preparationSheet.NumeroBonPreparation, () => this.UnlockPreparationSheet(preparationSheet)));
+                VerticalApp.LockService.LockElement(LockedElementFactory.New(preparationSheet.NumeroBonPreparation, () => this.UnlockPreparationSheet(preparationSheet)));
             }
             else
             {
-                LockService.UnlockElement(preparationSheet.NumeroBonPreparation);
+                VerticalApp.LockService.UnlockElement(preparationSheet.NumeroBonPreparation);
             }
         }
 
@@ -710,7 +710,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             }
 
             var webService = new WebService("XSVALPREP", webParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
         }
 
         public virtual decimal PreparePreparationSheetLines(PreparationSheetLine preparationSheetLine, List<PickedStockLine> pickedStockLines)
@@ -765,7 +765,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XCONTEX", firstLine.StockLine.Article.GestionSSCC.Equals(false) || (quantityPrepared < (firstLine.StockLine.QuantiteSSCC / preparationSheetLine.CoeffConditionnementStock)) ? "4" : "1");
 
             var webService = new WebService("XSVALPREP", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
 
             return quantityPrepared;
         }
@@ -1035,7 +1035,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XSITE", User.Current.Site.Code);
             subProgSimpleParams.Set("XPRHNUM", preparationSheet.NumeroBonPreparation);
             var webService = new WebService("XX1HPRPENC", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
 
             var palletCode = webService.GetField("XPALNUM");
             // An empty pallet code means no pallet in progress and yields null.
@@ -1051,7 +1051,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XPRHNUM", preparationSheet != null ? preparationSheet.NumeroBonPreparation : null);
             subProgSimpleParams.Set("XPALNUM", pallet != null ? pallet.Code : null);
             var webService = new WebService("XX1HPRPSTR", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
         }
 
         public virtual void EndPreparationSscc(PreparationSheet preparationSheet, Pallet pallet)
@@ -1062,7 +1062,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             subProgSimpleParams.Set("XPRHNUM", preparationSheet != null ? preparationSheet.NumeroBonPreparation : null);
             subProgSimpleParams.Set("XPALNUM", pallet != null ? pallet.Code : null);
             var webService = new WebService("XX1HPRPEND", subProgSimpleParams);
-            WebServiceServerManager.Execute(webService);
+            VerticalApp.WebServiceServerManager.Execute(webService);
         }
 
         #endregion

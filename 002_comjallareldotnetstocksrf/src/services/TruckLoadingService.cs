@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using com.jallarel.dotnet.stocksrf.models;
-using VerticalApp = com.jallarel.dotnet.stocksrf.models.VerticalApp;
 using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stockrf.webservices.exceptions;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 
 namespace com.jallarel.dotnet.stocksrf.services
 {

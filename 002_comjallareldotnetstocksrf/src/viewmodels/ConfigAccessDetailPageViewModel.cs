@@ -1,6 +1,5 @@
 using com.jallarel.dotnet.stockrf.config;
 using com.jallarel.dotnet.stockrf.webservices;
-using com.jallarel.dotnet.stocksrf.assembly;
 using com.jallarel.dotnet.stocksrf.config.interfaces;
 using com.jallarel.dotnet.stocksrf.config.services;
 using com.jallarel.dotnet.stocksrf.services.interfaces;

@@ -4,7 +4,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using foreverframe.viewmodels;
 using com.jallarel.dotnet.stocksrf.viewmodels.validation;
 using com.jallarel.dotnet.stocksrf.models;
 using Prism.Commands;

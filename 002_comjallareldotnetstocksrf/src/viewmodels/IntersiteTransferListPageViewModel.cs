@@ -4,6 +4,7 @@ using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.factories;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 using com.jallarel.dotnet.stockrf.webservices;
 using Prism.Commands;
 using Prism.Navigation;
@@ -13,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.Essentials.Interfaces;
 
 namespace com.jallarel.dotnet.stocksrf.viewmodels
 {

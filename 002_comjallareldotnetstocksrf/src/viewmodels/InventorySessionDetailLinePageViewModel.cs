@@ -9,6 +9,7 @@ using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using com.jallarel.dotnet.stockrf.webservices;
 using Prism.Commands;

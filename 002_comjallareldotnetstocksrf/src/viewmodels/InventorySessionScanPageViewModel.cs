@@ -4,7 +4,6 @@ using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
 using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using com.jallarel.dotnet.stocksrf.viewmodels.validation;
-using com.jallarel.dotnet.stocksrf.viewmodels.validation.ValidationRules;
 using com.jallarel.dotnet.stockrf.webservices;
 using Prism.Commands;
 using Prism.Navigation;
@@ -93,7 +92,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 }
                 else
                 {
-                    throw new Exception(Translations.message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage));
+                    throw new Exception(translations.message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage));
                 }
             }
             catch (Exception ex)

@@ -18,11 +18,9 @@ using com.jallarel.dotnet.stocksrf.viewmodels.validation;
 using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.services;
-using com.jallarel.dotnet.stocksrf.utils.message.notification.factories;
 using com.jallarel.dotnet.stocksrf.services.factories;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.translations;
-using com.jallarel.dotnet.stocksrf.utils.json;
 using System.Threading.Tasks;
 
 namespace com.jallarel.dotnet.stocksrf.viewmodels

@@ -13,6 +13,7 @@ using com.jallarel.dotnet.stocksrf.services.factories;
 using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 using Syncfusion.SfDataGrid.XForms;
 using com.jallarel.dotnet.stocksrf.viewmodels.validation;
 using Xamarin.Forms;

@@ -8,7 +8,6 @@ using System.Globalization;
 using System.Linq;
 using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
-using com.jallarel.dotnet.stocksrf.tools;
 using com.jallarel.dotnet.stocksrf.translations;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;

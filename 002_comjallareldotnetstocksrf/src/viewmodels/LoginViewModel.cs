@@ -7,7 +7,6 @@ using System.Windows.Input;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.interfaces;
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.toolbox;
 using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,8 +1,4 @@
 using com.jallarel.dotnet.stockrf.webservices;
-using com.jallarel.dotnet.stocksrf.model;
-using com.jallarel.dotnet.stocksrf.model.datacontracts;
-using com.jallarel.dotnet.stocksrf.model.document;
-using com.jallarel.dotnet.stocksrf.model.utils;
 using com.jallarel.dotnet.stocksrf.utils;
 using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.factories;

@@ -21,6 +21,7 @@ using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using static com.jallarel.dotnet.stocksrf.translations.Common;
 using static com.jallarel.dotnet.stocksrf.translations.preparation;
 using com.jallarel.dotnet.stocksrf.translations;
+using User = com.jallarel.dotnet.stocksrf.models.User;
 using System.Globalization;
 using static com.jallarel.dotnet.stocksrf.translations.message;
 

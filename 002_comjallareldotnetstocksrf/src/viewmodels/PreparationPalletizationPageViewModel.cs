@@ -13,7 +13,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using com.jallarel.dotnet.stocksrf.translations;
-using com.jallarel.dotnet.stocksrf.services.exceptions;
 using System.Linq.Expressions;
 
 namespace com.jallarel.dotnet.stocksrf.viewmodels

@@ -14,7 +14,7 @@ using com.jallarel.dotnet.stocksrf.models.factories;
 using System.Collections.Generic;
 using System.Linq;
 using com.jallarel.dotnet.stocksrf.translations;
-using StockRF.models.OptionRF;
+using static StockRF.models.OptionRF;
 using Xamarin.Forms;
 
 namespace com.jallarel.dotnet.stocksrf.viewmodels
@@ -292,7 +292,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         public PreparationPickingPageViewModel(INavigationService navigationService, IPageDialogService dialogService) :
             base(navigationService, dialogService)
         {
-            Title = Menu.Preparation + " : " + Common.detail;
+            Title = translations.Menu.Preparation + " : " + Common.detail;
 
             // These commands are disabled while CanNavigate is false. EntryFocusedCommand is not
             // gated.

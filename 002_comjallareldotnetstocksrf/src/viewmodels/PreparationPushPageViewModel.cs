@@ -148,7 +148,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             IsStockCommandEnabled = false;
 
             // The empty check comes from the added rule rather than from the isNullAble setting.
-            Scan = new ValidatableObject<string>(isNullAble: true);
+            Scan = new ValidatableObject<string>(true);
             var isTextNotEmptyRule = new IsNotNullOrEmptyRule<string>();
             Scan.Validations.Add(isTextNotEmptyRule);
 

@@ -1,9 +1,7 @@
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.pages;
 using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
-using com.jallarel.dotnet.stocksrf.utilities;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

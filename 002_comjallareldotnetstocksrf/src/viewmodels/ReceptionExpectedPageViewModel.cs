@@ -138,7 +138,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
             // Starts valid, so no error is shown before the first scan. The not-empty rule is
             // applied only when Validate is called.
-            Scan = new ValidatableObject<string>(isValid: true);
+            Scan = new ValidatableObject<string>(true);
             IValidationRule<string> isNotNullOrEmptyRule = new IsNotNullOrEmptyRule<string>();
 
             Scan.Validations.Add(isNotNullOrEmptyRule);

@@ -6,7 +6,6 @@ using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
-using Syncfusion.Data.Extensions;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Prism.Commands;
 using com.jallarel.dotnet.stockrf.webservices;
-using com.jallarel.dotnet.stocksrf.extensions;
 using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.services;

@@ -6,7 +6,6 @@ using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.factories;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
-using com.jallarel.dotnet.stocksrf.translations.message;
 using com.jallarel.dotnet.stocksrf.viewmodels.navigation;
 using Prism.Commands;
 using Prism.Navigation;

@@ -1,14 +1,11 @@
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stockrf.webservices.exceptions;
-using com.jallarel.dotnet.stockrf.webservices.services;
-using com.jallarel.dotnet.stocksrf.global;
 using com.jallarel.dotnet.stocksrf.logs;
 using com.jallarel.dotnet.stocksrf.messages;
 using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.translations;
-using com.jallarel.dotnet.stocksrf.ui.views;
 using PCLAppConfig;
 using Prism.Mvvm;
 using Prism.Navigation;

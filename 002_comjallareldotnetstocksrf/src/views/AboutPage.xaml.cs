@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace com.jallarel.dotnet.stocksrf.views
 {

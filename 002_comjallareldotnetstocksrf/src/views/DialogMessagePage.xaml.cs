@@ -1,5 +1,5 @@
 using com.jallarel.dotnet.stocksrf.utils.factories;
-using com.jallarel.dotnet.stocksrf.viewmodels;
+using com.jallarel.dotnet.stocksrf.utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static com.jallarel.dotnet.stocksrf.utils.factories.DialogMessageFactory;

@@ -3,7 +3,6 @@ using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using com.jallarel.dotnet.stocksrf.viewmodels;
-using com.jallarel.dotnet.stocksrf.common;
 
 namespace com.jallarel.dotnet.stocksrf.views
 {

@@ -4,26 +4,16 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using Xamarin.Forms;
 
-using com.braralin.modulesdynCtl;
 
-using com.starlimsws.webservice;
-using com.jallarel.utils;
-using com.jallarel.models;
 using Prism.Navigation;
 
 
 
-using com.jallarel.models.Services;
 using Prism.Services;
-using com.jallarel.dotnet.stocksrf.views.apptabbedpage.inv;
 
 
 
-using com.jallarel.dotnet.stocksrf.domain.inventory;
-using com.jallarel.databaseutils;
 using com.jallarel.dotnet.stocksrf.views.controls;
-using com.jallarel.utils.logging;
-using com.jallarel.dotnet.stocksrf.views.controls.busyindicator;
 
 using Xamarin.Essentials;
 using Plugin.Permissions.Abstractions;

@@ -4,7 +4,6 @@ using NLog;
 
 using com.jallarel.dotnet.stocksrf.views.controls;
 using com.jallarel.dotnet.stocksrf.viewmodels;
-using com.jallarel.dotnet.stocksrf.Interfaces;
 
 namespace com.jallarel.dotnet.stocksrf.views
 {

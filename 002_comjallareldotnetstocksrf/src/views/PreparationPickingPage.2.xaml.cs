@@ -3,13 +3,11 @@ using com.jallarel.dotnet.stocksrf.translations;
 using com.jallarel.dotnet.stocksrf.viewmodels;
 using com.jallarel.dotnet.stocksrf.views.controls;
 using com.jallarel.dotnet.stocksrf.views.converters;
-using Syncfusion.DataSource;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace com.jallarel.dotnet.stocksrf.views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreparationPickingPage : ContentPage
     {
         #region private members
@@ -27,7 +25,7 @@ namespace com.jallarel.dotnet.stocksrf.views
             Resources = new ResourceDictionary();
             Resources.Add("ToDecimalConverter", new ToDecimalConverter());
             NavigationPage.SetHasBackButton(this, false);
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             var mainGrid = new Grid();
             AbsoluteLayout.SetLayoutFlags(mainGrid, AbsoluteLayoutFlags.All);

@@ -9,6 +9,8 @@ namespace com.jallarel.dotnet.stocksrf.views
 {
     public partial class PreparationPushPage : ContentPage
     {
+        private SelectableEntry ScanEntry;
+
         /// <summary>
         /// ScanEntry is created first because the Appearing behavior takes it as CommandParameter;
         /// created later, the command would receive null.

@@ -1,4 +1,3 @@
-using com.jallarel.dotnet.stocksrf.enums;
 using com.jallarel.dotnet.stocksrf.translations;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using com.jallarel.dotnet.stocksrf.helpers;
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.models.exceptions;
 using com.jallarel.dotnet.stocksrf.viewmodels;
 using com.jallarel.dotnet.stocksrf.views.controls;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-using com.jallarel.dotnet.stocksrf.viewmodels;
+using com.jallarel.dotnet.stocksrf.custom;
 using Syncfusion.SfDataGrid.XForms;
 
 using Xamarin.Essentials;

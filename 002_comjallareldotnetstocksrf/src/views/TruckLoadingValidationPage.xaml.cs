@@ -1,12 +1,8 @@
-using com.jallarel.dotnet.stocksrf.dao;
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.preferences;
 using com.jallarel.dotnet.stocksrf.translations;
-using com.jallarel.dotnet.stocksrf.views.tiles;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.SfDataGrid.XForms.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

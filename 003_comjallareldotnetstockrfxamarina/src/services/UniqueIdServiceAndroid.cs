@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Provider;
 using Android.Runtime;
-using com.jallarel.dotnet.stockrf.utils;
 using com.jallarel.dotnet.stocksrf.interfaces;
 
 namespace com.jallarel.dotnet.stockrf.xamarin.android.services

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Net;
-using com.jallarel.dotnet.stocksrf.xamarin.android.wsvcandroid;
+using com.jallarel.dotnet.stockrf.xamarin.android.wsvcandroid;
 
 namespace com.jallarel.dotnet.stockrf.xamarin.android.webservices.lib
 {

@@ -1,6 +1,6 @@
 using System;
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.VerticalApp;
+using com.jallarel.dotnet.stocksrf;
 using com.jallarel.dotnet.stockrf.webservices;
 
 namespace StockRF.models
@@ -213,7 +213,7 @@ namespace StockRF.models
                 WSParam.Set("XROLE", Convert.ToString(Role.Code));
                 WSParam.Set("XOPTION", Code);
                 var Result = new WebService("XTF128", WSParam);
-                WebServiceServerManager.Execute(Result);
+                VerticalApp.WebServiceServerManager.Execute(Result);
                 m_LoadNorme128 = true;
                 m_Norme128 = Result.GetBoolean("XTF128");
             }
@@ -237,7 +237,7 @@ namespace StockRF.models
             WSParam.Set("XROLE", Convert.ToString(Role.Code));
             WSParam.Set("XOPTION", Code);
             var Result = new WebService("XOPTGETPAR", WSParam);
-            WebServiceServerManager.Execute(Result);
+            VerticalApp.WebServiceServerManager.Execute(Result);
             return Result;
         }
 

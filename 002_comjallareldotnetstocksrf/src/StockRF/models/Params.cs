@@ -1,5 +1,5 @@
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.VerticalApp;
+using com.jallarel.dotnet.stocksrf;
 using com.jallarel.dotnet.stockrf.webservices;
 
 namespace StockRF.models
@@ -50,7 +50,7 @@ namespace StockRF.models
             WSParam.Set("XUSER", User.Current.Code);
             WSParam.Set("XSITE", User.Current.Site.Code);
             var result = new WebService("XPARAMSRF", WSParam);
-            WebServiceServerManager.Execute(result);
+            VerticalApp.WebServiceServerManager.Execute(result);
             m_IsMultiPreparateur = result.GetBoolean("XMULTIPRE");
             m_AutomaticLogOffDelay = result.GetInt32("XX1HOFFTIM");
             m_TruckLoadingLocation = result.GetField("XDSTEMP");

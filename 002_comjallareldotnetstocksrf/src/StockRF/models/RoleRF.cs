@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.VerticalApp;
+using com.jallarel.dotnet.stocksrf;
 using com.jallarel.dotnet.stockrf.webservices;
 
 namespace StockRF.models

@@ -4,7 +4,6 @@ namespace com.jallarel.dotnet.stocksrf.dialogs.views {
     using Xamarin.Forms.Xaml;
     
     
-    [XamlFilePathAttribute("dialogs\\views\\QuestionDialogView.xaml")]
     [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
     public partial class QuestionDialogView : Grid {
         

@@ -6,7 +6,7 @@ using com.jallarel.dotnet.stocksrf.messages;
 namespace com.jallarel.dotnet.stocksrf.dialogs.views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SampleDialog : ContentPage
+    public partial class SampleDialog : ContentView
     {
         public SampleDialog()
         {

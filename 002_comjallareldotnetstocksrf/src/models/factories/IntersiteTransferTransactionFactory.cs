@@ -7,7 +7,6 @@ using com.jallarel.dotnet.stocksrf.services;
 using static com.jallarel.dotnet.stocksrf.models.InventorySession;
 using com.jallarel.dotnet.stockrf.webservices.exceptions;
 using NLog;
-using static com.jallarel.dotnet.stocksrf.models.KanbanWaitingLine;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {

@@ -3,7 +3,6 @@ using com.jallarel.dotnet.stocksrf;
 using com.jallarel.dotnet.stocksrf.models;
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -63,7 +62,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             pSPSP.Set("XUSER", pUser.Code);
             pSPSP.Set("XSITE", pUser.Site.Code);
             WebService pWS = new WebService("XSLISTEMP", pSPSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             List<Location> pList = new List<Location>();
             X3Table pTable = pWS.GetTable();
             // A missing table yields an empty list rather than null, so callers can iterate
@@ -91,7 +90,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             pSPSP.Set("XUSER", pUser.Code);
             pSPSP.Set("XSITE", pUser.Site.Code);
             WebService pWS = new WebService("XSLISTEMPC", pSPSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             List<Location> pList = new List<Location>();
             X3Table pTable = pWS.GetTable();
             if (pTable != null)
@@ -115,7 +114,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             pSPSP.Set("XUSER", pUser.Code);
             pSPSP.Set("XSITE", pUser.Site.Code);
             WebService pWS = new WebService("XX1HTLLOCR", pSPSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             List<Location> pList = new List<Location>();
             X3Table pTable = pWS.GetTable();
             if (pTable != null)

@@ -1,6 +1,5 @@
 using com.jallarel.dotnet.stocksrf.models;
 using System;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {

@@ -2,7 +2,6 @@ using com.jallarel.dotnet.stockrf.webservices;
 using StockRF.models;
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -47,7 +46,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             Dictionary<int, MenuEntry> menuEntryDictionary = new Dictionary<int, MenuEntry>();
             SubProgSimpleParams pSPSP = new SubProgSimpleParams();
             WebService pWS = new WebService("XGETMENL", pSPSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             numberOfButtonsByPage = pWS.GetInt32("XNBBOUPAG");
             X3Table Table = pWS.GetTable();
             if (Table != null)

@@ -1,5 +1,4 @@
 using System;
-using VerticalApp;
 using StockRF.models;
 using com.jallarel.dotnet.stockrf.webservices;
 

@@ -1,5 +1,4 @@
 using System;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {

@@ -74,7 +74,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             // Edition count goes as text, e.g. 2 becomes "2".
             pSP.Set("XNBR", Convert.ToString(pNombreEditions));
             WebService pWS = new WebService("XSSCC", pSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             return CreateNew(pWS.GetField("XNUM"), false, null);
         }
 
@@ -110,7 +110,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             txl.Add("XFLG", 1);
             spsp.Table.Add(txl);
             WebService ws = new WebService("XSSCCS", spsp);
-            WebServiceServerManager.Execute(ws);
+            VerticalApp.WebServiceServerManager.Execute(ws);
             X3Table xl = ws.GetTable();
             // ws.GetTable() is assumed non-null here, unlike the location lists.
             if (xl.Size > 0)
@@ -184,7 +184,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             pSPSP.Table.Add(pXTL);
 
             WebService pWS = new WebService("XSSCCS", pSPSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             X3Table pXT = pWS.GetTable();
             if (pXT.Size > 0)
             {

@@ -71,7 +71,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             pSPSP.Set("XOPTION", NavigationManager.CurrentOption.Code);
             pSPSP.Set("XTYPEMB", packagingType.Code);
             WebService pWS = new WebService("XPALSELPAC", pSPSP);
-            WebServiceServerManager.Execute(pWS);
+            VerticalApp.WebServiceServerManager.Execute(pWS);
             ICollection<Packaging> packagingList = new List<Packaging>();
             X3Table pTable = pWS.GetTable();
             if (pTable != null)

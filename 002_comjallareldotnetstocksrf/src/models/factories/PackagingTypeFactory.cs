@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.models;
 
@@ -140,7 +139,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             SubProgSimpleParams Param = new SubProgSimpleParams();
             Param.Set("XMENULOC", this.MenuLocal);
             WebService pService = new WebService("XGETVALML", Param);
-            WebServiceServerManager.Execute(pService);
+            VerticalApp.WebServiceServerManager.Execute(pService);
             foreach (X3TableLine pLine in pService.GetTable().Lines)
             {
                 // Built via m_CurrentFactory so the Get casts to PackagingType hold only if the

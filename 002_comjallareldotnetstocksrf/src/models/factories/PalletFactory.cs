@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 using com.jallarel.dotnet.stocksrf;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories

@@ -8,7 +8,6 @@ using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.models.interfaces;
 using StockRF.models;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -82,7 +81,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             alParam.Set("XPRHNUM", string.Empty);
             WebService ws;
             ws = new WebService("XTRANSACRF", alParam);
-            WebServiceServerManager.Execute(ws);
+            VerticalApp.WebServiceServerManager.Execute(ws);
             string codeFonction, libelleFonction;
             TransactionRfBase.OriginesScan __originesScan;
             TransactionRfBase.TypesOperation __typesOperation;
@@ -337,7 +336,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             alParam.Set("XROLE", NavigationManager.CurrentRole.Code);
             alParam.Set("XOPTION", NavigationManager.CurrentOption.Code);
             WebService ws = new WebService("XPALSCANBP", alParam);
-            WebServiceServerManager.Execute(ws);
+            VerticalApp.WebServiceServerManager.Execute(ws);
             List<ElementTransactionRF> lTransacParams = new List<ElementTransactionRF>();
             List<string> libelles = new List<string>();
             List<int> largeursColonne = new List<int>();
@@ -398,7 +397,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                             item = ItemFactory.New(tableLine.Get("XITMREF"), tableLine.Get("XITMDES"), packingUnit);
                             batchNum = tableLine.Get("XLOTDET");
                             slotNum = tableLine.Get("XSLO");
-                            batch = BatchFactory.New(batchNum, slotNum, item: item);
+                            batch = BatchFactory.New(batchNum, slotNum, pArticle: item);
                             stockStatus = StockStatusFactory.New(tableLine.Get("XSTATUT"), string.Empty);
                             mrsNumber = tableLine.Get("XREFSRF");
                             ssccPallet = tableLine.Get("XCTRNUM");

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.models.factories;
 
-using VerticalApp;
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.models;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -108,7 +107,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             // The menu number picks the localized value list sent back by the server.
             param.Set("XMENULOC", this.MenuLocal);
             WebService ws2 = new WebService("XGETVALML", param);
-            WebServiceServerManager.Execute(ws2);
+            VerticalApp.WebServiceServerManager.Execute(ws2);
 
             foreach (X3TableLine tableLine in ws2.GetTable().Lines)
             {

@@ -1,4 +1,3 @@
-using com.jallarel.dotnet.stockrf.services.exceptions;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stockrf.webservices.exceptions;
 using com.jallarel.dotnet.stocksrf.conversion;

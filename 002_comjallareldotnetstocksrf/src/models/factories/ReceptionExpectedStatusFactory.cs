@@ -1,7 +1,6 @@
 using com.jallarel.dotnet.stockrf.webservices;
 using System;
 using System.Collections.Generic;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -93,7 +92,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             // factory always sends 13719.
             param.Set("XMENULOC", this.MenuLocal);
             WebService ws = new WebService("XGETVALML", param);
-            WebServiceServerManager.Execute(ws);
+            VerticalApp.WebServiceServerManager.Execute(ws);
             foreach (X3TableLine line in ws.GetTable().Lines)
             {
                 // Entries are built by the current factory's CreateNew. A code repeated in the

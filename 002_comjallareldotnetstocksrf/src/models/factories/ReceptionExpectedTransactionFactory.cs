@@ -7,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using API;
-using SOLLALIA_MOBILE;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {

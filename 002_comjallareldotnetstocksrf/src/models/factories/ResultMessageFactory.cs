@@ -1,4 +1,3 @@
-using SOLLALIA_MOBILE;
 using StockRF.models;
 using System;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using com.jallarel.dotnet.stockrf.webservices;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -172,7 +171,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
 			lParams.Set("XTYPE", pType);
 			
 			WebService lDestinationSitesWS = new WebService("XLISFCY", lParams);
-			WebServiceServerManager.Execute(lDestinationSitesWS);
+			VerticalApp.WebServiceServerManager.Execute(lDestinationSitesWS);
 			
 			X3Table lResultWS = lDestinationSitesWS.GetTable();
 			if(lResultWS != null)

@@ -9,7 +9,6 @@ using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stocksrf.models.interfaces;
 using com.jallarel.dotnet.stocksrf.services;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -147,7 +146,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
 			lParams.Set("XPRHNUM", string.Empty);
 			
 			WebService lTransactionWebService = new WebService("XTRANSACRF", lParams);
-			WebServiceServerManager.Execute(lTransactionWebService);
+			VerticalApp.WebServiceServerManager.Execute(lTransactionWebService);
 			
 			string code, lCodeTransaction, lLibelleTransaction;
 			TransactionRfBase.OriginesScan lTransactionOrigine;
@@ -387,7 +386,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
 			lParams.Set("XPRELIN", origineDocument.DocumentLine);
 			
 			WebService lTransactionWebService = new WebService("XVISUSTK", lParams);
-			WebServiceServerManager.Execute(lTransactionWebService);
+			VerticalApp.WebServiceServerManager.Execute(lTransactionWebService);
 			
         	string code = lTransactionWebService.MessageRetour;
             string lCodeTransaction = lTransactionWebService.GetField("XTF");

@@ -1,7 +1,6 @@
 using System;
 
 using com.jallarel.dotnet.stockrf.webservices;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {

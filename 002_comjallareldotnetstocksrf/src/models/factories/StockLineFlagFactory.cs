@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using com.jallarel.dotnet.stockrf.webservices;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using com.jallarel.dotnet.stockrf.webservices;
-using VerticalApp;
 
 namespace com.jallarel.dotnet.stocksrf.models.factories
 {
@@ -150,7 +149,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
     	/// <param name="statusListWS">Le web service de chargement de la liste des status de stocks.</param>
     	protected virtual void LoadAllStatusResult(WebService statusListWS)
     	{
-    		WebServiceServerManager.Execute(statusListWS);
+    		VerticalApp.WebServiceServerManager.Execute(statusListWS);
 			// Select is lazy: statuses are rebuilt through New on each enumeration, so instances
 			// differ between lookups; a null table throws here.
 			_AllStatusList = statusListWS.GetTable().Lines.Select(line =>

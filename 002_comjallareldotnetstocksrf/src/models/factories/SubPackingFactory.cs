@@ -41,7 +41,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
     	/// <param name="pCode">Le code de l'instance à créer.</param>
     	/// <param name="pPackaging">Le conditionnement de l'instance à créer.</param>
     	/// <returns>Renvoie une instance de type SubPacking.</returns>
-        public static SubPacking New(OverPacking pParent, string pCode, Packaging pPackaging)
+        public static SubPacking New(OverPacking pParent, string pCode, Packaging pPackaging = null)
         {
             // The parent, code and packaging are passed as given; linking the sub packing to its
             // parent is up to the SubPacking constructor.

@@ -1,4 +1,3 @@
-using com.jallarel.dotnet.stocksrf.services.implementations;
 using System;
 
 namespace com.jallarel.dotnet.stocksrf.services.factories

@@ -1,5 +1,4 @@
 using System;
-using com.jallarel.dotnet.stocksrf.services.implementations;
 
 namespace com.jallarel.dotnet.stocksrf.services.factories
 {

@@ -1,4 +1,3 @@
-using com.jallarel.dotnet.stocksrf.services.implementations;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using System;
 

@@ -1,5 +1,4 @@
 using com.jallarel.dotnet.stocksrf.models;
-using com.jallarel.dotnet.stocksrf.services.implementations;
 using System.Collections.Generic;
 
 namespace com.jallarel.dotnet.stocksrf.services.interfaces
@@ -16,8 +15,6 @@ namespace com.jallarel.dotnet.stocksrf.services.interfaces
         Dictionary<string, SubPacking> GetSubPackingDictionary(OverPacking overPacking);
         List<OverPacking> GetOverPackingsListFromContext(PreparationTransaction preparationTransaction, PreparationSheetLine preparationSheetLine);
         bool IsOverPackingValidated(OverPacking overpacking);
-        void UnvalidateOverPacking(OverPacking overpacking);
-        void LoadOverPacking(string palletCode);
         /// <summary>
         /// Marked obsolete with error=true, so any call fails to compile; callers load in-progress
         /// overpackings through the palletization service and check the lines it returns.

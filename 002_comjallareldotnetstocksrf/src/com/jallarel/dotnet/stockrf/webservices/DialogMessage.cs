@@ -1,4 +1,3 @@
-using com.jallarel.dotnet.stockrf.resources;
 using Xamarin.Forms;
 
 namespace com.jallarel.dotnet.stockrf.webservices  {

@@ -111,7 +111,7 @@ namespace com.jallarel.dotnet.stockrf.webservices
                         LanguageConfig lang = new LanguageConfig(lEl.GetAttribute("lan"));
                         // Cultures reported as unsupported are dropped silently rather than
                         // failing the read.
-                        if (lang.IsLanguageSupported)
+                        if (com.jallarel.dotnet.stocksrf.webservices.LanguageManager.IsLanguageSupported(lang))
                         {
                             languages.Add(lang);
                         }

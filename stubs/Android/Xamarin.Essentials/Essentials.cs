@@ -1,0 +1,71 @@
+// Android stand-in, Xamarin.Essentials part: replaces the NuGet Xamarin.Essentials reference assembly (which throws off-device)
+// with the members StockRF calls, kept in the device data folder (DeviceFolder.Root).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StockRF.AndroidStandIn;
+
+namespace StockRF.AndroidStandIn
+{
+    public static class DeviceFolder
+    {
+        /// <summary>$STOCKRF_DEVICE_DIR, else stockrf-device in the system temp folder; created on first use.</summary>
+        public static string Root => Folder(Environment.GetEnvironmentVariable("STOCKRF_DEVICE_DIR") ?? Path.Combine(Path.GetTempPath(), "stockrf-device"));
+
+        internal static string Folder(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+}
+
+namespace Xamarin.Essentials
+{
+    public static class Preferences
+    {
+        static string FilePath => Path.Combine(DeviceFolder.Root, "preferences.txt");
+
+        public static bool ContainsKey(string key) => Load().ContainsKey(key);
+
+        public static string Get(string key, string defaultValue) => Load().TryGetValue(key, out var value) ? value : defaultValue;
+
+        public static bool Get(string key, bool defaultValue) => Load().TryGetValue(key, out var value) ? bool.Parse(value) : defaultValue;
+
+        public static void Set(string key, string value) => Change(d => { if (value == null) d.Remove(key); else d[key] = value; });
+
+        public static void Set(string key, bool value) => Set(key, value.ToString());
+
+        public static void Clear() => Change(d => d.Clear());
+
+        static Dictionary<string, string> Load() => File.Exists(FilePath)
+            ? File.ReadAllLines(FilePath).Select(l => l.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p[1])
+            : new Dictionary<string, string>();
+
+        static void Change(Action<Dictionary<string, string>> change)
+        {
+            var values = Load();
+            change(values);
+            File.WriteAllLines(FilePath, values.Select(p => p.Key + "=" + p.Value));
+        }
+    }
+
+    public static class FileSystem
+    {
+        public static string AppDataDirectory => DeviceFolder.Folder(Path.Combine(DeviceFolder.Root, "files"));
+
+        public static string CacheDirectory => DeviceFolder.Folder(Path.Combine(DeviceFolder.Root, "cache"));
+    }
+
+    public static class AppInfo
+    {
+        public static string PackageName => "com.jallarel.dotnet.stocksrf.spe.quadavik";
+    }
+
+    public static class DeviceInfo
+    {
+        /// <summary>Android 9 (API 28): FileAccessServiceAndroid then uses its plain-path implementation.</summary>
+        public static Version Version { get; } = new Version(9, 0);
+    }
+}

@@ -1,0 +1,190 @@
+// Stand-in of the ERP (Sage X3) server for StockRF: answers the SOAP calls run and getDescription of the
+// app's proxy on 127.0.0.1, computing each answer from its data file (data.json) and keeping changes in memory.
+// Usage: mono X3Server.exe <port> [data.json]
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security;
+using System.Text;
+using System.Xml;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace X3Server
+{
+    public static class Program
+    {
+        const string Path = "/soap-generic/syracuse/collaboration/syracuse/CAdxWebServiceXmlCC";
+        static JObject Data;
+
+        // Input groups of each subprogram: E1 = scalar fields, E2 = input table columns (null: none).
+        static readonly Dictionary<string, (string[] E1, string[] E2)> Inputs = new Dictionary<string, (string[], string[])>
+        {
+            ["XCONNEXCNF"] = (new[] { "XENTWS" }, null),
+            ["XCONNEXRF"] = (new[] { "XLOGIN", "XMDP", "XNXID", "XNXMAC", "XNXIP", "XNXPOO", "XVERSTD", "XVERSPE", "XVERNAM" }, null),
+            ["XPARAMSRF"] = (new[] { "XUSER", "XSITE" }, null),
+            ["XDECORF"] = (new[] { "XLOGIN" }, null),
+            ["XGETMENL"] = (new string[0], null),
+            ["XOPTGETPAR"] = (new[] { "XROLE", "XOPTION" }, null),
+            ["XTF128"] = (new[] { "XROLE", "XOPTION" }, null),
+            ["XUNITS"] = (new string[0], null),
+            ["XGETVALML"] = (new[] { "XMENULOC" }, null),
+        };
+
+        static readonly Dictionary<string, Func<JObject, JArray, JObject>> Handlers = new Dictionary<string, Func<JObject, JArray, JObject>>
+        {
+            ["XCONNEXCNF"] = XCONNEXCNF, ["XCONNEXRF"] = XCONNEXRF, ["XPARAMSRF"] = XPARAMSRF, ["XDECORF"] = XDECORF,
+            ["XGETMENL"] = XGETMENL, ["XOPTGETPAR"] = XOPTGETPAR, ["XTF128"] = XTF128, ["XUNITS"] = XUNITS, ["XGETVALML"] = XGETVALML,
+        };
+
+        public static void Main(string[] args)
+        {
+            Data = JObject.Parse(File.ReadAllText(args.Length > 1 ? args[1] : System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + args[0] + "/");
+            listener.Start();
+            Console.WriteLine("X3 stand-in listening on http://127.0.0.1:" + args[0] + Path);
+            while (true)
+            {
+                var ctx = listener.GetContext();
+                try { Serve(ctx); }
+                catch (Exception e) { Console.WriteLine(e); ctx.Response.StatusCode = 500; }
+                ctx.Response.Close();
+            }
+        }
+
+        static void Serve(HttpListenerContext ctx)
+        {
+            if (ctx.Request.Url.AbsolutePath != Path) { ctx.Response.StatusCode = 404; return; }
+            if (!Authenticated(ctx.Request.Headers["Authorization"]))
+            {
+                ctx.Response.StatusCode = 401;
+                ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"X3\"");
+                return;
+            }
+            var doc = new XmlDocument();
+            doc.Load(ctx.Request.InputStream);
+            var call = doc.DocumentElement.GetElementsByTagName("Body", "http://schemas.xmlsoap.org/soap/envelope/")[0].FirstChild;
+            string name = Arg(call, "publicName");
+            string result;
+            int status = 1;
+            if (!Inputs.ContainsKey(name)) { result = ""; status = 0; }
+            else if (call.LocalName == "getDescription") result = Description(name);
+            else result = Run(name, Arg(call, "inputXml")).ToString(Newtonsoft.Json.Formatting.None);
+            Console.WriteLine(call.LocalName + " " + name + " -> " + result);
+            byte[] body = Encoding.UTF8.GetBytes(
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:soapenc=\"http://schemas.xmlsoap.org/soap/encoding/\" " +
+                "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:wss=\"http://www.adonix.com/WSS\">" +
+                "<soap:Body soap:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\"><wss:" + call.LocalName + "Response><" + call.LocalName + "Return xsi:type=\"wss:CAdxResultXml\">" +
+                "<messages xsi:type=\"soapenc:Array\" soapenc:arrayType=\"wss:CAdxMessage[0]\"/><resultXml xsi:type=\"xsd:string\">" + SecurityElement.Escape(result) + "</resultXml>" +
+                "<status xsi:type=\"xsd:int\">" + status + "</status><technicalInfos xsi:type=\"wss:CAdxTechnicalInfos\"/></" + call.LocalName + "Return></wss:" + call.LocalName + "Response></soap:Body></soap:Envelope>");
+            ctx.Response.ContentType = "text/xml; charset=utf-8";
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+        }
+
+        static string Arg(XmlNode call, string name) => call.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.LocalName == name)?.InnerText;
+
+        static bool Authenticated(string header)
+        {
+            if (header == null || !header.StartsWith("Basic ")) return false;
+            string[] up = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6))).Split(new[] { ':' }, 2);
+            return up.Length == 2 && User(up[0])?["password"]?.ToString() == up[1];
+        }
+
+        static string Description(string name)
+        {
+            var (e1, e2) = Inputs[name];
+            var sb = new StringBuilder("<ADXDESC><PRG NAME=\"" + name + "\"/><GRP NAME=\"E1\" DIM=\"1\">");
+            foreach (string f in e1) sb.Append("<FLD NAME=\"" + f + "\"/>");
+            sb.Append("</GRP>");
+            if (e2 != null)
+            {
+                sb.Append("<GRP NAME=\"E2\" DIM=\"50\">");
+                foreach (string f in e2) sb.Append("<FLD NAME=\"" + f + "\"/>");
+                sb.Append("</GRP>");
+            }
+            return sb.Append("</ADXDESC>").ToString();
+        }
+
+        static JObject Run(string name, string inputXml)
+        {
+            string json = inputXml.Trim();
+            if (json.StartsWith("<?xml")) json = json.Substring(json.IndexOf("?>") + 2);
+            var input = JObject.Parse(json);
+            return Handlers[name]((JObject)input["E1"] ?? new JObject(), (JArray)input["E2"] ?? new JArray());
+        }
+
+        // Reply helpers: S1 = XCODRET, XMESRET and the given fields; S2 = the given rows (if any). All values are strings.
+        static JObject Ok(object fields = null, IEnumerable<object> rows = null)
+        {
+            var s1 = new JObject { ["XCODRET"] = "0", ["XMESRET"] = "" };
+            if (fields != null) s1.Merge(JObject.FromObject(fields));
+            var reply = new JObject { ["S1"] = s1 };
+            if (rows != null) reply["S2"] = new JArray(rows.Select(JObject.FromObject));
+            return reply;
+        }
+
+        static JObject Refuse(string message) => new JObject { ["S1"] = new JObject { ["XCODRET"] = "1", ["XMESRET"] = message } };
+
+        static JObject User(string login) => Data["users"].Cast<JObject>().FirstOrDefault(u => (string)u["login"] == login);
+
+        static JObject Site(string code) => Data["sites"].Cast<JObject>().FirstOrDefault(s => (string)s["code"] == code);
+
+        static JObject OptionParams(JObject e1) =>
+            Data["optionParams"].Cast<JObject>().FirstOrDefault(o => (string)o["role"] == (string)e1["XROLE"] && (string)o["option"] == (string)e1["XOPTION"]);
+
+        // --- Handlers, one per subprogram ---
+
+        static JObject XCONNEXCNF(JObject e1, JArray e2) => Ok(new { XRETWS = string.IsNullOrEmpty((string)e1["XENTWS"]) ? "0" : "1" });
+
+        static JObject XCONNEXRF(JObject e1, JArray e2)
+        {
+            var user = User((string)e1["XLOGIN"]);
+            if (user == null) return Refuse("Utilisateur inconnu");
+            var site = Site((string)user["site"]);
+            var zone = site["zones"].FirstOrDefault(z => (string)z["code"] == (string)user["zone"]);
+            Data["connected"][(string)user["login"]] = new JObject { ["id"] = e1["XNXID"], ["ip"] = e1["XNXIP"], ["pool"] = e1["XNXPOO"] };
+            var rows = user["forbidden"].Select(f => (object)new { XTFCINT = (string)f, XTFOPTION = "", XTFLIBOPT = "", XTFROLE = "0" })
+                .Concat(user["options"].Select(o => new { XTFCINT = "", XTFOPTION = (string)o["code"], XTFLIBOPT = (string)o["label"], XTFROLE = (string)o["role"] }));
+            return Ok(new { XCODUSER = (string)user["login"], XSITE = (string)site["code"], XNOMSITE = (string)site["name"], XZONE = (string)zone?["code"] ?? "", XNOMZONE = (string)zone?["name"] ?? "" }, rows);
+        }
+
+        static JObject XPARAMSRF(JObject e1, JArray e2)
+        {
+            var site = Site((string)e1["XSITE"]);
+            if (User((string)e1["XUSER"]) == null || site == null) return Refuse("Utilisateur ou site inconnu");
+            return Ok(new { XMULTIPRE = (string)site["multiPreparer"], XX1HOFFTIM = (string)site["idleMinutes"], XDSTEMP = (string)site["truckLocation"] });
+        }
+
+        static JObject XDECORF(JObject e1, JArray e2)
+        {
+            ((JObject)Data["connected"]).Remove((string)e1["XLOGIN"] ?? "");
+            return Ok();
+        }
+
+        static JObject XGETMENL(JObject e1, JArray e2) =>
+            Ok(new { XNBBOUPAG = (string)Data["buttonsPerPage"] }, Data["menu"].Select(m => new { XCODE = (string)m["code"], XLIB = (string)m["label"] }));
+
+        static JObject XOPTGETPAR(JObject e1, JArray e2)
+        {
+            var o = OptionParams(e1);
+            if (o == null) return Refuse("Option inconnue");
+            return Ok(new { XTFMOD = (string)o["XTFMOD"], XTFMODPAL = (string)o["XTFMODPAL"], XTFMVTQTYSUP = (string)o["XTFMVTQTYSUP"], XTFFLGSUS = (string)o["XTFFLGSUS"],
+                XTFFLGANO = (string)o["XTFFLGANO"], XTFFLGEMB = (string)o["XTFFLGEMB"], XTFFLGDBLSCA = (string)o["XTFFLGDBLSCA"] });
+        }
+
+        static JObject XTF128(JObject e1, JArray e2)
+        {
+            var o = OptionParams(e1);
+            return o == null ? Refuse("Option inconnue") : Ok(new { XTF128 = (string)o["XTF128"] });
+        }
+
+        static JObject XUNITS(JObject e1, JArray e2) =>
+            Ok(null, Data["units"].Select(u => new { XUNIT = (string)u["code"], XUNITDES = (string)u["label"], XTYPE = (string)u["type"], XTYPCOND = (string)u["packType"], XNBDECIM = (string)u["decimals"] }));
+
+        static JObject XGETVALML(JObject e1, JArray e2) =>
+            Ok(null, (Data["localMenus"][(string)e1["XMENULOC"] ?? ""] ?? new JArray()).Select(v => new { XCODE = (string)v["code"], XLIBELLE = (string)v["label"] }));
+    }
+}
