@@ -87,6 +87,14 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android
         {
         }
 
+        public override bool OnKeyDown(Android.Views.Keycode keyCode, Android.Views.KeyEvent e)
+        {
+            // F1-F4 go on to the current view model, under the names FunctionKeys gives them.
+            if (keyCode < Android.Views.Keycode.F1 || keyCode > Android.Views.Keycode.F4) return base.OnKeyDown(keyCode, e);
+            Xamarin.Forms.MessagingCenter.Send(keyCode.ToString(), com.jallarel.dotnet.stocksrf.messages.MessageNames.FxKeyPressed);
+            return true;
+        }
+
         private ILogService SetLoggingService()
         {
             ILogService logService = new LogService();

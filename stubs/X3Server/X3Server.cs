@@ -1,6 +1,7 @@
 // Stand-in of the ERP (Sage X3) server for StockRF: answers the SOAP calls run and getDescription of the
 // app's proxy on 127.0.0.1, computing each answer from its data file (data.json) and keeping changes in memory.
-// Usage: mono X3Server.exe <port> [data.json]
+// Also the stand-in of the app's update server (UpdateInfoApp.asmx and app/files), from a folder of versions.
+// Usage: mono X3Server.exe <port> [data.json] [versions folder (default: "versions" beside data.json)]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +18,9 @@ namespace X3Server
     public static class Program
     {
         const string Path = "/soap-generic/syracuse/collaboration/syracuse/CAdxWebServiceXmlCC";
+        const string UpdateNs = "http://jallarel.com/update/";
         static JObject Data;
+        static string Versions;
 
         // Input groups of each subprogram: E1 = scalar fields, E2 = input table columns (null: none).
         static readonly Dictionary<string, (string[] E1, string[] E2)> Inputs = new Dictionary<string, (string[], string[])>
@@ -41,7 +44,9 @@ namespace X3Server
 
         public static void Main(string[] args)
         {
-            Data = JObject.Parse(File.ReadAllText(args.Length > 1 ? args[1] : System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json")));
+            string data = args.Length > 1 ? args[1] : System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json");
+            Data = JObject.Parse(File.ReadAllText(data));
+            Versions = args.Length > 2 ? args[2] : System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(data)), "versions");
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + args[0] + "/");
             listener.Start();
@@ -57,6 +62,8 @@ namespace X3Server
 
         static void Serve(HttpListenerContext ctx)
         {
+            if (ctx.Request.Url.AbsolutePath == "/app/UpdateInfoApp.asmx") { UpdateInfo(ctx); return; }
+            if (ctx.Request.Url.AbsolutePath.StartsWith("/app/files/")) { UpdateFile(ctx); return; }
             if (ctx.Request.Url.AbsolutePath != Path) { ctx.Response.StatusCode = 404; return; }
             if (!Authenticated(ctx.Request.Headers["Authorization"]))
             {
@@ -73,7 +80,7 @@ namespace X3Server
             if (!Inputs.ContainsKey(name)) { result = ""; status = 0; }
             else if (call.LocalName == "getDescription") result = Description(name);
             else result = Run(name, Arg(call, "inputXml")).ToString(Newtonsoft.Json.Formatting.None);
-            Console.WriteLine(call.LocalName + " " + name + " -> " + result);
+            Console.WriteLine(call.LocalName + " " + name + " " + Arg(call, "inputXml") + " -> " + result);
             byte[] body = Encoding.UTF8.GetBytes(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:soapenc=\"http://schemas.xmlsoap.org/soap/encoding/\" " +
                 "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:wss=\"http://www.adonix.com/WSS\">" +
@@ -82,6 +89,35 @@ namespace X3Server
                 "<status xsi:type=\"xsd:int\">" + status + "</status><technicalInfos xsi:type=\"wss:CAdxTechnicalInfos\"/></" + call.LocalName + "Return></wss:" + call.LocalName + "Response></soap:Body></soap:Envelope>");
             ctx.Response.ContentType = "text/xml; charset=utf-8";
             ctx.Response.OutputStream.Write(body, 0, body.Length);
+        }
+
+        // Update server: GetUpdateInfoByType answers the newest <vertical>_<a.b.c.d>.<type> in <versions>/<vertical>/<folder>/<type>/, "" when none.
+        static void UpdateInfo(HttpListenerContext ctx)
+        {
+            var doc = new XmlDocument();
+            doc.Load(ctx.Request.InputStream);
+            var call = doc.GetElementsByTagName("GetUpdateInfoByType", UpdateNs)[0];
+            string type = Arg(call, "type"), vertical = Arg(call, "verticalName");
+            string dir = System.IO.Path.Combine(Versions, vertical, Arg(call, "folderName"), type);
+            string newest = (Directory.Exists(dir) ? Directory.GetFiles(dir, vertical + "_*." + type) : new string[0])
+                .Select(f => Version.TryParse(System.IO.Path.GetFileNameWithoutExtension(f).Substring(vertical.Length + 1), out var v) ? v : null)
+                .Where(v => v != null).Max()?.ToString() ?? "";
+            Console.WriteLine("GetUpdateInfoByType " + dir + " -> " + newest);
+            byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+                "<GetUpdateInfoByTypeResponse xmlns=\"" + UpdateNs + "\"><GetUpdateInfoByTypeResult>" + newest + "</GetUpdateInfoByTypeResult></GetUpdateInfoByTypeResponse></soap:Body></soap:Envelope>");
+            ctx.Response.ContentType = "text/xml; charset=utf-8";
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+        }
+
+        // Update server: the file app/files/<vertical>/<folder>/<type>/<file> of the versions folder.
+        static void UpdateFile(HttpListenerContext ctx)
+        {
+            string file = System.IO.Path.Combine(Versions, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath.Substring("/app/files/".Length)));
+            Console.WriteLine("GET " + file);
+            if (!File.Exists(file)) { ctx.Response.StatusCode = 404; return; }
+            byte[] bytes = File.ReadAllBytes(file);
+            ctx.Response.ContentLength64 = bytes.Length;
+            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
         }
 
         static string Arg(XmlNode call, string name) => call.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.LocalName == name)?.InnerText;

@@ -1,4 +1,4 @@
-// Stand-in of the Android host: the device program. Usage: StockRF.Device.Console [--data DEVICE_FOLDER] [--app HEAD.dll]
+// Stand-in of the Android host: the device program. Usage: StockRF.Device.Console [--data DEVICE_FOLDER (else $STOCKRF_DEVICE_DIR)] [--app HEAD.dll]
 // Prints the screen, then reads one command a line: type N text, tap N, select N ROW, answer accept|cancel|CHOICE,
 // back, key F1..F4, scan CODE, show, quit.
 using System;
@@ -11,11 +11,11 @@ namespace StockRF.Device
     {
         static void Main(string[] args)
         {
-            var app = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StockRF.Android.dll");
+            string app = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StockRF.Android.dll"), data = null;
             for (var i = 0; i + 1 < args.Length; i += 2)
-                if (args[i] == "--data") DeviceFolder.Path = Path.GetFullPath(args[i + 1]);
+                if (args[i] == "--data") data = Path.GetFullPath(args[i + 1]);
                 else if (args[i] == "--app") app = Path.GetFullPath(args[i + 1]);
-            var terminal = new Terminal(Assembly.LoadFrom(app));
+            var terminal = new Terminal(Assembly.LoadFrom(app), data);
             Console.Write(terminal.Start());
             string line;
             while (!terminal.Quit && (line = Console.ReadLine()) != null)

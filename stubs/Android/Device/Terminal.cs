@@ -20,14 +20,19 @@ namespace StockRF.Device
         Activity activity;
         public int QuietMs = 200, MaxMs = 15000;
 
-        public Terminal(Assembly app) { this.app = app; }
+        /// <summary>The app's head assembly; the device data folder, if given, replaces $STOCKRF_DEVICE_DIR.</summary>
+        public Terminal(Assembly app, string dataFolder = null)
+        {
+            this.app = app;
+            if (dataFolder != null) Environment.SetEnvironmentVariable("STOCKRF_DEVICE_DIR", dataFolder);
+        }
 
         public bool Quit => DevicePlatform.Quit;
 
         /// <summary>OnCreate(null), OnStart, OnResume on the MainLauncher activity; returns the first screen.</summary>
         public string Start()
         {
-            MainLoop.Attach();
+            MainLoop.Reset();
             records = DevicePlatform.Records.Count;
             errors = MainLoop.Errors.Count;
             var type = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
@@ -131,7 +136,8 @@ namespace StockRF.Device
             if (root == null) return text.AppendLine("(no page)").ToString();
             var modal = root.Navigation.ModalStack.LastOrDefault();
             var page = Top(modal ?? root);
-            text.AppendLine((modal != null ? "Dialog" : "Page") + ": " + page.Title + " (" + page.GetType().Name + ")");
+            var type = page.GetType() == typeof(ContentPage) ? ((ContentPage)page).Content?.GetType() ?? page.GetType() : page.GetType();
+            text.AppendLine((modal != null ? "Dialog" : "Page") + ": " + page.Title + " (" + type.Name + ")");
             Walk(page, page, text);
             foreach (var d in DevicePlatform.Dialogs)
             {

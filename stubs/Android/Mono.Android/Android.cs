@@ -30,13 +30,18 @@ namespace Android.Runtime
 
 namespace Android.OS
 {
-    public class Bundle { }
+    public class Bundle
+    {
+        internal readonly Dictionary<string, string> Values = new Dictionary<string, string>();
+        public bool ContainsKey(string key) => Values.ContainsKey(key);
+        public string GetString(string key) => Values.TryGetValue(key, out var value) ? value : null;
+    }
 
     public enum BuildVersionCodes { Q = 29 }
 
     public static class Build
     {
-        public static class VERSION { public static BuildVersionCodes SdkInt => (BuildVersionCodes)int.Parse(DeviceFolder.Read("sdk_int", "29")); }
+        public static class VERSION { public static BuildVersionCodes SdkInt => (BuildVersionCodes)int.Parse(DeviceFolder.Read("sdk_int", "28")); }
     }
 
     public static class Environment
@@ -154,6 +159,8 @@ namespace Android.Content
 
     public class Context
     {
+        public const string RestrictionsService = "restrictions";
+        public object GetSystemService(string name) => name == RestrictionsService ? new RestrictionsManager() : null;
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual string PackageName => Android.App.Application.PackageName;
         public ContentResolver ContentResolver { get; } = new ContentResolver();
@@ -166,6 +173,21 @@ namespace Android.Content
     }
 
     public static class ClipData { }
+
+    /// <summary>App restrictions as a management console pushes them: restrictions.txt in the device data folder, key=value lines.</summary>
+    public class RestrictionsManager
+    {
+        public Android.OS.Bundle ApplicationRestrictions
+        {
+            get
+            {
+                var bundle = new Android.OS.Bundle();
+                foreach (var line in DeviceFolder.Read("restrictions.txt", "").Split('\n').Where(l => l.Contains("=")))
+                    bundle.Values[line.Split('=')[0].Trim()] = line.Substring(line.IndexOf('=') + 1).Trim();
+                return bundle;
+            }
+        }
+    }
 
     [Flags]
     public enum ActivityFlags { GrantReadUriPermission = 1, GrantWriteUriPermission = 2, GrantPersistableUriPermission = 64, NewTask = 268435456 }
@@ -268,7 +290,7 @@ namespace Android.App
     public class Application : Context
     {
         public static Context Context { get; } = new Application();
-        public static new string PackageName => DeviceFolder.Read("package_name", "com.jallarel.dotnet.stockrf.xamarin.android");
+        public static new string PackageName => Xamarin.Essentials.AppInfo.PackageName;
     }
 
     public class Activity : Context

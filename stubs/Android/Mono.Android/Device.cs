@@ -8,26 +8,19 @@ using System.Threading;
 
 namespace StockRF.Device
 {
-    /// <summary>The device data folder: STOCKRF_DEVICE, or set from the device's command line.</summary>
+    /// <summary>Files and folders under the device data folder (Xamarin.Essentials stand-in's DeviceFolder.Root).</summary>
     public static class DeviceFolder
     {
-        static string path;
-        public static string Path
-        {
-            get => path ?? (path = System.Environment.GetEnvironmentVariable("STOCKRF_DEVICE") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "stockrf-device"));
-            set => path = value;
-        }
-
         public static string Folder(params string[] parts)
         {
-            var folder = System.IO.Path.Combine(new[] { Path }.Concat(parts).ToArray());
+            var folder = System.IO.Path.Combine(new[] { StockRF.AndroidStandIn.DeviceFolder.Root }.Concat(parts).ToArray());
             Directory.CreateDirectory(folder);
             return folder;
         }
 
         public static string Read(string name, string otherwise)
         {
-            var file = System.IO.Path.Combine(Path, name);
+            var file = System.IO.Path.Combine(StockRF.AndroidStandIn.DeviceFolder.Root, name);
             return File.Exists(file) ? File.ReadAllText(file).Trim() : otherwise;
         }
     }
@@ -42,8 +35,16 @@ namespace StockRF.Device
         public static readonly List<string> Errors = new List<string>();
         public static bool IsMainThread => Thread.CurrentThread == thread;
 
+        /// <summary>Makes the calling thread the main thread (once).</summary>
         public static void Attach()
         {
+            if (!IsMainThread) Reset();
+        }
+
+        /// <summary>A new start: the calling thread is the main thread, with no work left from before.</summary>
+        public static void Reset()
+        {
+            lock (queue) queue.Clear();
             operations = 0;
             thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new LoopContext());

@@ -23,5 +23,9 @@ namespace com.jallarel.dotnet.stocksrf.services.interfaces
         Batch GetInventoryBatchByCode(string batchCode);
         bool IsDetailLineQuantityValid(InventorySessionLine inventoryLine, decimal lineQuantity, Unit unit);
         void VerifyInventorySessionFromTransaction(string scan);
+        List<string> ControlMessages { get; set; }
+        bool IsValidInventoryQuantityDecimal(string textValue, InventorySessionLine line);
+        void ChangeInventoryLineQuantityAndStatus(InventorySessionLine inventoryLine, string textQuantity);
+        void DoUpdateInventory(List<InventorySessionLine> pTableau);
     }
 }
