@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.IO;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 using com.jallarel.dotnet.stocksrf.models;
+using com.jallarel.dotnet.stocksrf.models.factories;
 using com.jallarel.dotnet.stockrf.webservices;
 using System.Text.RegularExpressions;
 using System.Net;

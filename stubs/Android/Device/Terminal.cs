@@ -16,6 +16,7 @@ namespace StockRF.Device
     {
         readonly Assembly app;
         readonly List<Element> shown = new List<Element>();
+        readonly List<string> lines = new List<string>();
         int records, errors;
         Activity activity;
         public int QuietMs = 200, MaxMs = 15000;
@@ -116,6 +117,9 @@ namespace StockRF.Device
             }
         }
 
+        /// <summary>The number of the first element of the last screen whose line contains text (0 if none).</summary>
+        public int Find(string text) => lines.FindIndex(l => l.Contains(text)) + 1;
+
         static void Complete(Entry entry, string text)
         {
             entry.Focus();
@@ -132,6 +136,7 @@ namespace StockRF.Device
             records = DevicePlatform.Records.Count;
             errors = MainLoop.Errors.Count;
             shown.Clear();
+            lines.Clear();
             var root = Xamarin.Forms.Application.Current?.MainPage;
             if (root == null) return text.AppendLine("(no page)").ToString();
             var modal = root.Navigation.ModalStack.LastOrDefault();
@@ -190,6 +195,7 @@ namespace StockRF.Device
             if (line != null)
             {
                 shown.Add(element);
+                lines.Add(line);
                 var disabled = element is VisualElement v && !v.IsEnabled ? " (disabled)" : "";
                 text.AppendLine("[" + shown.Count + "] " + line.Replace("\n", disabled + "\n") + (line.Contains("\n") ? "" : disabled));
                 if (!(element is Layout) && !(element is ContentView)) return;
@@ -231,7 +237,7 @@ namespace StockRF.Device
         {
             var field = page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).FirstOrDefault(f => f.GetValue(page) == element);
             var style = (element as VisualElement)?.Style;
-            var name = field?.Name ?? element.AutomationId ?? element.StyleId ?? (style == null ? null : StyleKey(Xamarin.Forms.Application.Current.Resources, style));
+            var name = field?.Name ?? element.AutomationId ?? element.StyleId ?? (style == null ? null : StyleKey(page.Resources, style) ?? StyleKey(Xamarin.Forms.Application.Current.Resources, style));
             return name == null ? "" : " " + name;
         }
 
