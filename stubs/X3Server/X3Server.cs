@@ -1,4 +1,4 @@
-// Stand-in of the ERP (Sage X3) server for StockRF: answers the SOAP calls run and getDescription of the
+// Stand-in of the ERP (X3) server for StockRF: answers the SOAP calls run and getDescription of the
 // app's proxy on 127.0.0.1, computing each answer from its data file (data.json) and keeping changes in memory.
 // Also the stand-in of the app's update server (UpdateInfoApp.asmx and app/files), from a folder of versions.
 // Usage: mono X3Server.exe <port> [data.json] [versions folder (default: "versions" beside data.json)]
@@ -15,32 +15,35 @@ using Newtonsoft.Json.Linq;
 
 namespace X3Server
 {
-    public static class Program
+    public static partial class Program
     {
         const string Path = "/soap-generic/syracuse/collaboration/syracuse/CAdxWebServiceXmlCC";
         const string UpdateNs = "http://jallarel.com/update/";
         static JObject Data;
         static string Versions;
 
-        // Input groups of each subprogram: E1 = scalar fields, E2 = input table columns (null: none).
-        static readonly Dictionary<string, (string[] E1, string[] E2)> Inputs = new Dictionary<string, (string[], string[])>
-        {
-            ["XCONNEXCNF"] = (new[] { "XENTWS" }, null),
-            ["XCONNEXRF"] = (new[] { "XLOGIN", "XMDP", "XNXID", "XNXMAC", "XNXIP", "XNXPOO", "XVERSTD", "XVERSPE", "XVERNAM" }, null),
-            ["XPARAMSRF"] = (new[] { "XUSER", "XSITE" }, null),
-            ["XDECORF"] = (new[] { "XLOGIN" }, null),
-            ["XGETMENL"] = (new string[0], null),
-            ["XOPTGETPAR"] = (new[] { "XROLE", "XOPTION" }, null),
-            ["XTF128"] = (new[] { "XROLE", "XOPTION" }, null),
-            ["XUNITS"] = (new string[0], null),
-            ["XGETVALML"] = (new[] { "XMENULOC" }, null),
-        };
+        // Input groups of each subprogram, from the [In] attribute of its handler: E1 = scalar fields, E2 = input table columns (null: none).
+        static readonly Dictionary<string, (string[] E1, string[] E2)> Inputs = new Dictionary<string, (string[], string[])>();
+        static readonly Dictionary<string, Func<JObject, JArray, JObject>> Handlers = new Dictionary<string, Func<JObject, JArray, JObject>>();
 
-        static readonly Dictionary<string, Func<JObject, JArray, JObject>> Handlers = new Dictionary<string, Func<JObject, JArray, JObject>>
+        // A handler is a static method of this class named after its subprogram and marked [In].
+        [AttributeUsage(AttributeTargets.Method)]
+        class In : Attribute
         {
-            ["XCONNEXCNF"] = XCONNEXCNF, ["XCONNEXRF"] = XCONNEXRF, ["XPARAMSRF"] = XPARAMSRF, ["XDECORF"] = XDECORF,
-            ["XGETMENL"] = XGETMENL, ["XOPTGETPAR"] = XOPTGETPAR, ["XTF128"] = XTF128, ["XUNITS"] = XUNITS, ["XGETVALML"] = XGETVALML,
-        };
+            public readonly string[] E1, E2;
+            public In(string e1, string e2 = null) { E1 = e1.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries); E2 = e2?.Split(','); }
+        }
+
+        static Program()
+        {
+            foreach (var m in typeof(Program).GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            {
+                var a = (In)Attribute.GetCustomAttribute(m, typeof(In));
+                if (a == null) continue;
+                Inputs[m.Name] = (a.E1, a.E2);
+                Handlers[m.Name] = (Func<JObject, JArray, JObject>)Delegate.CreateDelegate(typeof(Func<JObject, JArray, JObject>), m);
+            }
+        }
 
         public static void Main(string[] args)
         {
@@ -64,6 +67,7 @@ namespace X3Server
         {
             if (ctx.Request.Url.AbsolutePath == "/app/UpdateInfoApp.asmx") { UpdateInfo(ctx); return; }
             if (ctx.Request.Url.AbsolutePath.StartsWith("/app/files/")) { UpdateFile(ctx); return; }
+            if (ctx.Request.Url.AbsolutePath == "/data") { Reply(ctx, Data.ToString(), "application/json"); return; }
             if (ctx.Request.Url.AbsolutePath != Path) { ctx.Response.StatusCode = 404; return; }
             if (!Authenticated(ctx.Request.Headers["Authorization"]))
             {
@@ -81,14 +85,12 @@ namespace X3Server
             else if (call.LocalName == "getDescription") result = Description(name);
             else result = Run(name, Arg(call, "inputXml")).ToString(Newtonsoft.Json.Formatting.None);
             Console.WriteLine(call.LocalName + " " + name + " " + Arg(call, "inputXml") + " -> " + result);
-            byte[] body = Encoding.UTF8.GetBytes(
+            Reply(ctx,
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:soapenc=\"http://schemas.xmlsoap.org/soap/encoding/\" " +
                 "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:wss=\"http://www.adonix.com/WSS\">" +
                 "<soap:Body soap:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\"><wss:" + call.LocalName + "Response><" + call.LocalName + "Return xsi:type=\"wss:CAdxResultXml\">" +
                 "<messages xsi:type=\"soapenc:Array\" soapenc:arrayType=\"wss:CAdxMessage[0]\"/><resultXml xsi:type=\"xsd:string\">" + SecurityElement.Escape(result) + "</resultXml>" +
                 "<status xsi:type=\"xsd:int\">" + status + "</status><technicalInfos xsi:type=\"wss:CAdxTechnicalInfos\"/></" + call.LocalName + "Return></wss:" + call.LocalName + "Response></soap:Body></soap:Envelope>");
-            ctx.Response.ContentType = "text/xml; charset=utf-8";
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
         }
 
         // Update server: GetUpdateInfoByType answers the newest <vertical>_<a.b.c.d>.<type> in <versions>/<vertical>/<folder>/<type>/, "" when none.
@@ -103,10 +105,8 @@ namespace X3Server
                 .Select(f => Version.TryParse(System.IO.Path.GetFileNameWithoutExtension(f).Substring(vertical.Length + 1), out var v) ? v : null)
                 .Where(v => v != null).Max()?.ToString() ?? "";
             Console.WriteLine("GetUpdateInfoByType " + dir + " -> " + newest);
-            byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            Reply(ctx, "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
                 "<GetUpdateInfoByTypeResponse xmlns=\"" + UpdateNs + "\"><GetUpdateInfoByTypeResult>" + newest + "</GetUpdateInfoByTypeResult></GetUpdateInfoByTypeResponse></soap:Body></soap:Envelope>");
-            ctx.Response.ContentType = "text/xml; charset=utf-8";
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
         }
 
         // Update server: the file app/files/<vertical>/<folder>/<type>/<file> of the versions folder.
@@ -118,6 +118,13 @@ namespace X3Server
             byte[] bytes = File.ReadAllBytes(file);
             ctx.Response.ContentLength64 = bytes.Length;
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        }
+
+        static void Reply(HttpListenerContext ctx, string text, string type = "text/xml")
+        {
+            byte[] body = Encoding.UTF8.GetBytes(text);
+            ctx.Response.ContentType = type + "; charset=utf-8";
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
         }
 
         static string Arg(XmlNode call, string name) => call.ChildNodes.Cast<XmlNode>().FirstOrDefault(n => n.LocalName == name)?.InnerText;
@@ -170,57 +177,5 @@ namespace X3Server
 
         static JObject OptionParams(JObject e1) =>
             Data["optionParams"].Cast<JObject>().FirstOrDefault(o => (string)o["role"] == (string)e1["XROLE"] && (string)o["option"] == (string)e1["XOPTION"]);
-
-        // --- Handlers, one per subprogram ---
-
-        static JObject XCONNEXCNF(JObject e1, JArray e2) => Ok(new { XRETWS = string.IsNullOrEmpty((string)e1["XENTWS"]) ? "0" : "1" });
-
-        static JObject XCONNEXRF(JObject e1, JArray e2)
-        {
-            var user = User((string)e1["XLOGIN"]);
-            if (user == null) return Refuse("Utilisateur inconnu");
-            var site = Site((string)user["site"]);
-            var zone = site["zones"].FirstOrDefault(z => (string)z["code"] == (string)user["zone"]);
-            Data["connected"][(string)user["login"]] = new JObject { ["id"] = e1["XNXID"], ["ip"] = e1["XNXIP"], ["pool"] = e1["XNXPOO"] };
-            var rows = user["forbidden"].Select(f => (object)new { XTFCINT = (string)f, XTFOPTION = "", XTFLIBOPT = "", XTFROLE = "0" })
-                .Concat(user["options"].Select(o => new { XTFCINT = "", XTFOPTION = (string)o["code"], XTFLIBOPT = (string)o["label"], XTFROLE = (string)o["role"] }));
-            return Ok(new { XCODUSER = (string)user["login"], XSITE = (string)site["code"], XNOMSITE = (string)site["name"], XZONE = (string)zone?["code"] ?? "", XNOMZONE = (string)zone?["name"] ?? "" }, rows);
-        }
-
-        static JObject XPARAMSRF(JObject e1, JArray e2)
-        {
-            var site = Site((string)e1["XSITE"]);
-            if (User((string)e1["XUSER"]) == null || site == null) return Refuse("Utilisateur ou site inconnu");
-            return Ok(new { XMULTIPRE = (string)site["multiPreparer"], XX1HOFFTIM = (string)site["idleMinutes"], XDSTEMP = (string)site["truckLocation"] });
-        }
-
-        static JObject XDECORF(JObject e1, JArray e2)
-        {
-            ((JObject)Data["connected"]).Remove((string)e1["XLOGIN"] ?? "");
-            return Ok();
-        }
-
-        static JObject XGETMENL(JObject e1, JArray e2) =>
-            Ok(new { XNBBOUPAG = (string)Data["buttonsPerPage"] }, Data["menu"].Select(m => new { XCODE = (string)m["code"], XLIB = (string)m["label"] }));
-
-        static JObject XOPTGETPAR(JObject e1, JArray e2)
-        {
-            var o = OptionParams(e1);
-            if (o == null) return Refuse("Option inconnue");
-            return Ok(new { XTFMOD = (string)o["XTFMOD"], XTFMODPAL = (string)o["XTFMODPAL"], XTFMVTQTYSUP = (string)o["XTFMVTQTYSUP"], XTFFLGSUS = (string)o["XTFFLGSUS"],
-                XTFFLGANO = (string)o["XTFFLGANO"], XTFFLGEMB = (string)o["XTFFLGEMB"], XTFFLGDBLSCA = (string)o["XTFFLGDBLSCA"] });
-        }
-
-        static JObject XTF128(JObject e1, JArray e2)
-        {
-            var o = OptionParams(e1);
-            return o == null ? Refuse("Option inconnue") : Ok(new { XTF128 = (string)o["XTF128"] });
-        }
-
-        static JObject XUNITS(JObject e1, JArray e2) =>
-            Ok(null, Data["units"].Select(u => new { XUNIT = (string)u["code"], XUNITDES = (string)u["label"], XTYPE = (string)u["type"], XTYPCOND = (string)u["packType"], XNBDECIM = (string)u["decimals"] }));
-
-        static JObject XGETVALML(JObject e1, JArray e2) =>
-            Ok(null, (Data["localMenus"][(string)e1["XMENULOC"] ?? ""] ?? new JArray()).Select(v => new { XCODE = (string)v["code"], XLIBELLE = (string)v["label"] }));
     }
 }

@@ -16,12 +16,15 @@ namespace StockRF.Device
                 if (args[i] == "--data") data = Path.GetFullPath(args[i + 1]);
                 else if (args[i] == "--app") app = Path.GetFullPath(args[i + 1]);
             var terminal = new Terminal(Assembly.LoadFrom(app), data);
-            Console.Write(terminal.Start());
+            // The screen alone goes to standard output; what the app itself prints goes to the log (standard error).
+            var screen = Console.Out;
+            Console.SetOut(Console.Error);
+            screen.Write(terminal.Start());
             string line;
             while (!terminal.Quit && (line = Console.ReadLine()) != null)
             {
-                try { Console.Write(terminal.Run(line)); }
-                catch (Exception e) { Console.WriteLine("? " + (e.InnerException ?? e).Message); }
+                try { screen.Write(terminal.Run(line)); }
+                catch (Exception e) { screen.WriteLine("? " + (e.InnerException ?? e).Message); }
             }
         }
     }

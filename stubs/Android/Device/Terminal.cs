@@ -92,6 +92,7 @@ namespace StockRF.Device
                     var list = Numbered();
                     var row = int.Parse(w[2]) - 1;
                     if (list is Picker picker) picker.SelectedIndex = row;
+                    else if (list is ListView listView) listView.NotifyRowTapped(row, listView.TemplatedItems[row]);
                     else if (list.GetType().GetMethod("TapRow") is MethodInfo tapRow) tapRow.Invoke(list, new object[] { row });
                     else list.GetType().GetProperty("SelectedItem").SetValue(list, Items(list)[row]);
                     break;
@@ -143,7 +144,8 @@ namespace StockRF.Device
             var page = Top(modal ?? root);
             var type = page.GetType() == typeof(ContentPage) ? ((ContentPage)page).Content?.GetType() ?? page.GetType() : page.GetType();
             text.AppendLine((modal != null ? "Dialog" : "Page") + ": " + page.Title + " (" + type.Name + ")");
-            Walk(page, page, text);
+            DevicePlatform.Hook(page);
+            Walk(page, page, text, "");
             foreach (var d in DevicePlatform.Dialogs)
             {
                 text.AppendLine(d.Kind + ": " + d.Title + (d.Message == null ? "" : " - " + d.Message));
@@ -165,10 +167,11 @@ namespace StockRF.Device
             }
         }
 
-        void Walk(Element element, Page page, StringBuilder text)
+        string pending;
+
+        void Walk(Element element, Page page, StringBuilder text, string indent)
         {
             if (element is VisualElement visual && !visual.IsVisible) return;
-            DevicePlatform.Hook(element);
             string line = null;
             switch (element)
             {
@@ -185,11 +188,13 @@ namespace StockRF.Device
                     break;
             }
             var items = element.GetType().GetProperty("ItemsSource");
-            if (line == null && items != null && element is View)
+            if (element is ListView)
+                line = "ListView" + Name(element, page) + ": " + Items(element).Count + " rows";
+            else if (line == null && items != null && element is View)
             {
                 var selected = element.GetType().GetProperty("SelectedItem")?.GetValue(element);
                 var rows = Items(element);
-                line = element.GetType().Name + Name(element, page) + ": " + rows.Count + " rows"
+                line = element.GetType().Name + Name(element, page) + ": " + rows.Count + " rows (" + Cells(element, element) + ")"
                     + string.Concat(rows.Select((item, i) => "\n   " + (Equals(item, selected) ? "*" : " ") + (i + 1) + ". " + Cells(element, item)));
             }
             if (line != null)
@@ -197,33 +202,41 @@ namespace StockRF.Device
                 shown.Add(element);
                 lines.Add(line);
                 var disabled = element is VisualElement v && !v.IsEnabled ? " (disabled)" : "";
-                text.AppendLine("[" + shown.Count + "] " + line.Replace("\n", disabled + "\n") + (line.Contains("\n") ? "" : disabled));
+                text.AppendLine((pending ?? indent) + "[" + shown.Count + "] " + line.Replace("\n", disabled + "\n") + (line.Contains("\n") ? "" : disabled));
+                pending = null;
+                if (element is ListView listView) Rows(listView, page, text, indent + "    ");
                 if (!(element is Layout) && !(element is ContentView)) return;
                 if (items != null) return;
             }
-            foreach (var child in element.LogicalChildren.ToList()) Walk(child, page, text);
+            foreach (var child in element.LogicalChildren.ToList()) Walk(child, page, text, indent);
+        }
+
+        // A list's rows as the platform makes them from its template, their elements numbered like the page's.
+        void Rows(ListView list, Page page, StringBuilder text, string indent)
+        {
+            for (var i = 0; i < list.TemplatedItems.Count; i++)
+            {
+                var cell = list.TemplatedItems[i];
+                pending = indent + (Equals(cell.BindingContext, list.SelectedItem) ? "*" : " ") + (i + 1) + ". ";
+                if (cell is ViewCell viewCell)
+                {
+                    DevicePlatform.Hook(viewCell.View);
+                    Walk(viewCell.View, page, text, indent + "    ");
+                }
+                if (pending != null) text.AppendLine(pending + (cell as TextCell)?.Text);
+                pending = null;
+            }
         }
 
         static List<object> Items(Element list) => ((IEnumerable)list.GetType().GetProperty("ItemsSource").GetValue(list))?.Cast<object>().ToList() ?? new List<object>();
 
+        // A grid's row: the values of its visible columns (MappingName), or the header texts when item is the grid itself.
         static string Cells(Element list, object item)
         {
-            if (list.GetType().GetProperty("Columns")?.GetValue(list) is IEnumerable columns)
-                return string.Join(" | ", columns.Cast<object>()
-                    .Where(c => !(bool)(c.GetType().GetProperty("IsHidden")?.GetValue(c) ?? false))
-                    .Select(c => Value(item, (string)c.GetType().GetProperty("MappingName").GetValue(c))));
-            if (list.GetType().GetProperty("ItemTemplate")?.GetValue(list) is DataTemplate template)
-            {
-                if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, list);
-                var content = template.CreateContent();
-                var view = content is ViewCell cell ? cell.View : content as Element;
-                if (content is BindableObject bindable) bindable.BindingContext = item;
-                var texts = new[] { view }.Concat(view?.Descendants() ?? Enumerable.Empty<Element>())
-                    .Select(e => e is Label l ? l.Text : e is Entry en ? en.Text : e is Button b ? b.Text : null).Where(t => !string.IsNullOrEmpty(t));
-                if (content is TextCell textCell) texts = new[] { textCell.Text, textCell.Detail };
-                return string.Join(" | ", texts);
-            }
-            return item?.ToString();
+            if (!(list.GetType().GetProperty("Columns")?.GetValue(list) is IEnumerable columns)) return item?.ToString();
+            return string.Join(" | ", columns.Cast<object>()
+                .Where(c => !(bool)(c.GetType().GetProperty("IsHidden")?.GetValue(c) ?? false))
+                .Select(c => item == list ? Value(c, "HeaderText") : Value(item, Value(c, "MappingName"))));
         }
 
         static string Value(object item, string path)
