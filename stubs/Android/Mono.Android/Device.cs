@@ -62,11 +62,11 @@ namespace StockRF.Device
         static int operations;
 
         /// <summary>Runs due work until none has run for quietMs and no async void work is under way (or it waits for the user,
-        /// or nothing has run for 2 s), or maxMs have passed.</summary>
+        /// or nothing has run for 8 s), or maxMs have passed.</summary>
         public static void RunUntilIdle(int quietMs, int maxMs, Func<bool> userTurn)
         {
             long start = clock.ElapsedMilliseconds, last = start;
-            bool Idle(long quiet) => quiet >= quietMs && (operations == 0 || quiet >= 2000 || userTurn());
+            bool Idle(long quiet) => quiet >= quietMs && (operations == 0 || quiet >= 8000 || userTurn());
             while (clock.ElapsedMilliseconds - start < maxMs && !Idle(clock.ElapsedMilliseconds - last))
             {
                 Work next;
