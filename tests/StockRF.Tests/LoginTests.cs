@@ -23,12 +23,12 @@ namespace StockRF.Tests
         {
             using (var device = new Device())
             {
-                string screen = device.Login("JDOE", "jdoe");
+                string screen = device.Login("ASMITH", "asmith");
 
-                Assert.Contains("Page: FR011 / Z1 (MenuPage)", screen);
+                Assert.Contains("Page: FR012 / Z1 (MenuPage)", screen);
                 Assert.Contains("Consultation stock", screen);
                 Assert.Contains("Palettisation", screen);
-                Assert.DoesNotContain("Inventaire par liste", screen); // 013 is forbidden to JDOE
+                Assert.DoesNotContain("Inventaire par liste", screen); // 013 is forbidden to ASMITH
             }
         }
 
