@@ -84,7 +84,7 @@ namespace X3Server
             if (!Inputs.ContainsKey(name)) { result = ""; status = 0; }
             else if (call.LocalName == "getDescription") result = Description(name);
             else result = Run(name, Arg(call, "inputXml")).ToString(Newtonsoft.Json.Formatting.None);
-            Console.WriteLine(call.LocalName + " " + name + " " + Arg(call, "inputXml") + " -> " + result);
+            Console.WriteLine(call.LocalName + " " + name + " " + Arg(call, "inputXml") + " -> " + result + " lang=" + doc.SelectSingleNode("//*[local-name()='codeLang']")?.InnerText);
             Reply(ctx,
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:soapenc=\"http://schemas.xmlsoap.org/soap/encoding/\" " +
                 "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:wss=\"http://www.adonix.com/WSS\">" +

@@ -66,6 +66,7 @@ namespace StockRF.Tests
         public void Dispose()
         {
             try { server.Kill(); } catch (InvalidOperationException) { }
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
 }

@@ -14,11 +14,11 @@ namespace com.jallarel.dotnet.stocksrf.services
         public static string DoubleScanCode = "DoubleScanCode";
 
         /// <summary>
-        /// The two codes joined into one XSCAN value; without a second scan, the first one alone.
+        /// The two codes joined by "|" into one XSCAN value (so the server can tell them apart); without a second scan, the first one alone.
         /// </summary>
         public static string GetScanConcatenated(string scan, string scan2)
         {
-            return string.Concat(scan, scan2);
+            return string.IsNullOrEmpty(scan2) ? scan : scan + "|" + scan2;
         }
 
         public virtual bool IsDoubleScanManaged(string scan)

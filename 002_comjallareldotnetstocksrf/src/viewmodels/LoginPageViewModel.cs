@@ -327,6 +327,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
                     TryToLoadConfig();
                 });
+                // The lists reach the pickers through the main thread's queue: select after them, or a reset picker clears the selection.
+                await Task.Yield();
                 InitializePageData();
             }
             catch (Exception e)

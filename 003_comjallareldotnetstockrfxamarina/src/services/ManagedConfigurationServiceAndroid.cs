@@ -4,12 +4,14 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using com.jallarel.dotnet.stockrf.webservices;
+using com.jallarel.dotnet.stocksrf.config.services;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
 
 namespace com.jallarel.dotnet.stockrf.xamarin.android.services
 {
     /// <summary>
-    /// Reads the app restrictions pushed by the device management console. A setting that is not pushed reads as null.
+    /// Reads the app restrictions pushed by the device management console, under the keys that ConfigurationLoaderByManagedConfiguration
+    /// declares. A setting that is not pushed reads as null, except the languages, which are then the default ones.
     /// </summary>
     public class ManagedConfigurationServiceAndroid : IManagedConfigurationService
     {
@@ -20,16 +22,16 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
         }
 
         // Accesses are "url|alias" entries separated by ';', languages culture names separated by ';'.
-        public ICollection<WebServiceAccess> GetAccesses() => Get("accesses")?.Split(';').Select(a => a.Split('|')).Select(a => new WebServiceAccess { Url = a[0], Alias = a[1] }).ToList();
+        public ICollection<WebServiceAccess> GetAccesses() => Get("AccessKey")?.Split(';').Select(a => a.Split('|')).Select(a => new WebServiceAccess { Url = a[0], Alias = a[1] }).ToList();
 
-        public ICollection<LanguageConfig> GetLanguages() => Get("languages")?.Split(';').Select(l => new LanguageConfig(l)).ToList<LanguageConfig>();
+        public ICollection<LanguageConfig> GetLanguages() => Get("LanguageKey")?.Split(';').Select(l => new LanguageConfig(l)).ToList<LanguageConfig>() ?? ConfigurationService.GetDefaultLanguages();
 
-        public bool? GetIsPasswordCheckDisplayed() => Get("password_check_displayed") is string value ? bool.Parse(value) : (bool?)null;
+        public bool? GetIsPasswordCheckDisplayed() => Get("PasswordCheckDisplayedKey") is string value ? bool.Parse(value) : (bool?)null;
 
-        public bool? GetIsPrintButtonDisplayed() => Get("print_button_displayed") is string value ? bool.Parse(value) : (bool?)null;
+        public bool? GetIsPrintButtonDisplayed() => Get("PrintButtonDisplayedKey") is string value ? bool.Parse(value) : (bool?)null;
 
-        public string GetLogLevel() => Get("log_level");
+        public string GetLogLevel() => Get("TraceLevelKey");
 
-        public string GetUpdateServer() => Get("update_server");
+        public string GetUpdateServer() => Get("UpdateServerKey");
     }
 }

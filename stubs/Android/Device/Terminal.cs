@@ -26,6 +26,7 @@ namespace StockRF.Device
         {
             this.app = app;
             if (dataFolder != null) Environment.SetEnvironmentVariable("STOCKRF_DEVICE_DIR", dataFolder);
+            // Android gives every thread the device's locale (a French terminal); Mono here would leave worker threads invariant.
         }
 
         public bool Quit => DevicePlatform.Quit;
@@ -55,7 +56,7 @@ namespace StockRF.Device
         public string Run(string command)
         {
             var words = command.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0] == "show") return Screen();
+            if (words.Length == 0) return Screen();
             if (shown.Count == 0) Screen();
             string rest = command.Trim().Substring(words[0].Length).Trim();
             string problem = null;
@@ -109,6 +110,8 @@ namespace StockRF.Device
                 case "scan":
                     var focused = DevicePlatform.Focused as Entry;
                     Complete(shown.Contains(focused) ? focused : shown.OfType<Entry>().First(e => e.IsEnabled), rest);
+                    break;
+                case "show": // lets due work (timers) run
                     break;
                 case "quit":
                     DevicePlatform.Quit = true;
