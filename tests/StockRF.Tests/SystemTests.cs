@@ -78,12 +78,13 @@ namespace StockRF.Tests
                 Assert.Contains("100 %", device.Run("tap", "ShareBtnStyle"));
 
                 string received = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "received");
-                try
-                {
-                    foreach (string log in logs)
-                        Assert.Equal(File.ReadAllText(log), File.ReadAllText(Directory.GetFiles(received, Path.GetFileName(log), SearchOption.AllDirectories).Single()));
-                }
+                string[] sent;
+                try { sent = logs.Select(l => File.ReadAllText(Directory.GetFiles(received, Path.GetFileName(l), SearchOption.AllDirectories).Single())).ToArray(); }
                 finally { Directory.Delete(received, true); }
+                Assert.Equal(File.ReadAllText(big), sent[1]);
+                // The app log goes on growing while the next file is sent.
+                Assert.StartsWith(sent[0], File.ReadAllText(logs[0]));
+                Assert.Contains("Envoi fichier: " + Path.GetFileName(logs[0]), sent[0]);
 
                 device.Run("tap", "DeleteButtonStyle");
                 Assert.Contains("FileList: " + (rows - 2) + " rows", device.Terminal.Run("answer accept"));

@@ -27,6 +27,7 @@ namespace StockRF.Device
             this.app = app;
             if (dataFolder != null) Environment.SetEnvironmentVariable("STOCKRF_DEVICE_DIR", dataFolder);
             // Android gives every thread the device's locale (a French terminal); Mono here would leave worker threads invariant.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("fr-FR");
         }
 
         public bool Quit => DevicePlatform.Quit;
