@@ -135,7 +135,7 @@ namespace X3Server
             {
                 ["XSTOCOU"] = s == null ? "0" : Get("id"), ["XITMREF"] = Get("item"), ["XITMDES"] = (string)item?["label"] ?? "",
                 ["XPALNUM"] = Get("pallet"), ["XLOC"] = Get("location"), ["XSTA"] = Get("status"),
-                ["XQTYUS"] = Num(quantity), ["XQTYUC"] = Num(quantity / coef), ["XQTYALL"] = Num(allocated), ["XQTYDISPO"] = Num(quantity - allocated),
+                ["XQTYUS"] = Num(quantity), ["XQTYUC"] = Num(quantity / coef), ["XQTYALL"] = Num(allocated), ["XQTYDISPO"] = Num((quantity - allocated) / coef),
                 ["XQTYSSCC"] = Get("pallet") == "" ? "0" : Num(quantity), ["XCOEFF"] = Num(coef),
                 ["XSTU"] = (string)item?["stockUnit"] ?? "", ["XPCU"] = Get("packUnit"), ["XITMSSCC"] = (string)item?["flags"]["XGESPAL"] ?? "1",
                 ["XLOT"] = Get("lot"), ["XSLOT"] = Get("sublot"), ["XSHLDAT"] = Get("expiry"), ["XSERNUM"] = Get("serial"),

@@ -13,7 +13,7 @@ namespace X3Server
     {
         // Grid of the lines to load: [title, width, field of the XSLISALLOC row].
         static readonly string[][] LoadColumns = { new[] { "Palette", "180", "XSSCC" }, new[] { "Article", "100", "XITMREF" }, new[] { "Lot", "80", "XLOTDET" },
-            new[] { "Quantité", "60", "XQTYSTU" }, new[] { "Unité", "40", "XPCU" }, new[] { "Document", "100", "XREFVCRNUM" } };
+            new[] { "Quantité", "60", "XQTYPCU" }, new[] { "Unité", "40", "XPCU" }, new[] { "Document", "100", "XREFVCRNUM" } };
 
         static JObject Shipment(string number, string site) =>
             Data["shipments"].Cast<JObject>().FirstOrDefault(s => (string)s["number"] == number && (string)s["site"] == site);
@@ -83,6 +83,7 @@ namespace X3Server
             var lines = Data["stock"].Cast<JObject>().Where(s => (string)s["site"] == site && (string)s["pallet"] == scan).ToList();
             if (lines.Count == 0) return Refuse("Palette " + scan + " inconnue sur le site " + site);
             var header = Header(e1);
+            header["columns"] = Data["transactions"]["11 CAM"]["columns"].DeepClone(); // Header's merge appends arrays to the default columns
             header["XLIB1"] = scan;
             header["XLIB2"] = lines[0]["location"];
             return Transaction(header, lines.Select(StockRow));

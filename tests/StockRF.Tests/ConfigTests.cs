@@ -30,10 +30,6 @@ namespace StockRF.Tests
             return device.Run("tap", "ButtonConfig");
         }
 
-        static void WriteXml(Device device, string alias) =>
-            File.WriteAllText(Path.Combine(device.Folder, "sdcard", "Download", "StockRFConfig.xml"),
-                "<config><access url=\"http://127.0.0.1:" + device.Port + "\" alias=\"" + alias + "\"/></config>");
-
         [Fact]
         public void Config_saves_the_options_to_preferences_which_a_restart_reads_before_the_xml_file()
         {
@@ -46,7 +42,7 @@ namespace StockRF.Tests
                 device.Run("type", "ScanEntry", "http://127.0.0.1:" + device.Port);
                 Assert.Contains("VisibleHideBtnStyle", device.Run("tap", "SaveButtonStyle"));
 
-                WriteXml(device, "OTHER");
+                File.WriteAllText(Path.Combine(device.Folder, "sdcard", "Download", "StockRFConfig.xml"), Xml("OTHER"));
                 string config = OpenConfig(device);
                 Assert.Contains("Picker Serveur: X3 ", config);
                 Assert.Contains("Picker Niveau: Debug", config);
@@ -107,7 +103,7 @@ namespace StockRF.Tests
         }
 
         [Fact]
-        public void The_language_chosen_at_login_sets_the_culture_and_goes_to_the_server_as_its_3_letter_code()
+        public void The_language_chosen_at_login_becomes_the_app_language_and_goes_to_the_server_as_its_3_letter_code()
         {
             using (var device = new Device())
             {

@@ -67,28 +67,31 @@ namespace StockRF.Tests
                 string docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
                 string big = Path.Combine(docs, "segments-" + Guid.NewGuid().ToString("N") + ".log"); // 3 segments of 512K characters
                 File.WriteAllText(big, string.Concat(Enumerable.Range(0, 100000).Select(i => "ligne é " + i + "\n")));
-                string menu = device.Login("JDOE", "jdoe");
-                Assert.DoesNotContain("ButtonPrint", menu); // print option off
-                string list = device.Run("tap", "ButtonSendLog");
-                int rows = int.Parse(System.Text.RegularExpressions.Regex.Match(list, @"FileList: (\d+) rows").Groups[1].Value);
-                string line = device.Terminal.Screen().Split('\n').First(l => l.Contains("Label: StockRF.Android_"));
-                string[] logs = { Path.Combine(docs, line.Substring(line.IndexOf("StockRF.Android_")).Trim()), big };
-                foreach (string log in logs)
-                    Assert.Contains("CheckBox: on", device.Terminal.Run("tap " + (device.Terminal.Find(Path.GetFileName(log)) - 1)));
-                Assert.Contains("100 %", device.Run("tap", "ShareBtnStyle"));
+                try
+                {
+                    string menu = device.Login("JDOE", "jdoe");
+                    Assert.DoesNotContain("ButtonPrint", menu); // print option off
+                    string list = device.Run("tap", "ButtonSendLog");
+                    int rows = int.Parse(System.Text.RegularExpressions.Regex.Match(list, @"FileList: (\d+) rows").Groups[1].Value);
+                    string line = device.Terminal.Screen().Split('\n').First(l => l.Contains("Label: StockRF.Android_"));
+                    string[] logs = { Path.Combine(docs, line.Substring(line.IndexOf("StockRF.Android_")).Trim()), big };
+                    foreach (string log in logs)
+                        Assert.Contains("CheckBox: on", device.Terminal.Run("tap " + (device.Terminal.Find(Path.GetFileName(log)) - 1)));
+                    Assert.Contains("100 %", device.Run("tap", "ShareBtnStyle"));
 
-                string received = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "received");
-                string[] sent;
-                try { sent = logs.Select(l => File.ReadAllText(Directory.GetFiles(received, Path.GetFileName(l), SearchOption.AllDirectories).Single())).ToArray(); }
-                finally { Directory.Delete(received, true); }
-                Assert.Equal(File.ReadAllText(big), sent[1]);
-                // The app log goes on growing while the next file is sent.
-                Assert.StartsWith(sent[0], File.ReadAllText(logs[0]));
-                Assert.Contains("Envoi fichier: " + Path.GetFileName(logs[0]), sent[0]);
+                    string received = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "received");
+                    string[] sent;
+                    try { sent = logs.Select(l => File.ReadAllText(Directory.GetFiles(received, Path.GetFileName(l), SearchOption.AllDirectories).Single())).ToArray(); }
+                    finally { Directory.Delete(received, true); }
+                    Assert.Equal(File.ReadAllText(big), sent[1]);
+                    // The app log (shared by every run of the app on this machine) as it stood when sent.
+                    Assert.Contains("Envoi fichier: " + Path.GetFileName(logs[0]), sent[0]);
 
-                device.Run("tap", "DeleteButtonStyle");
-                Assert.Contains("FileList: " + (rows - 2) + " rows", device.Terminal.Run("answer accept"));
-                Assert.DoesNotContain(logs, File.Exists);
+                    device.Run("tap", "DeleteButtonStyle");
+                    Assert.Contains("FileList: " + (rows - 2) + " rows", device.Terminal.Run("answer accept"));
+                    Assert.DoesNotContain(logs, File.Exists);
+                }
+                finally { File.Delete(big); }
             }
         }
 

@@ -58,7 +58,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         protected string _Value1;
         protected string _Libelle2;
         protected string _Value2;
-        protected Columns _Columns;
+        protected Columns _Columns = new Columns();
         protected ObservableCollection<InventorySessionLine> _Lines;
         protected InventorySessionLine _SelectedLine;
         protected int _SelectedLineIndex;
@@ -281,8 +281,15 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             SetProperties(null);
         }
 
+        /// <summary>
+        /// A recount goes back to the lines still to recount, loaded again.
+        /// </summary>
         protected virtual async Task NavigateBack()
         {
+            if (InventorySession.TypeInventaire.Equals(InventorySession.ListInventoryType.Recomptage))
+            {
+                await Task.Run(() => _InventorySessionService.InventorySessionTransaction = InventorySessionTransactionFactory.GetInventorySessionRecountingTransaction(InventorySession));
+            }
             await NavigationService.NavigateAsync(NavigationUris.GoBack1Page, new NavigationParameters { { InventorySessionService.InventorySessionServiceKey, _InventorySessionService } });
         }
     }

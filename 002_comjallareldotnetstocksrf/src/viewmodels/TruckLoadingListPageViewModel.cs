@@ -59,6 +59,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         public TruckLoadingListPageViewModel(INavigationService navigationService, IPageDialogService dialogService)
             : base(navigationService, dialogService)
         {
+            _Columns = new Columns();
             _DoubleScanService = DoubleScanServiceFactory.New();
             Scan = new ValidatableObject<string>(true);
             Scan.Validations.Add(new IsNotNullOrEmptyRule<string>());

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.models;
 using com.jallarel.dotnet.stocksrf.services;
 using com.jallarel.dotnet.stocksrf.services.interfaces;
+using com.jallarel.dotnet.stocksrf.translations;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
@@ -13,7 +16,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 {
     /// <summary>
     /// Shows the stock of the scanned pallet when the transaction validates by button. Validate
-    /// loads it on the truck (XCHGCAMI); both buttons go back to the list page, which reloads.
+    /// loads it on the truck (XCHGCAMI) or shows why the pallet is refused; both buttons go back
+    /// to the list page, which reloads.
     /// </summary>
     public class TruckLoadingValidationPageViewModel : ViewModelBase
     {
@@ -40,6 +44,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         public TruckLoadingValidationPageViewModel(INavigationService navigationService, IPageDialogService dialogService)
             : base(navigationService, dialogService)
         {
+            _Columns = new Columns();
             ValidateCommand = new DelegateCommand(DoValidateCommand).ObservesCanExecute(() => CanNavigate);
             EndCommand = new DelegateCommand(DoEndCommand).ObservesCanExecute(() => CanNavigate);
         }
@@ -74,7 +79,14 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         protected virtual async Task LoadPalletAndNavigateBack()
         {
-            await Task.Run(() => _TruckLoadingService.RealiseChargementCamion());
+            try
+            {
+                await Task.Run(() => _TruckLoadingService.RealiseChargementCamion());
+            }
+            catch (Exception e)
+            {
+                await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
+            }
             await NavigationService.GoBackAsync();
         }
     }

@@ -1,0 +1,161 @@
+// Stand-in of the ERP (X3) server for StockRF: the inventory handlers (by scan 004, by list 013) over data.json's key
+// "inventories": sessions and their lists; each list line is a stock line (same fields as "stock") with its number and
+// the quantities counted per pass in "counted" (stock units; key C0 classic, C1..C4 counts, R1..R3 recounts).
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace X3Server
+{
+    public static partial class Program
+    {
+        static JObject Inventory(string list) => Data["inventories"].Cast<JObject>().FirstOrDefault(i => (string)i["list"] == list);
+
+        static string Pass(JObject e1) => ((string)e1["XTYPINVEN"] == "2" ? "R" : "C") + e1["XNBCOMPT"];
+
+        // The counts of the session's passes disagree (a missing count counts as different).
+        static bool Differs(JObject inventory, JToken line) =>
+            Enumerable.Range(1, (int)inventory["counts"]).Select(n => (string)line["counted"]["C" + n]).Distinct().Count() > 1;
+
+        // A line still to recount: its counts differ and one of the session's recounts is missing.
+        static bool ToRecount(JObject inventory, JToken line) =>
+            Differs(inventory, line) && Enumerable.Range(1, (int)inventory["recounts"]).Any(n => line["counted"]["R" + n] == null);
+
+        static decimal Coef(string item, string unit) => Dec(Item(item)?["packUnits"].FirstOrDefault(u => (string)u["unit"] == unit)?["coef"] ?? "1");
+
+        // Open sessions of the site, with the column layout of the session grid.
+        [In("XUSER,XSITE,XROLE,XOPTION")]
+        static JObject XLISLIST(JObject e1, JArray e2)
+        {
+            string[][] columns = { new[] { "Liste", "60" }, new[] { "Session", "60" }, new[] { "Libellé", "120" }, new[] { "Lignes", "50" } };
+            var rows = Data["inventories"].Where(i => (string)i["site"] == (string)e1["XSITE"]).Select(i => new JObject
+            {
+                ["XNUMLIS"] = i["list"], ["XNUMSES"] = i["session"], ["XLIBSES"] = i["label"], ["XDATSES"] = i["date"],
+                ["XLIGINV"] = i["lines"].Count().ToString(), ["XLIGCPT"] = i["lines"].Count(l => l["counted"].HasValues).ToString(),
+                ["XSTOFCY"] = i["site"], ["XFCYNAM"] = Site((string)i["site"])["name"], ["XX1HNBRC"] = i["counts"], ["XX1HNBRR"] = i["recounts"], ["XX1HCUMQ"] = i["cumul"],
+                ["XCOLONNE1"] = i["list"], ["XCOLONNE2"] = i["session"], ["XCOLONNE3"] = i["label"], ["XCOLONNE4"] = "INV_LIGNES"
+            }).ToList();
+            while (rows.Count < columns.Length) rows.Add(new JObject { ["XNUMLIS"] = "" });
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : "";
+                rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0";
+                for (int n = 1; n <= 10; n++) rows[i]["XCOLONNE" + n] = rows[i]["XCOLONNE" + n] ?? "";
+            }
+            var o = OptionParams(e1);
+            return Ok(new { XTF = (string)e1["XOPTION"], XTF128 = (string)o?["XTF128"] ?? "1", XPARAMDET = "1" }, rows);
+        }
+
+        // Lines to recount (ToRecount).
+        [In("XFCY,XNUMSES,XNUMLIS,XROLE,XOPTION")]
+        static JObject XLISRCPT(JObject e1, JArray e2)
+        {
+            var inventory = Inventory((string)e1["XNUMLIS"]);
+            if (inventory == null) return Refuse("Liste d'inventaire inconnue");
+            string[][] columns = { new[] { "Article", "80" }, new[] { "Emplacement", "60" }, new[] { "Lot", "60" }, new[] { "Comptages", "80" } };
+            var rows = inventory["lines"].Where(l => ToRecount(inventory, l)).Select(l =>
+            {
+                decimal coef = Coef((string)l["item"], (string)l["packUnit"]);
+                string counts = string.Join(" / ", Enumerable.Range(1, (int)inventory["counts"]).Select(n => (string)l["counted"]["C" + n] ?? "-"));
+                return new JObject
+                {
+                    ["XITMREF"] = l["item"], ["XSTOCOU"] = l["id"], ["XQTYSTU"] = l["quantity"], ["XQTYPCU"] = Num(Dec(l["quantity"]) / coef), ["XPCUSTUCOE"] = Num(coef),
+                    ["XPCU"] = l["packUnit"], ["XITMDES"] = Item((string)l["item"])["label"], ["XSLO"] = l["sublot"], ["XLOTDET"] = l["lot"], ["XSTATUT"] = l["status"],
+                    ["XIDENT2"] = "", ["XSSCC"] = l["pallet"], ["XEMPDET"] = l["location"], ["XSERNUM"] = l["serial"] ?? "",
+                    ["XCOLONNE1"] = l["item"], ["XCOLONNE2"] = l["location"], ["XCOLONNE3"] = l["lot"], ["XCOLONNE4"] = counts
+                };
+            }).ToList();
+            while (rows.Count < columns.Length) rows.Add(new JObject { ["XITMREF"] = "" });
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : "";
+                rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0";
+                for (int n = 1; n <= 10; n++) rows[i]["XCOLONNE" + n] = rows[i]["XCOLONNE" + n] ?? "";
+            }
+            return Ok(new { XTF = (string)e1["XOPTION"], XPARAMDET = "1", XTF128 = (string)OptionParams(e1)?["XTF128"] ?? "1" }, rows);
+        }
+
+        static JObject XTRANSACRF_4(JObject e1) => InventoryLines(e1);
+
+        static JObject XTRANSACRF_9(JObject e1) => InventoryLines(e1);
+
+        // The list's lines to count: in scan context those whose location, item or pallet is the scan, in proposition context
+        // the first line after XNUMLIGNE not yet counted in this pass; a recount keeps the lines whose counts differ, not yet recounted in this pass.
+        // Grid cells are the formulas of the option's columns (the app binds them to the line).
+        static JObject InventoryLines(JObject e1)
+        {
+            var inventory = Inventory((string)e1["XNUMSES"]);
+            if (inventory == null) return Refuse("Liste d'inventaire inconnue");
+            string scan = ScanKey(e1), pass = Pass(e1);
+            var lines = inventory["lines"].Where(l => (string)e1["XTYPINVEN"] != "2" || Differs(inventory, l) && l["counted"][pass] == null);
+            lines = (string)e1["XCONTEX"] == "1"
+                ? lines.Where(l => (int)l["line"] > (int)e1["XNUMLIGNE"] && l["counted"][pass] == null).Take(1)
+                : lines.Where(l => scan == (string)l["location"] || scan == (string)l["item"] || scan == (string)l["pallet"]);
+            var header = Header(e1);
+            header["columns"] = Data["transactions"][e1["XROLE"] + " " + e1["XOPTION"]]["columns"].DeepClone();
+            var formulas = header["columns"].Where(c => c.Count() > 2).Select(c => (string)c[2]).ToList();
+            header["XLIB1"] = (string)e1["XCONTEX"] == "1" ? (string)lines.FirstOrDefault()?["location"] ?? "" : scan;
+            header["XLIB2"] = pass == "C0" ? "Inventaire" : (pass[0] == 'R' ? "Recomptage " : "Comptage ") + pass.Substring(1);
+            header["XNBLIGINV"] = inventory["lines"].Count().ToString();
+            header["XNBLIGCPT"] = inventory["lines"].Count(l => l["counted"][pass] != null).ToString();
+            return Transaction(header, lines.ToList().Select(l =>
+            {
+                var row = StockRow((JObject)l);
+                row["XITMNUM"] = l["line"];
+                for (int n = 1; n <= 10; n++) row["XCOLONNE" + n] = n <= formulas.Count ? formulas[n - 1] : "";
+                return row;
+            }));
+        }
+
+        // Saves the pass's counts (XQTYPCU in XPCU, -1 = unchanged); new lines join the list. Returns the new totals.
+        [In("XNUMSES,XNUMLIS,XCONTEX,XTYPINVEN,XNBCOMPT,XX1HCUMQ", "XNEWLIN,XPALNUM,XCTRNUM,XLOCINV,XITMNUM,XLOT,XITMREF,XPCU,XQTYPCU,XSTA,XSLO,XSERNUM,XCOEFF")]
+        static JObject XVALINVEN(JObject e1, JArray e2)
+        {
+            var inventory = Inventory((string)e1["XNUMLIS"]);
+            if (inventory == null) return Refuse("Liste d'inventaire inconnue");
+            var lines = (JArray)inventory["lines"];
+            string pass = Pass(e1);
+            foreach (var r in e2.Where(r => (string)r["XNEWLIN"] != "0"))
+            {
+                var line = (string)r["XNEWLIN"] == "2" ? null : lines.FirstOrDefault(l => (string)l["line"] == (string)r["XITMNUM"]);
+                if (line == null)
+                {
+                    line = new JObject
+                    {
+                        ["line"] = (lines.Max(l => (int)l["line"]) + 1).ToString(), ["id"] = "0", ["site"] = inventory["site"], ["item"] = r["XITMREF"], ["location"] = r["XLOCINV"],
+                        ["lot"] = r["XLOT"], ["sublot"] = r["XSLO"], ["status"] = r["XSTA"], ["quantity"] = "0", ["allocated"] = "0", ["packUnit"] = r["XPCU"],
+                        ["pallet"] = r["XPALNUM"], ["expiry"] = "", ["serial"] = r["XSERNUM"], ["counted"] = new JObject()
+                    };
+                    lines.Add(line);
+                }
+                decimal counted = Dec(r["XQTYPCU"]) * Coef((string)line["item"], (string)r["XPCU"]);
+                if ((string)e1["XX1HCUMQ"] == "2") counted += Dec(line["counted"][pass] ?? "0");
+                line["counted"][pass] = Num(counted);
+            }
+            return Ok(new { XNBLIGINV = lines.Count.ToString(), XNBLIGCPT = lines.Count(l => l["counted"][pass] != null).ToString() });
+        }
+
+        // Display cells of an added line: each formula "[F]NAME" of the option's columns shows the input field XNAME.
+        [In("XTF,XSTOFCY,XSTOCOU,XITMREF,XLOT,XSERNUM,XPALNUM,XCTRNUM,XREFSRF,XSTA,XLOC,XPCU,XPCUSTUCOE,XQTYPCU")]
+        static JObject XCOLLINSTO(JObject e1, JArray e2)
+        {
+            var option = ((JObject)Data["transactions"]).Properties().FirstOrDefault(p => (string)p.Value["XTF"] == (string)e1["XTF"])?.Value;
+            var formulas = (option?["columns"] ?? Data["transactions"]["default"]["columns"]).Where(c => c.Count() > 2).Select(c => (string)c[2]).ToList();
+            var fields = new JObject();
+            for (int n = 1; n <= 8; n++)
+                fields["XCOLONNE" + n] = n <= formulas.Count && formulas[n - 1].StartsWith("[F]") ? e1["X" + formulas[n - 1].Substring(3)] ?? "" : "";
+            return Ok(fields);
+        }
+
+        [In("XLISNUM,XFCY,XPALNUM,XCTRNUM,XITMREF,XLOC,XLOT,XSLO,XSERNUM,XSTA")]
+        static JObject XVALINFOS(JObject e1, JArray e2) => Inventory((string)e1["XLISNUM"]) == null ? Refuse("Liste d'inventaire inconnue") : Ok();
+
+        [In("XLOC,XSTOFCY,XITMREF,XQTY,XPCU,XTYP")]
+        static JObject XCTLLOC(JObject e1, JArray e2) =>
+            Data["locations"].Any(l => (string)l["site"] == (string)e1["XSTOFCY"] && (string)l["code"] == (string)e1["XLOC"])
+                ? Ok() : Refuse("Emplacement " + e1["XLOC"] + " inconnu sur le site " + e1["XSTOFCY"]);
+
+        // The second identifier of an SSCC: stock pallets carry none.
+        [In("XPALNUM")]
+        static JObject XSSCCSTKCT(JObject e1, JArray e2) => Ok(new { XCTRNUM = "" });
+    }
+}

@@ -1,0 +1,254 @@
+// Stand-in of the ERP (X3) server for StockRF: the preparation handlers (menus 008 by scan / 009 by list, modes free, push
+// and cancellation: preparation locations, sheets and their lines, sheet locks, stock to pick, validation, pallets in
+// progress, cancellation of a prepared pallet), from data.json's key preparations ({ number, site, customer, customerName,
+// postalCode, city, delivery, shipDate, deliveryDate, preparer, comment, footer, state 1 to prepare / 2 in progress /
+// 3 prepared, pallet in progress, lines: [{ line, order, item, unit, quantity and prepared (in unit), location, lot, stock ids }] }).
+// Prepared stock lines carry the sheet, its line and the location they came from (from).
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace X3Server
+{
+    public static partial class Program
+    {
+        static readonly string[][] SheetColumns = { new[] { "Bon", "90", "XPRHNUM" }, new[] { "Client", "100", "XBPCNAM" }, new[] { "Ville", "80", "XCTY" }, new[] { "Expédition", "70", "XSHIDAT" } };
+        static readonly string[][] LineColumns = { new[] { "Ligne", "30", "XPRELIN" }, new[] { "Article", "100", "XITMREF" }, new[] { "Emplacement", "80", "XEMPDET" }, new[] { "Lot", "80", "XLOTDET" },
+            new[] { "A préparer", "60", "XQTYLIGT" }, new[] { "Préparé", "60", "XQTYLIGP" }, new[] { "Unité", "40", "XPCU" } };
+
+        static JObject PrepSheet(JToken number, JToken site) =>
+            Data["preparations"].Cast<JObject>().FirstOrDefault(p => (string)p["number"] == (string)number && (string)p["site"] == (string)site);
+
+        static decimal ToPrepare(JToken line) => Dec(line["quantity"]) - Dec(line["prepared"]);
+
+        static IEnumerable<JObject> PreparedStock(string site, string pallet) =>
+            Data["stock"].Cast<JObject>().Where(s => (string)s["site"] == site && pallet != "" && (string)s["pallet"] == pallet && s["sheet"] != null);
+
+        // Grid rows: XCOLONNEn = the row's field of column n, XLIBELLES/XLARGEURS of column i on row i (blank rows added).
+        static IEnumerable<JObject> PrepGrid(string[][] columns, List<JObject> rows, JObject blank)
+        {
+            foreach (var row in rows)
+                for (int n = 1; n <= 10; n++) row["XCOLONNE" + n] = n <= columns.Length ? row[columns[n - 1][2]] : "";
+            while (rows.Count < columns.Length) rows.Add(new JObject(blank) { ["XCOLONNE1"] = "", ["XCOLONNE2"] = "", ["XCOLONNE3"] = "", ["XCOLONNE4"] = "", ["XCOLONNE5"] = "",
+                ["XCOLONNE6"] = "", ["XCOLONNE7"] = "", ["XCOLONNE8"] = "", ["XCOLONNE9"] = "", ["XCOLONNE10"] = "" });
+            for (int i = 0; i < rows.Count; i++) { rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : ""; rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0"; }
+            return rows;
+        }
+
+        static JObject SheetFields(JObject p) => new JObject
+        {
+            ["XPRHNUM"] = p["number"], ["XBPCORD"] = p["customer"], ["XBPCNAM"] = p["customerName"], ["XPOSCOD"] = p["postalCode"], ["XCTY"] = p["city"], ["XPRECOD"] = "",
+            ["XPREUSR"] = p["preparer"], ["XDESUSR"] = p["preparer"], ["XPRHTXTET"] = p["comment"], ["XPRHTXTEP"] = p["footer"], ["XSDHNUM"] = p["delivery"],
+            ["XSHIDAT"] = p["shipDate"], ["XDLVDAT"] = p["deliveryDate"]
+        };
+
+        [In("XUSER,XSITE")]
+        static JObject XSLISTEMP(JObject e1, JArray e2) =>
+            Ok(null, Data["locations"].Where(l => (string)l["site"] == (string)e1["XSITE"] && (string)l["type"] == "PRE").Select(l => new { XLOC = (string)l["code"] }));
+
+        // The sheets of the site left to prepare, of the user (XFILUSR) or of nobody.
+        [In("XUSER,XSITE,XROLE,XOPTION,XFILUSR,XBTN1T")]
+        static JObject XSDEBFCTP(JObject e1, JArray e2)
+        {
+            string user = (string)e1["XFILUSR"] ?? "";
+            var rows = Data["preparations"].Cast<JObject>().Where(p => (string)p["site"] == (string)e1["XSITE"] && (string)p["state"] != "3"
+                && (user == "" || (string)p["preparer"] == "" || (string)p["preparer"] == user)).Select(SheetFields).ToList();
+            return Ok(new { XTF = (string)e1["XOPTION"], XPARAMENT = "0", XPPFOR = "" }, PrepGrid(SheetColumns, rows, SheetFields(new JObject { ["number"] = "" })));
+        }
+
+        [In("XUSER,XSITE,XROLE,XOPTION,XPRHNUM")]
+        static JObject XSCTLBPRE(JObject e1, JArray e2)
+        {
+            var p = PrepSheet(e1["XPRHNUM"], e1["XSITE"]);
+            if (p == null) return Refuse("Bon de préparation " + e1["XPRHNUM"] + " inconnu");
+            if ((string)p["state"] == "3") return Refuse("Bon de préparation " + p["number"] + " déjà préparé");
+            var fields = SheetFields(p);
+            fields["XCOMMEN"] = p["comment"];
+            fields["XCOMMENP"] = p["footer"];
+            fields["XPRPSSCC"] = p["pallet"];
+            return Ok(fields);
+        }
+
+        // The lines left to prepare; a prepared sheet is refused (the app then goes back to the list).
+        [In("XSITE,XPRHNUM,XROLE,XOPTION")]
+        static JObject XSLIGBPRE(JObject e1, JArray e2)
+        {
+            var p = PrepSheet(e1["XPRHNUM"], e1["XSITE"]);
+            if (p == null || (string)p["state"] == "3") return Refuse("Bon de préparation " + e1["XPRHNUM"] + " préparé");
+            var rows = p["lines"].Where(l => ToPrepare(l) > 0).Select(l =>
+            {
+                var stock = Data["stock"].FirstOrDefault(s => l["stock"].Any(id => (string)id == (string)s["id"]));
+                decimal coef = Coef((string)l["item"], (string)l["unit"]);
+                return new JObject
+                {
+                    ["XPRELIN"] = l["line"], ["XSTOCOU"] = (string)stock?["id"] ?? "0", ["XPCUSTUCOE"] = Num(coef), ["XNUMLIN"] = l["line"], ["XTYPLIG"] = stock == null ? "1" : "2",
+                    ["XPCU"] = l["unit"], ["XITMREF"] = l["item"], ["XITMDES"] = Item((string)l["item"])?["label"], ["XQTYLIGP"] = l["prepared"], ["XQTYLIGT"] = l["quantity"],
+                    ["XQTYSTU"] = Num(ToPrepare(l) * coef), ["XQTYPCU"] = Num(ToPrepare(l)), ["XSLO"] = (string)stock?["sublot"] ?? "", ["XLOTDET"] = l["lot"], ["XPALNUM"] = (string)stock?["pallet"] ?? "",
+                    ["XEMPDET"] = l["location"], ["XEMPGLO"] = l["location"], ["XSERNUM"] = "", ["XSOHNUM"] = l["order"]
+                };
+            }).ToList();
+            var o = OptionParams(e1);
+            return Ok(new { XLIGPRE = p["lines"].Count(l => ToPrepare(l) <= 0).ToString(), XLIGTOT = p["lines"].Count().ToString(), XTF = (string)e1["XOPTION"], XPARAMDET = "1",
+                XTF128 = (string)o?["XTF128"] ?? "1", XIMPDEBFIN = "0", XTFDEBRPT = "", XTFRPTSSC = "", XTFFCTSSC = "", XTFBTNDEBFIN = "1" },
+                PrepGrid(LineColumns, rows, new JObject { ["XPRELIN"] = "0" }));
+        }
+
+        // Lock (XSBQBPRE, refused while another user holds the sheet) and unlock (XSDBQBPRE) of a sheet, kept in "locks".
+        [In("XUSER,XSITE,XPRHNUM")]
+        static JObject XSBQBPRE(JObject e1, JArray e2) => XGESLOCK(new JObject { ["XUSER"] = e1["XUSER"], ["XVCRNUM"] = e1["XPRHNUM"], ["XABREV"] = "Préparation", ["XSNS"] = "2" }, e2);
+
+        [In("XUSER,XSITE,XPRHNUM")]
+        static JObject XSDBQBPRE(JObject e1, JArray e2) => XGESLOCK(new JObject { ["XUSER"] = e1["XUSER"], ["XVCRNUM"] = e1["XPRHNUM"], ["XABREV"] = "Préparation", ["XSNS"] = "1" }, e2);
+
+        // Stock to pick (XCONTEX 0) for the first line left whose item or location is the scan or whose stock is on the
+        // scanned pallet: its allocated stock (or the item's stock of the site), up to the quantity left, proposed to the
+        // preparation location. XCONTEX 1 (cancellation): the stock prepared on the scanned pallet, proposed back where it came from.
+        static JObject XTRANSACRF_2(JObject e1)
+        {
+            var p = PrepSheet(e1["XPRHNUM"], e1["XSITE"]);
+            string scan = ScanKey(e1), site = (string)e1["XSITE"];
+            if (p == null || scan == null) return Refuse("Scan " + e1["XSCAN"] + " incorrect");
+            var header = Header(e1);
+            header["XLIB1"] = p["number"];
+            var rows = new List<JObject>();
+            if ((string)e1["XCONTEX"] == "1")
+            {
+                rows = PreparedStock(site, scan).Select(s => { var r = StockRow(s); r["XLOCPRO"] = s["from"]; return r; }).ToList();
+                if (rows.Count == 0) return Refuse("Palette " + scan + " non préparée");
+                header["XLIB2"] = scan;
+                return Transaction(header, rows);
+            }
+            foreach (var l in p["lines"].Where(l => ToPrepare(l) > 0))
+            {
+                var stock = (l["stock"].Any() ? Data["stock"].Where(s => l["stock"].Any(id => (string)id == (string)s["id"])) : StockLines(site, (string)l["item"]))
+                    .Cast<JObject>().Where(s => (string)s["site"] == site && s["sheet"] == null && Dec(s["quantity"]) > 0).ToList();
+                if ((string)l["item"] != scan && (string)l["location"] != scan) stock = stock.Where(s => (string)s["pallet"] == scan).ToList();
+                if (stock.Count == 0) continue;
+                decimal left = ToPrepare(l) * Coef((string)l["item"], (string)l["unit"]);
+                foreach (var s in stock.TakeWhile(s => left > 0))
+                {
+                    decimal take = System.Math.Min(left, Dec(s["quantity"]));
+                    left -= take;
+                    var r = StockRow(s);
+                    r["XQTYUS"] = Num(take);
+                    r["XQTYUC"] = Num(take / Dec(r["XCOEFF"]));
+                    rows.Add(r);
+                }
+                header["XTFNBCPT"] = header["XPRHLIN"] = l["line"];
+                header["XLIB2"] = l["item"] + " " + l["location"];
+                return Transaction(header, rows);
+            }
+            return Refuse("Aucune ligne à préparer pour " + scan + " sur le bon " + p["number"]);
+        }
+
+        static JObject XTRANSACRF_3(JObject e1) => XTRANSACRF_2(e1);
+
+        // Moves each E2 stock line (XQTYENT in XPCUDES) to XEMPDEST on pallet XSSCCDEST and adds it to the line's prepared
+        // quantity. Refused (code 1) when a quantity exceeds the stock; code 99 tells that the sheet is now prepared.
+        [In("XUSER,XSITE,XZONE,XPRHNUM,XPRELIN,XEMPDEST,XSSCCDEST,XCONTEX,XIMPRIME,XTRANSACRF,XPALNUM", "XSTOCOU,XQTYENT,XPCU,XPCUDES")]
+        static JObject XSVALPREP(JObject e1, JArray e2)
+        {
+            var p = PrepSheet(e1["XPRHNUM"], e1["XSITE"]);
+            var line = p?["lines"].FirstOrDefault(l => (string)l["line"] == (string)e1["XPRELIN"]);
+            if (line == null) return Refuse("Ligne " + e1["XPRELIN"] + " du bon " + e1["XPRHNUM"] + " inconnue");
+            var moves = e2.Select(r => new { s = Data["stock"].Cast<JObject>().FirstOrDefault(s => (string)s["id"] == (string)r["XSTOCOU"]), r }).ToList();
+            foreach (var m in moves)
+                if (m.s == null || EnteredQty(m.r) * Coef((string)m.s["item"], (string)m.r["XPCUDES"]) > Dec(m.s["quantity"])) return Refuse("Quantité insuffisante en stock " + m.r["XSTOCOU"]);
+            foreach (var m in moves)
+            {
+                decimal qty = EnteredQty(m.r) * Coef((string)m.s["item"], (string)m.r["XPCUDES"]);
+                var moved = m.s;
+                if (qty < Dec(m.s["quantity"]))
+                {
+                    m.s["quantity"] = Num(Dec(m.s["quantity"]) - qty);
+                    moved = (JObject)m.s.DeepClone();
+                    moved["id"] = (Data["stock"].Max(s => (int)s["id"]) + 1).ToString();
+                    moved["quantity"] = Num(qty);
+                    ((JArray)Data["stock"]).Add(moved);
+                }
+                moved["from"] = moved["location"];
+                moved["location"] = e1["XEMPDEST"];
+                moved["pallet"] = e1["XSSCCDEST"] ?? "";
+                moved["sheet"] = p["number"];
+                moved["line"] = line["line"];
+                line["prepared"] = Num(Dec(line["prepared"]) + qty / Coef((string)line["item"], (string)line["unit"]));
+            }
+            p["state"] = p["lines"].All(l => ToPrepare(l) <= 0) ? "3" : "2";
+            return (string)p["state"] == "3" ? new JObject { ["S1"] = new JObject { ["XCODRET"] = "99", ["XMESRET"] = "Bon de préparation " + p["number"] + " entièrement préparé" } } : Ok();
+        }
+
+        static decimal EnteredQty(JToken row) => Dec(((string)row["XQTYENT"] ?? "0").Replace(',', '.'));
+
+        // Gives the line another stock line of its item on the site that holds what is left to prepare.
+        [In("XUSER,XSITE,XPRHNUM,XPRELIN,XSTOCOU,XQTYPAR,XPCU")]
+        static JObject XSALLNTRV(JObject e1, JArray e2)
+        {
+            var line = PrepSheet(e1["XPRHNUM"], e1["XSITE"])?["lines"].FirstOrDefault(l => (string)l["line"] == (string)e1["XPRELIN"]);
+            if (line == null) return Refuse("Ligne " + e1["XPRELIN"] + " du bon " + e1["XPRHNUM"] + " inconnue");
+            var other = StockLines((string)e1["XSITE"], (string)line["item"]).FirstOrDefault(s => (string)s["id"] != (string)e1["XSTOCOU"] && s["sheet"] == null
+                && Dec(s["quantity"]) - Dec(s["allocated"]) >= ToPrepare(line) * Coef((string)line["item"], (string)line["unit"]));
+            if (other == null) return Refuse("Aucun autre stock de " + line["item"] + " à allouer");
+            line["stock"] = new JArray(other["id"]);
+            line["location"] = other["location"];
+            line["lot"] = other["lot"];
+            return Ok();
+        }
+
+        [In("XUSER,XSITE,XPRHNUM")]
+        static JObject XX1HPRPENC(JObject e1, JArray e2) => Ok(new { XPALNUM = (string)PrepSheet(e1["XPRHNUM"], e1["XSITE"])?["pallet"] ?? "" });
+
+        [In("XUSER,XSITE,XPRHNUM,XPALNUM")]
+        static JObject XX1HPRPSTR(JObject e1, JArray e2)
+        {
+            var p = PrepSheet(e1["XPRHNUM"], e1["XSITE"]);
+            if (p != null) p["pallet"] = e1["XPALNUM"] ?? "";
+            return Ok();
+        }
+
+        [In("XUSER,XSITE,XPRHNUM,XPALNUM")]
+        static JObject XX1HPRPEND(JObject e1, JArray e2)
+        {
+            var p = PrepSheet(e1["XPRHNUM"], e1["XSITE"]);
+            if (p != null) p["pallet"] = "";
+            return Ok();
+        }
+
+        // The pallets already prepared for the sheet.
+        [In("XUSER,XSITE,XPRHNUM")]
+        static JObject XSPREPRIS(JObject e1, JArray e2) =>
+            Ok(null, Data["stock"].Where(s => (string)s["sheet"] == (string)e1["XPRHNUM"] && (string)s["pallet"] != "").Select(s => (string)s["pallet"]).Distinct().Select(x => new { XSSCC = x }));
+
+        [In("XUSER,XFCY,XPALNUM,XPRHNUM,XTF128")]
+        static JObject XDEJAPREP(JObject e1, JArray e2) => Ok(new { XPREP = PreparedStock((string)e1["XFCY"], (string)e1["XPALNUM"] ?? "").Any() ? "2" : "1" });
+
+        // The sheets prepared on the scanned pallet.
+        [In("XUSER,XFCY,XROLE,XOPTION,XPALNUM")]
+        static JObject XCTRPALPRE(JObject e1, JArray e2)
+        {
+            var stock = PreparedStock((string)e1["XFCY"], (string)e1["XPALNUM"] ?? "").ToList();
+            if (stock.Count == 0) return Refuse("Palette " + e1["XPALNUM"] + " non préparée");
+            var sheets = stock.Select(s => (string)s["sheet"]).Distinct().ToList();
+            var p = PrepSheet(sheets[0], e1["XFCY"]);
+            return Ok(new { XNBLIGS = sheets.Count.ToString(), XSHIDAT = (string)p["shipDate"], XBPCORD = (string)p["customer"], XBPCNAM = (string)p["customerName"],
+                XPOSCOD = (string)p["postalCode"], XCTY = (string)p["city"], XLOCPRO = (string)stock[0]["from"] }, sheets.Select(s => new { XLISPRH = s }));
+        }
+
+        // Cancels a prepared pallet: its stock goes to XEMPDES (or back where it came from) and leaves the sheet's prepared quantities.
+        [In("XUSER,XFCY,XPALNUM,XEMPDES,XTF128")]
+        static JObject XANUPALPRE(JObject e1, JArray e2)
+        {
+            var stock = PreparedStock((string)e1["XFCY"], (string)e1["XPALNUM"] ?? "").ToList();
+            if (stock.Count == 0) return Refuse("Palette " + e1["XPALNUM"] + " non préparée");
+            foreach (var s in stock)
+            {
+                var p = PrepSheet(s["sheet"], e1["XFCY"]);
+                var line = p["lines"].First(l => (string)l["line"] == (string)s["line"]);
+                line["prepared"] = Num(Dec(line["prepared"]) - Dec(s["quantity"]) / Coef((string)line["item"], (string)line["unit"]));
+                p["state"] = p["lines"].Any(l => Dec(l["prepared"]) > 0) ? "2" : "1";
+                s["location"] = string.IsNullOrEmpty((string)e1["XEMPDES"]) ? s["from"] : e1["XEMPDES"];
+                s.Remove("sheet"); s.Remove("line"); s.Remove("from");
+            }
+            return Ok();
+        }
+    }
+}
