@@ -22,7 +22,7 @@ namespace X3Server
         [In("XCODLIS,XSITE,XOPTION")]
         static JObject XDETLISTE(JObject e1, JArray e2)
         {
-            Handlers["XCHGEMPWEB"] = ListMove;
+            Handlers["XCHGEMPWEB"] = ListMove; // a list's lines are read before any of its moves
             var list = MoveLists((string)e1["XSITE"]).FirstOrDefault(l => (string)l["code"] == (string)e1["XCODLIS"]);
             if (list == null) return Refuse("Liste " + e1["XCODLIS"] + " inconnue");
             if ((string)list["state"] == "4") return Refuse("Liste " + e1["XCODLIS"] + " terminée");

@@ -86,6 +86,7 @@ namespace StockRF.Tests
             {
                 Open(device, "Préparation par scan", "Préparation libre");
                 device.Run("type", "ScanEntry", "PRP0002");
+                device.Run("tap", "OkButtonStyle");
                 device.Run("tap", "NewSsccButtonStyle");
                 device.Run("type", "ScanEntry", "376123450000000023");
                 device.Run("type", "ScanEntry", "376123450000000030");
@@ -121,6 +122,7 @@ namespace StockRF.Tests
                 device.Run("type", "ScanEntry", "PRP0001");
                 Assert.Contains("Aucune ligne à préparer pour B01 sur le bon PRP0001", device.Run("type", "ScanEntry", "B01"));
                 Assert.Contains("(PreparationFreePage)", device.Terminal.Run("answer cancel"));
+                device.Run("tap", "EndButtonStyle");
                 device.Run("tap", "EndButtonStyle");
                 device.Run("tap", "Menu");
 
