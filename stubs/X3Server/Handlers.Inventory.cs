@@ -1,6 +1,7 @@
 // Stand-in of the ERP (X3) server for StockRF: the inventory handlers (by scan 004, by list 013) over data.json's key
 // "inventories": sessions and their lists; each list line is a stock line (same fields as "stock") with its number and
 // the quantities counted per pass in "counted" (stock units; key C0 classic, C1..C4 counts, R1..R3 recounts).
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -22,11 +23,24 @@ namespace X3Server
 
         static decimal Coef(string item, string unit) => Dec(Item(item)?["packUnits"].FirstOrDefault(u => (string)u["unit"] == unit)?["coef"] ?? "1");
 
-        // Open sessions of the site, with the column layout of the session grid.
+        // A list GRID: header-only rows (key "") while the columns ("title,width,...") outnumber the rows; empty cells filled.
+        static List<JObject> Grid(List<JObject> rows, string key, string columns)
+        {
+            var c = columns.Split(',');
+            while (rows.Count < c.Length / 2) rows.Add(new JObject { [key] = "" });
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows[i]["XLIBELLES"] = 2 * i < c.Length ? c[2 * i] : "";
+                rows[i]["XLARGEURS"] = 2 * i < c.Length ? c[2 * i + 1] : "0";
+                for (int n = 1; n <= 10; n++) rows[i]["XCOLONNE" + n] = rows[i]["XCOLONNE" + n] ?? "";
+            }
+            return rows;
+        }
+
+        // Open sessions of the site; the Lignes column shows "counted/lines" (formula INV_LIGNES).
         [In("XUSER,XSITE,XROLE,XOPTION")]
         static JObject XLISLIST(JObject e1, JArray e2)
         {
-            string[][] columns = { new[] { "Liste", "60" }, new[] { "Session", "60" }, new[] { "Libellé", "120" }, new[] { "Lignes", "50" } };
             var rows = Data["inventories"].Where(i => (string)i["site"] == (string)e1["XSITE"]).Select(i => new JObject
             {
                 ["XNUMLIS"] = i["list"], ["XNUMSES"] = i["session"], ["XLIBSES"] = i["label"], ["XDATSES"] = i["date"],
@@ -34,15 +48,7 @@ namespace X3Server
                 ["XSTOFCY"] = i["site"], ["XFCYNAM"] = Site((string)i["site"])["name"], ["XX1HNBRC"] = i["counts"], ["XX1HNBRR"] = i["recounts"], ["XX1HCUMQ"] = i["cumul"],
                 ["XCOLONNE1"] = i["list"], ["XCOLONNE2"] = i["session"], ["XCOLONNE3"] = i["label"], ["XCOLONNE4"] = "INV_LIGNES"
             }).ToList();
-            while (rows.Count < columns.Length) rows.Add(new JObject { ["XNUMLIS"] = "" });
-            for (int i = 0; i < rows.Count; i++)
-            {
-                rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : "";
-                rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0";
-                for (int n = 1; n <= 10; n++) rows[i]["XCOLONNE" + n] = rows[i]["XCOLONNE" + n] ?? "";
-            }
-            var o = OptionParams(e1);
-            return Ok(new { XTF = (string)e1["XOPTION"], XTF128 = (string)o?["XTF128"] ?? "1", XPARAMDET = "1" }, rows);
+            return Ok(new { XTF = (string)e1["XOPTION"], XTF128 = (string)OptionParams(e1)["XTF128"], XPARAMDET = "1" }, Grid(rows, "XNUMLIS", "Liste,60,Session,60,Libellé,120,Lignes,50"));
         }
 
         // Lines to recount (ToRecount).
@@ -50,8 +56,6 @@ namespace X3Server
         static JObject XLISRCPT(JObject e1, JArray e2)
         {
             var inventory = Inventory((string)e1["XNUMLIS"]);
-            if (inventory == null) return Refuse("Liste d'inventaire inconnue");
-            string[][] columns = { new[] { "Article", "80" }, new[] { "Emplacement", "60" }, new[] { "Lot", "60" }, new[] { "Comptages", "80" } };
             var rows = inventory["lines"].Where(l => ToRecount(inventory, l)).Select(l =>
             {
                 decimal coef = Coef((string)l["item"], (string)l["packUnit"]);
@@ -64,14 +68,7 @@ namespace X3Server
                     ["XCOLONNE1"] = l["item"], ["XCOLONNE2"] = l["location"], ["XCOLONNE3"] = l["lot"], ["XCOLONNE4"] = counts
                 };
             }).ToList();
-            while (rows.Count < columns.Length) rows.Add(new JObject { ["XITMREF"] = "" });
-            for (int i = 0; i < rows.Count; i++)
-            {
-                rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : "";
-                rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0";
-                for (int n = 1; n <= 10; n++) rows[i]["XCOLONNE" + n] = rows[i]["XCOLONNE" + n] ?? "";
-            }
-            return Ok(new { XTF = (string)e1["XOPTION"], XPARAMDET = "1", XTF128 = (string)OptionParams(e1)?["XTF128"] ?? "1" }, rows);
+            return Ok(new { XTF = (string)e1["XOPTION"], XPARAMDET = "1", XTF128 = (string)OptionParams(e1)["XTF128"] }, Grid(rows, "XITMREF", "Article,80,Emplacement,60,Lot,60,Comptages,80"));
         }
 
         static JObject XTRANSACRF_4(JObject e1) => InventoryLines(e1);
@@ -84,7 +81,6 @@ namespace X3Server
         static JObject InventoryLines(JObject e1)
         {
             var inventory = Inventory((string)e1["XNUMSES"]);
-            if (inventory == null) return Refuse("Liste d'inventaire inconnue");
             string scan = ScanKey(e1), pass = Pass(e1);
             var lines = inventory["lines"].Where(l => (string)e1["XTYPINVEN"] != "2" || Differs(inventory, l) && l["counted"][pass] == null);
             lines = (string)e1["XCONTEX"] == "1"
@@ -111,7 +107,6 @@ namespace X3Server
         static JObject XVALINVEN(JObject e1, JArray e2)
         {
             var inventory = Inventory((string)e1["XNUMLIS"]);
-            if (inventory == null) return Refuse("Liste d'inventaire inconnue");
             var lines = (JArray)inventory["lines"];
             string pass = Pass(e1);
             foreach (var r in e2.Where(r => (string)r["XNEWLIN"] != "0"))
@@ -121,9 +116,9 @@ namespace X3Server
                 {
                     line = new JObject
                     {
-                        ["line"] = (lines.Max(l => (int)l["line"]) + 1).ToString(), ["id"] = "0", ["site"] = inventory["site"], ["item"] = r["XITMREF"], ["location"] = r["XLOCINV"],
-                        ["lot"] = r["XLOT"], ["sublot"] = r["XSLO"], ["status"] = r["XSTA"], ["quantity"] = "0", ["allocated"] = "0", ["packUnit"] = r["XPCU"],
-                        ["pallet"] = r["XPALNUM"], ["expiry"] = "", ["serial"] = r["XSERNUM"], ["counted"] = new JObject()
+                        ["line"] = (lines.Max(l => (int)l["line"]) + 1).ToString(), ["id"] = "0", ["item"] = r["XITMREF"], ["location"] = r["XLOCINV"],
+                        ["lot"] = r["XLOT"], ["sublot"] = r["XSLO"], ["status"] = r["XSTA"], ["quantity"] = "0", ["packUnit"] = r["XPCU"],
+                        ["pallet"] = r["XPALNUM"], ["serial"] = r["XSERNUM"], ["counted"] = new JObject()
                     };
                     lines.Add(line);
                 }
@@ -138,8 +133,8 @@ namespace X3Server
         [In("XTF,XSTOFCY,XSTOCOU,XITMREF,XLOT,XSERNUM,XPALNUM,XCTRNUM,XREFSRF,XSTA,XLOC,XPCU,XPCUSTUCOE,XQTYPCU")]
         static JObject XCOLLINSTO(JObject e1, JArray e2)
         {
-            var option = ((JObject)Data["transactions"]).Properties().FirstOrDefault(p => (string)p.Value["XTF"] == (string)e1["XTF"])?.Value;
-            var formulas = (option?["columns"] ?? Data["transactions"]["default"]["columns"]).Where(c => c.Count() > 2).Select(c => (string)c[2]).ToList();
+            var option = ((JObject)Data["transactions"]).Properties().First(p => (string)p.Value["XTF"] == (string)e1["XTF"]).Value;
+            var formulas = option["columns"].Where(c => c.Count() > 2).Select(c => (string)c[2]).ToList();
             var fields = new JObject();
             for (int n = 1; n <= 8; n++)
                 fields["XCOLONNE" + n] = n <= formulas.Count && formulas[n - 1].StartsWith("[F]") ? e1["X" + formulas[n - 1].Substring(3)] ?? "" : "";
@@ -147,7 +142,7 @@ namespace X3Server
         }
 
         [In("XLISNUM,XFCY,XPALNUM,XCTRNUM,XITMREF,XLOC,XLOT,XSLO,XSERNUM,XSTA")]
-        static JObject XVALINFOS(JObject e1, JArray e2) => Inventory((string)e1["XLISNUM"]) == null ? Refuse("Liste d'inventaire inconnue") : Ok();
+        static JObject XVALINFOS(JObject e1, JArray e2) => Ok();
 
         [In("XLOC,XSTOFCY,XITMREF,XQTY,XPCU,XTYP")]
         static JObject XCTLLOC(JObject e1, JArray e2) =>

@@ -41,11 +41,11 @@ namespace X3Server
         [In("XSITE,XSCAN,XLISTE,XTF128,XLVLIN")]
         static JObject XCONTSCAN(JObject e1, JArray e2)
         {
-            string scan = (string)e1["XSCAN"];
-            var line = MoveLists((string)e1["XSITE"]).FirstOrDefault(l => (string)l["code"] == (string)e1["XLISTE"])?["lines"]
-                .Where(d => (string)d["state"] != "4" && (scan == (string)d["origin"] || scan == (string)d["sscc"] || StockLines((string)e1["XSITE"], scan).Any(s => (string)s["pallet"] == scan
-                    && (string)s["item"] == (string)d["item"] && (string)s["location"] == (string)d["origin"])))
-                .OrderBy(d => (string)d["line"] != (string)e1["XLVLIN"]).FirstOrDefault();
+            string scan = (string)e1["XSCAN"], site = (string)e1["XSITE"];
+            bool Controls(JToken d) => scan == (string)d["origin"] || scan == (string)d["sscc"]
+                || StockLines(site, scan).Any(s => (string)s["pallet"] == scan && (string)s["item"] == (string)d["item"] && (string)s["location"] == (string)d["origin"]);
+            var line = MoveLists(site).FirstOrDefault(l => (string)l["code"] == (string)e1["XLISTE"])?["lines"]
+                .Where(d => (string)d["state"] != "4" && Controls(d)).OrderBy(d => (string)d["line"] != (string)e1["XLVLIN"]).FirstOrDefault();
             return line == null ? Refuse("Le code " + scan + " ne correspond à aucune ligne de la liste " + e1["XLISTE"]) : Ok(new { XLIGNE = (string)line["line"] });
         }
 
@@ -58,10 +58,17 @@ namespace X3Server
             return Ok();
         }
 
-        // The list lock, kept with the document locks (type "XLR").
+        // XSNS 2 locks the list for the user (refused while another user holds it), 1 releases the user's lock.
         [In("XUSER,XSITE,XLRNUM,XSNS")]
-        static JObject XGESLCKXLR(JObject e1, JArray e2) =>
-            XGESLOCK(new JObject { ["XUSER"] = e1["XUSER"], ["XVCRNUM"] = e1["XLRNUM"], ["XABREV"] = "XLR", ["XSNS"] = e1["XSNS"] }, e2);
+        static JObject XGESLCKXLR(JObject e1, JArray e2)
+        {
+            var list = MoveLists((string)e1["XSITE"]).First(l => (string)l["code"] == (string)e1["XLRNUM"]);
+            string user = (string)e1["XUSER"], holder = (string)list["lockedBy"];
+            if ((string)e1["XSNS"] == "1") { if (holder == user) list["lockedBy"] = ""; return Ok(); }
+            if (holder != "" && holder != user) return Refuse("Liste " + e1["XLRNUM"] + " verrouillée par " + holder);
+            list["lockedBy"] = user;
+            return Ok();
+        }
 
         // XCHGEMPWEB (installed by XDETLISTE): the quantity moved for a list line (XCODLIST, XNLIGLIST) is added to its treated
         // quantity, in the line's unit; the line is done (4) when it reaches the planned quantity, else in progress (2).

@@ -114,9 +114,9 @@ namespace X3Server
             return two.Length == 2 && two[0] == two[1] ? two[0] : null;
         }
 
-        // The stock lines of the site whose item, location or pallet SSCC is the scan.
+        // The stock lines of the site whose item, location or pallet SSCC is the scan, or on a pallet of the overpacking scanned.
         static IEnumerable<JObject> StockLines(string site, string scan) =>
-            Data["stock"].Cast<JObject>().Where(s => (string)s["site"] == site && ((string)s["item"] == scan || (string)s["location"] == scan || (string)s["pallet"] == scan));
+            Data["stock"].Cast<JObject>().Where(s => (string)s["site"] == site && ((string)s["item"] == scan || (string)s["location"] == scan || (string)s["pallet"] == scan || InOverpacking(s, scan)));
 
         static JObject Item(string code) => Data["items"].Cast<JObject>().FirstOrDefault(i => (string)i["code"] == code);
 

@@ -14,8 +14,7 @@ namespace StockRF.Tests
             return device.Run("tap", "DetailButtonStyle");
         }
 
-        static string Lock(Device device, string list) =>
-            (string)device.Data()["locks"].FirstOrDefault(l => (string)l["type"] == "XLR" && (string)l["document"] == list)?["user"];
+        static string Lock(Device device, string list) => (string)device.Data()["moveLists"].First(l => (string)l["code"] == list)["lockedBy"];
 
         // Scans the origin, picks the row of the line's item, moves the quantity to the proposed destination.
         static string Move(Device device, string origin, string row, string quantity)
@@ -56,7 +55,7 @@ namespace StockRF.Tests
                 var moved = data["stock"].Where(s => (string)s["location"] == "PREP1" && (string)s["pallet"] == "").Select(s => s["item"] + " " + s["quantity"]);
                 Assert.Equal(new[] { "ART001 100", "ART003 100" }, moved);
                 Assert.Equal("200", (string)data["stock"].First(s => (string)s["id"] == "1")["quantity"]);
-                Assert.Null(Lock(device, "LD0001"));
+                Assert.Equal("", Lock(device, "LD0001"));
             }
         }
 
@@ -66,7 +65,7 @@ namespace StockRF.Tests
             using (var device = new Device())
             {
                 string refused = Open(device, 2);
-                Assert.Contains("Alert: Erreur - Document LD0002 verrouillé par ASMITH", refused);
+                Assert.Contains("Alert: Erreur - Liste LD0002 verrouillée par ASMITH", refused);
                 Assert.Contains("(ListToMoveSelectPage)", device.Terminal.Run("answer accept"));
                 Assert.Equal("ASMITH", Lock(device, "LD0002"));
 
@@ -74,7 +73,7 @@ namespace StockRF.Tests
                 Assert.Contains("(ListToMoveDetailPage)", device.Run("tap", "DetailButtonStyle"));
                 Assert.Equal("JDOE", Lock(device, "LD0001"));
                 Assert.Contains("(ListToMoveSelectPage)", device.Run("tap", "EndButtonStyle"));
-                Assert.Null(Lock(device, "LD0001"));
+                Assert.Equal("", Lock(device, "LD0001"));
             }
         }
 

@@ -33,7 +33,7 @@ namespace StockRF.Tests
                 Assert.Equal(new[] { "ART001 200 " }, Stock(device, "A01"));
                 Assert.Contains("ART001 100 ", Stock(device, "A02"));
                 device.Run("tap", "EndButtonStyle");
-                device.Run("tap", "Menu");
+                device.Run("tap", "Button: Menu");
                 device.Run("tap", "Consultation stock");
                 device.Run("tap", "Consultation stock");
                 string grid = device.Run("type", "ScanEntry", "ART001");
@@ -48,6 +48,7 @@ namespace StockRF.Tests
             using (var device = new Device())
             {
                 Open(device, "Transfert de masse", "A02");
+                Assert.Contains("Label: Nb lignes\n[8] Label: 3\n", device.Terminal.Screen().Replace("\r", ""));
                 string moved = device.Run("type", "DestinationEntry", "B01");
                 Assert.Contains("Transfert effectué", moved);
                 Assert.Contains("(MenuPage)", device.Terminal.Run("answer cancel"));

@@ -19,7 +19,7 @@ namespace StockRF.Tests
         static JObject Stock(JObject data, string id) => data["stock"].Cast<JObject>().Single(s => (string)s["id"] == id);
 
         [Fact]
-        public void A_two_line_sheet_is_prepared_by_scan_line_after_line()
+        public void A_two_line_sheet_is_prepared_by_scan_onto_one_new_sscc()
         {
             using (var device = new Device())
             {
@@ -30,15 +30,20 @@ namespace StockRF.Tests
                 Assert.Contains("1 | ART001 | A01 | L2401 | 2 | 0 | CAR", lines);
                 Assert.Contains("2 | ART003 | A02 | F55A | 2 | 0 | CAR", lines);
 
+                device.Run("tap", "NewSsccButtonStyle");
                 string detail = device.Run("type", "ScanEntry", "ART001");
                 Assert.Contains("(PreparationDetailPage)", detail);
                 Assert.Contains("ART001 | A01 | L2401 |  | A | 200 | UN", detail);
-                lines = device.Run("type", "ScanEntry", "PREP1");
+                lines = device.Run("type", "ScanEntry", "376123450000000030");
                 Assert.Contains("1/2", lines);
                 Assert.Contains("1 rows", lines);
 
+                // The second line has no allocated stock: it is chosen on the stock page, its pallet resumed from the list in progress.
+                Assert.Contains("ART003 | A02 | F55A |  | A | 500 | KG", device.Run("tap", "StockButtonStyle"));
                 device.Run("type", "ScanEntry", "A02");
-                Assert.Contains("Bon de préparation PRP0001 entièrement préparé", device.Run("type", "ScanEntry", "PREP1"));
+                Assert.Contains("1. 376123450000000030", device.Run("tap", "SynchroniseButtonStyle"));
+                device.Run("tap", "OkButtonStyle");
+                Assert.Contains("Bon de préparation PRP0001 entièrement préparé", device.Run("type", "ScanEntry", "376123450000000030"));
                 Assert.Contains("(PreparationScanPage)", device.Terminal.Run("answer cancel"));
 
                 var data = device.Data();
@@ -46,8 +51,8 @@ namespace StockRF.Tests
                 Assert.Equal(new[] { "2", "2" }, Sheet(data, "PRP0001")["lines"].Select(l => (string)l["prepared"]));
                 Assert.Equal("100", (string)Stock(data, "1")["quantity"]);
                 Assert.Equal("450", (string)Stock(data, "5")["quantity"]);
-                var prepared = data["stock"].Where(s => (string)s["sheet"] == "PRP0001").Select(s => s["item"] + " " + s["location"] + " " + s["quantity"]);
-                Assert.Equal(new[] { "ART001 PREP1 200", "ART003 PREP1 50" }, prepared);
+                var prepared = data["stock"].Where(s => (string)s["sheet"] == "PRP0001").Select(s => s["item"] + " " + s["location"] + " " + s["pallet"] + " " + s["quantity"]);
+                Assert.Equal(new[] { "ART001 PREP1 376123450000000030 200", "ART003 PREP1 376123450000000030 50" }, prepared);
             }
         }
 
@@ -92,9 +97,6 @@ namespace StockRF.Tests
                 device.Run("type", "ScanEntry", "376123450000000030");
                 device.Terminal.Run("answer cancel");
                 device.Run("tap", "EndButtonStyle");
-                device.Run("tap", "Menu");
-
-                device.Run("tap", "Préparation par scan");
                 device.Run("tap", "Annulation préparation");
                 string pallet = device.Run("type", "ScanEntry", "376123450000000030");
                 Assert.Contains("PRP0002", pallet);
@@ -124,9 +126,6 @@ namespace StockRF.Tests
                 Assert.Contains("(PreparationFreePage)", device.Terminal.Run("answer cancel"));
                 device.Run("tap", "EndButtonStyle");
                 device.Run("tap", "EndButtonStyle");
-                device.Run("tap", "Menu");
-
-                device.Run("tap", "Préparation par scan");
                 device.Run("tap", "Annulation préparation");
                 Assert.Contains("Palette 376123450000000016 non préparée", device.Run("type", "ScanEntry", "376123450000000016"));
             }

@@ -91,9 +91,10 @@ namespace StockRF.Tests
             {
                 device.Login("JDOE", "jdoe");
                 device.Run("tap", "Changement emplacement");
+                device.Run("tap", "Changement emplacement"); // the option TRF of the sub-menu
 
                 Assert.Contains("(LocationChangeScanPage)", device.Terminal.Run("key F1"));
-                Assert.Contains("(MenuPage)", device.Terminal.Run("key F4"));
+                Assert.Contains("(SubMenuPage)", device.Terminal.Run("key F4"));
             }
         }
 

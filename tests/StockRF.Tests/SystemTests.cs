@@ -60,38 +60,31 @@ namespace StockRF.Tests
         }
 
         [Fact]
-        public void Send_log_uploads_the_log_files_in_segments_then_deletes_them()
+        public void Send_log_uploads_a_log_file_in_segments_then_deletes_it()
         {
             using (var device = new Device())
             {
-                string docs = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-                string big = Path.Combine(docs, "segments-" + Guid.NewGuid().ToString("N") + ".log"); // 3 segments of 512K characters
-                File.WriteAllText(big, string.Concat(Enumerable.Range(0, 100000).Select(i => "ligne é " + i + "\n")));
+                // The app's log folder (MyDocuments) is shared by every run on this machine: the test sends a log file of its own.
+                string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "segments-" + Guid.NewGuid().ToString("N") + ".log");
+                File.WriteAllText(log, string.Concat(Enumerable.Range(0, 100000).Select(i => "ligne é " + i + "\n"))); // 3 segments of 512K characters
                 try
                 {
-                    string menu = device.Login("JDOE", "jdoe");
-                    Assert.DoesNotContain("ButtonPrint", menu); // print option off
+                    Assert.DoesNotContain("ButtonPrint", device.Login("JDOE", "jdoe")); // print option off
                     string list = device.Run("tap", "ButtonSendLog");
+                    Assert.Contains("Label: StockRF.Android_", list); // the log service's file
                     int rows = int.Parse(System.Text.RegularExpressions.Regex.Match(list, @"FileList: (\d+) rows").Groups[1].Value);
-                    string line = device.Terminal.Screen().Split('\n').First(l => l.Contains("Label: StockRF.Android_"));
-                    string[] logs = { Path.Combine(docs, line.Substring(line.IndexOf("StockRF.Android_")).Trim()), big };
-                    foreach (string log in logs)
-                        Assert.Contains("CheckBox: on", device.Terminal.Run("tap " + (device.Terminal.Find(Path.GetFileName(log)) - 1)));
+                    Assert.Contains("CheckBox: on", device.Terminal.Run("tap " + (device.Terminal.Find(Path.GetFileName(log)) - 1)));
                     Assert.Contains("100 %", device.Run("tap", "ShareBtnStyle"));
 
                     string received = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "received");
-                    string[] sent;
-                    try { sent = logs.Select(l => File.ReadAllText(Directory.GetFiles(received, Path.GetFileName(l), SearchOption.AllDirectories).Single())).ToArray(); }
+                    try { Assert.Equal(File.ReadAllText(log), File.ReadAllText(Directory.GetFiles(received, Path.GetFileName(log), SearchOption.AllDirectories).Single())); }
                     finally { Directory.Delete(received, true); }
-                    Assert.Equal(File.ReadAllText(big), sent[1]);
-                    // The app log (shared by every run of the app on this machine) as it stood when sent.
-                    Assert.Contains("Envoi fichier: " + Path.GetFileName(logs[0]), sent[0]);
 
                     device.Run("tap", "DeleteButtonStyle");
-                    Assert.Contains("FileList: " + (rows - 2) + " rows", device.Terminal.Run("answer accept"));
-                    Assert.DoesNotContain(logs, File.Exists);
+                    Assert.Contains("FileList: " + (rows - 1) + " rows", device.Terminal.Run("answer accept"));
+                    Assert.False(File.Exists(log));
                 }
-                finally { File.Delete(big); }
+                finally { File.Delete(log); }
             }
         }
 

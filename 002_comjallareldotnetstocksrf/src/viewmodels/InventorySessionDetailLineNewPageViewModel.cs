@@ -565,6 +565,13 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 {
                     await ExecuteTaskWithParameters(DoInitialize, parameters);
                 }
+                else if (parameters.ContainsKey(InventorySessionService.InventorySessionSelectedBatchKey))
+                {
+                    // Back from the batch selection, only the chosen batch is taken.
+                    Batch = parameters.GetValue<Batch>(InventorySessionService.InventorySessionSelectedBatchKey);
+                    BatchText = Batch.Numero;
+                    SubBatchText = Batch.SousLot;
+                }
             }
             catch (Exception ex)
             {

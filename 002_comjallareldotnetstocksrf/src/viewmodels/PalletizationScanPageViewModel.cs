@@ -255,7 +255,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 // Auto-continues only when a code is present and this visit came back from a
                 // selection page. That return covers a new pallet whose packaging was just picked,
                 // since StartNewPallet already put its code in Scan.
-                if (!Scan.Value.Equals(string.Empty))
+                if (!string.IsNullOrEmpty(Scan.Value))
                 {
                     if (_IsOverPackingFromSelection || _IsPackagingFromSelection)
                     {

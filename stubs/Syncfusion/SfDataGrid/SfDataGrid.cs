@@ -73,10 +73,11 @@ namespace Syncfusion.SfDataGrid.XForms
         /// <summary>A tap on row <paramref name="index"/>: selects it; the same row tapped twice in a row is a double tap.</summary>
         public void TapRow(int index)
         {
+            Rebuild(); // the rows as the list holds them when tapped (a real grid draws them later, on the UI thread)
             var item = items[index];
             var twice = Equals(lastTapped, item);
             lastTapped = item;
-            SelectedIndex = index;
+            SelectedItem = item; // also when SelectedIndex already holds index (bound before the items came)
             if (twice)
                 RaiseGridDoubleTapped(item);
         }
