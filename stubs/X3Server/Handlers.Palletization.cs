@@ -9,7 +9,8 @@ namespace X3Server
 {
     public static partial class Program
     {
-        // The sub-pallets of the overpacking XSCAN: one R-STK row per stock line on them, with the line packaging; every
+        // The sub-pallets of the overpacking XSCAN: one R-STK row per stock line on them, with the line packaging and the
+        // sub-pallet as container (read as the sub-pallet in the cancellation mode, XTFMODPAL 2); every
         // row's first two columns hold the formulas that the app binds to the sub-pallet code and its packaging.
         static JObject XTRANSACRF_10(JObject e1)
         {
@@ -17,7 +18,7 @@ namespace X3Server
             var overpacking = Overpacking(scan);
             var rows = (overpacking?["content"] ?? new JArray()).SelectMany(c => Data["stock"].Cast<JObject>()
                 .Where(s => (string)s["site"] == site && (string)s["pallet"] == (string)c["sscc"])
-                .Select(s => { var row = StockRow(s); row["XPCKLIN"] = c["packaging"]; return row; })).ToList();
+                .Select(s => { var row = StockRow(s); row["XPCKLIN"] = c["packaging"]; row["XCTRNUM"] = c["sscc"]; return row; })).ToList();
             if (rows.Count == 0) rows.Add(StockRow(null));
             foreach (var row in rows) { row["XCOLONNE1"] = "[F]XPP2"; row["XCOLONNE2"] = "[F]XPCKLIN"; }
             var header = Header(e1);

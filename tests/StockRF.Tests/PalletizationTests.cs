@@ -47,7 +47,7 @@ namespace StockRF.Tests
                 Assert.Equal(new[] { Pallet16 + " FILM" }, Content(overpacking));
                 Assert.Contains(device.Data()["prints"], p => (string)p["call"] == "XPRTSURCDT" && (string)p["XPALNUM"] == New && (string)p["XTRANSACRF"] == "PALS");
 
-                device.Run("tap", "Menu");
+                device.Run("tap", "Button: Menu");
                 device.Run("tap", "Consultation stock");
                 device.Run("tap", "Consultation stock");
                 string stock = device.Run("type", "ScanEntry", New);
@@ -107,6 +107,24 @@ namespace StockRF.Tests
         }
 
         [Fact]
+        public void Cancelling_an_overpacking_refuses_an_unknown_destination_then_puts_its_sub_pallets_in_the_location_scanned()
+        {
+            using (var device = new Device())
+            {
+                Start(device, "Déconditionnement");
+                Assert.Contains("Label: Destination", device.Run("type", "ScanEntry", Open));
+                Assert.Contains("Destination ZZZ inconnue", device.Run("type", "ScanEntry", "ZZZ"));
+                device.Terminal.Run("answer accept");
+                Assert.Contains("SSCC annulé\nNuméro : " + Open, device.Run("type", "ScanEntry", "A01").Replace("\r", ""));
+                Assert.Contains("(SubMenuPage)", device.Terminal.Run("answer accept"));
+
+                var data = device.Data();
+                Assert.DoesNotContain(data["overpackings"], o => (string)o["sscc"] == Open);
+                Assert.Equal(new[] { "A01", "A01" }, data["stock"].Where(s => (string)s["pallet"] == Pallet23).Select(s => (string)s["location"]));
+            }
+        }
+
+        [Fact]
         public void A_prepared_document_is_locked_its_pallet_double_scanned_into_a_new_overpacking_then_validated_and_unlocked()
         {
             using (var device = new Device())
@@ -129,7 +147,7 @@ namespace StockRF.Tests
                 var overpacking = Overpacking(device, New);
                 Assert.Equal("BL0201 validated", overpacking["document"] + " " + overpacking["state"]);
                 Assert.Equal(new[] { Pallet16 + " " }, Content(overpacking));
-                Assert.Empty(device.Data()["locks"].Where(l => (string)l["document"] == "BL0201"));
+                Assert.DoesNotContain(device.Data()["locks"], l => (string)l["document"] == "BL0201");
             }
         }
 
