@@ -8,7 +8,9 @@ cd "$(dirname "$0")"
 dotnet build StockRF.sln -nologo -v q >&2
 export STOCKRF_DEVICE_DIR="${STOCKRF_DEVICE_DIR:-$(mktemp -d)}"
 PORT=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
-mono stubs/X3Server/bin/Debug/net48/X3Server.exe "$PORT" > "$STOCKRF_DEVICE_DIR/x3server.log" 2>&1 &
+mkdir -p "$STOCKRF_DEVICE_DIR/versions" "$STOCKRF_DEVICE_DIR/home"
+mono stubs/X3Server/bin/Debug/net48/X3Server.exe "$PORT" stubs/X3Server/bin/Debug/net48/data.json "$STOCKRF_DEVICE_DIR/versions" \
+  > "$STOCKRF_DEVICE_DIR/x3server.log" 2>&1 &
 SERVER=$!
 trap 'kill $SERVER 2>/dev/null' EXIT
 mkdir -p "$STOCKRF_DEVICE_DIR/sdcard/Download"
@@ -20,4 +22,6 @@ cat > "$STOCKRF_DEVICE_DIR/sdcard/Download/StockRFConfig.xml" <<XML
 </config>
 XML
 echo "device folder: $STOCKRF_DEVICE_DIR, X3 stand-in on port $PORT" >&2
-mono stubs/Android/Device.Console/bin/Debug/net48/StockRF.Device.Console.exe --data "$STOCKRF_DEVICE_DIR" 2>>"$STOCKRF_DEVICE_DIR/device.log"
+# The app's documents folder (its logs, downloaded updates) is the device's home folder.
+HOME="$STOCKRF_DEVICE_DIR/home" mono stubs/Android/Device.Console/bin/Debug/net48/StockRF.Device.Console.exe --data "$STOCKRF_DEVICE_DIR" \
+  2>>"$STOCKRF_DEVICE_DIR/device.log"

@@ -27,11 +27,14 @@ namespace X3Server
         // Grid rows: XCOLONNEn = the row's field of column n, XLIBELLES/XLARGEURS of column i on row i (blank rows added).
         static IEnumerable<JObject> PrepGrid(string[][] columns, List<JObject> rows, JObject blank)
         {
-            foreach (var row in rows)
-                for (int n = 1; n <= 10; n++) row["XCOLONNE" + n] = n <= columns.Length ? row[columns[n - 1][2]] : "";
-            while (rows.Count < columns.Length) rows.Add(new JObject(blank) { ["XCOLONNE1"] = "", ["XCOLONNE2"] = "", ["XCOLONNE3"] = "", ["XCOLONNE4"] = "", ["XCOLONNE5"] = "",
-                ["XCOLONNE6"] = "", ["XCOLONNE7"] = "", ["XCOLONNE8"] = "", ["XCOLONNE9"] = "", ["XCOLONNE10"] = "" });
-            for (int i = 0; i < rows.Count; i++) { rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : ""; rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0"; }
+            int filled = rows.Count;
+            while (rows.Count < columns.Length) rows.Add(new JObject(blank));
+            for (int i = 0; i < rows.Count; i++)
+            {
+                rows[i]["XLIBELLES"] = i < columns.Length ? columns[i][0] : "";
+                rows[i]["XLARGEURS"] = i < columns.Length ? columns[i][1] : "0";
+                for (int n = 1; n <= 10; n++) rows[i]["XCOLONNE" + n] = i < filled && n <= columns.Length ? rows[i][columns[n - 1][2]] : "";
+            }
             return rows;
         }
 
@@ -53,7 +56,7 @@ namespace X3Server
             string user = (string)e1["XFILUSR"] ?? "";
             var rows = Data["preparations"].Cast<JObject>().Where(p => (string)p["site"] == (string)e1["XSITE"] && (string)p["state"] != "3"
                 && (user == "" || (string)p["preparer"] == "" || (string)p["preparer"] == user)).Select(SheetFields).ToList();
-            return Ok(new { XTF = (string)e1["XOPTION"], XPARAMENT = "0", XPPFOR = "" }, PrepGrid(SheetColumns, rows, SheetFields(new JObject { ["number"] = "" })));
+            return Ok(new { XTF = (string)e1["XOPTION"], XPARAMENT = "0", XPPFOR = "" }, PrepGrid(SheetColumns, rows, new JObject { ["XPRHNUM"] = "" }));
         }
 
         [In("XUSER,XSITE,XROLE,XOPTION,XPRHNUM")]

@@ -44,14 +44,14 @@ namespace X3Server
             return Ok();
         }
 
-        // The print test is recorded in printRequests with the user's site.
+        // The print test is recorded in prints, with the user's site.
         [In("XUSER")]
         static JObject XTESTIMP(JObject e1, JArray e2)
         {
             var user = User((string)e1["XUSER"]);
             if (user == null) return Refuse("Utilisateur inconnu");
-            ((JArray)Data["printRequests"]).Add(new JObject { ["user"] = user["login"], ["site"] = user["site"] });
-            return Ok();
+            e1["XSITE"] = user["site"];
+            return Print("XTESTIMP", e1);
         }
     }
 }

@@ -4,9 +4,9 @@ using Xunit;
 
 namespace StockRF.Tests
 {
-    // Palletization (menu 014) from MainActivity against the X3 stand-in: stock mode (PALS, packagings managed) and
-    // palletization of a prepared document (PALB, double scan). The stand-in starts with the open overpacking
-    // 376123450000009002 holding the pallet 376123450000000023; new SSCCs start at 376123450000000030.
+    // Palletization (menu 014) from MainActivity against the X3 stand-in: stock mode (PALS, packagings managed),
+    // cancellation (PALA) and palletization of a prepared document (PALB, double scan). The stand-in starts with the open
+    // overpacking 376123450000009002 holding the pallet 376123450000000023; new SSCCs start at 376123450000000030.
     public class PalletizationTests
     {
         const string Open = "376123450000009002", New = "376123450000000030", Pallet16 = "376123450000000016", Pallet23 = "376123450000000023";
@@ -82,6 +82,18 @@ namespace StockRF.Tests
                 Assert.Contains(Pallet23 + " | CAR4 | ART002 | H100 | 48 | UN", page);
                 Assert.Equal("open", (string)Overpacking(device, Open)["state"]);
                 Assert.Equal(new[] { Pallet23 + " CAR4" }, Content(Overpacking(device, Open)));
+            }
+        }
+
+        [Fact]
+        public void Leaving_the_scan_page_validates_the_open_overpackings_on_request()
+        {
+            using (var device = new Device())
+            {
+                Start(device, "Palettisation stock");
+                Assert.Contains("Voulez-vous les valider ?", device.Run("tap", "EndButtonStyle"));
+                Assert.Contains("(SubMenuPage)", device.Terminal.Run("answer accept"));
+                Assert.Equal("validated", (string)Overpacking(device, Open)["state"]);
             }
         }
 

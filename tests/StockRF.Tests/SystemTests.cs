@@ -97,9 +97,10 @@ namespace StockRF.Tests
                 device.Login("JDOE", "jdoe");
 
                 Assert.Contains("Alert:  - Test d'impression envoyé", device.Run("tap", "ButtonPrint"));
-                var request = device.Data()["printRequests"].Single();
-                Assert.Equal("JDOE", (string)request["user"]);
-                Assert.Equal("FR011", (string)request["site"]);
+                var request = device.Data()["prints"].Single();
+                Assert.Equal("XTESTIMP", (string)request["call"]);
+                Assert.Equal("JDOE", (string)request["XUSER"]);
+                Assert.Equal("FR011", (string)request["XSITE"]);
             }
         }
 
