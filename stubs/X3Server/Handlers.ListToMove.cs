@@ -22,7 +22,6 @@ namespace X3Server
         [In("XCODLIS,XSITE,XOPTION")]
         static JObject XDETLISTE(JObject e1, JArray e2)
         {
-            Handlers["XCHGEMPWEB"] = ListMove; // a list's lines are read before any of its moves
             var list = MoveLists((string)e1["XSITE"]).FirstOrDefault(l => (string)l["code"] == (string)e1["XCODLIS"]);
             if (list == null) return Refuse("Liste " + e1["XCODLIS"] + " inconnue");
             if ((string)list["state"] == "4") return Refuse("Liste " + e1["XCODLIS"] + " terminée");
@@ -70,19 +69,17 @@ namespace X3Server
             return Ok();
         }
 
-        // XCHGEMPWEB (installed by XDETLISTE): the quantity moved for a list line (XCODLIST, XNLIGLIST) is added to its treated
-        // quantity, in the line's unit; the line is done (4) when it reaches the planned quantity, else in progress (2).
-        static JObject ListMove(JObject e1, JArray e2)
+        // After XCHGEMPWEB: the quantity moved for a list line (XCODLIST, XNLIGLIST) is added to its treated quantity, in the
+        // line's unit; the line is done (4) when it reaches the planned quantity, else in progress (2).
+        static void ListLineMoved(JObject e1, JArray e2)
         {
-            var reply = XCHGEMPWEB(e1, e2);
             var list = Data["moveLists"].FirstOrDefault(l => (string)l["code"] == (string)e1["XCODLIST"]);
             var line = list?["lines"].First(d => (string)d["line"] == (string)e1["XNLIGLIST"]);
-            if (line == null || (string)reply["S1"]["XCODRET"] != "0") return reply;
+            if (line == null) return;
             decimal treated = Dec(line["treated"]) + e2.Sum(r => Dec(r["quantity"])) / Dec(Coef(line));
             line["treated"] = Num(treated);
             line["state"] = treated >= Dec(line["quantity"]) ? "4" : "2";
             ListState(list);
-            return reply;
         }
 
         // Completed (4) when all lines are, else anomaly (5), suspended (3) or in progress (2) as one line is, else typed (1).

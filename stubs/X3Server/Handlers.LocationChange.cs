@@ -64,6 +64,7 @@ namespace X3Server
                 if (pallet != "") moved["pallet"] = pallet;
                 if ((string)moved["status"] == (string)e1["XSTAORI"]) moved["status"] = e1["XSTADES"];
             }
+            ListLineMoved(e1, e2);
             return Ok();
         }
     }
