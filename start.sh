@@ -19,6 +19,8 @@ cat > "$STOCKRF_DEVICE_DIR/sdcard/Download/StockRFConfig.xml" <<XML
   <access url="http://127.0.0.1:$PORT" alias="X3"/>
   <language lan="fr-FR"/>
   <language lan="en-US"/>
+  <language lan="es-ES"/>
+  <language lan="pt-PT"/>
 </config>
 XML
 echo "device folder: $STOCKRF_DEVICE_DIR, X3 stand-in on port $PORT" >&2

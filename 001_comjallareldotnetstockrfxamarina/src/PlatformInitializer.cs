@@ -12,7 +12,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android
     {
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            // Each resolve of IFileService gets the Android FileService type.
+            // Each resolve of IFileInstallService gets the Android FileService type.
             containerRegistry.Register<IFileInstallService,
                     com.jallarel.dotnet.stockrf.xamarin.android.services.FileService>();
         }

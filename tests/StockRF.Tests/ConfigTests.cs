@@ -120,6 +120,37 @@ namespace StockRF.Tests
         }
 
         [Fact]
+        public void English_picked_at_login_translates_the_login_page_and_the_menu_and_french_picked_again_puts_them_back()
+        {
+            using (var device = new Device())
+            {
+                device.Start();
+                Assert.Contains("Button: Log in", device.Run("select", "Picker Langue", "2"));
+                device.Run("type", "LoginEntry", "JDOE");
+                Assert.Contains("Button: Log out", device.Run("type", "PasswordEntry", "jdoe"));
+
+                device.Run("tap", "Log out");
+                device.Terminal.Run("answer accept");
+                Assert.Contains("Button: Connexion", device.Run("select", "Picker Language", "1"));
+                device.Run("type", "LoginEntry", "JDOE");
+                Assert.Contains("Button: Déconnexion", device.Run("type", "PasswordEntry", "jdoe"));
+            }
+        }
+
+        [Fact]
+        public void Started_as_an_Android_10_device_the_app_reads_its_xml_file_from_the_media_store_and_logs_in()
+        {
+            using (var device = new Device())
+            {
+                File.WriteAllText(Path.Combine(device.Folder, "sdk_int"), "29");
+                Assert.StartsWith("content://", new FileAccessServiceAndroid().GetExternalPath());
+
+                Assert.Contains("Picker Serveur: X3 (http://127.0.0.1:" + device.Port + ")", device.Start());
+                Assert.Contains("(MenuPage)", device.Login("JDOE", "jdoe"));
+            }
+        }
+
+        [Fact]
         public void Managed_restrictions_come_first_at_start_and_are_saved_to_preferences()
         {
             using (var device = new Device())

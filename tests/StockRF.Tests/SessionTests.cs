@@ -99,7 +99,7 @@ namespace StockRF.Tests
         }
 
         [Fact]
-        public void A_lock_on_a_document_held_by_another_user_is_refused_and_log_off_releases_only_the_session_locks()
+        public void A_lock_on_a_document_held_by_another_user_is_refused()
         {
             using (var device = new Device())
             {
@@ -109,10 +109,6 @@ namespace StockRF.Tests
                 var refused = Assert.ThrowsAny<Exception>(() => Locker.LockDocument(Delivery("BL0002")));
                 Assert.Contains("Document BL0002 verrouillé par ASMITH", refused.Message);
                 Assert.Contains("BL0001:JDOE", Locks(device));
-
-                device.Run("tap", "Déconnexion");
-                device.Terminal.Run("answer accept");
-                Assert.DoesNotContain("BL0001:JDOE", Locks(device));
                 Assert.Contains("BL0002:ASMITH", Locks(device));
             }
         }

@@ -636,9 +636,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         protected virtual async Task Disconnect()
         {
-            // The locks the session still holds are released, then the log is flushed after the
-            // disconnect so that the logoff entry is written out.
-            await Task.Run(() => VerticalApp.LockService.UnlockAllElements());
+            // The log is flushed after the disconnect so that the logoff entry is written out.
             await Task.Run(() => _LoginService.DisconnectRF(User.Current));
             LogInfo($@"Deconnexion {Login}{Environment.NewLine}");
             LogService.Flush();

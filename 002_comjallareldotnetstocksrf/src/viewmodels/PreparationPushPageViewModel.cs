@@ -147,7 +147,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             IsNotFoundCommandEnabled = false;
             IsStockCommandEnabled = false;
 
-            // The empty check comes from the added rule rather than from the isNullAble setting.
+            // The empty check comes from the added rule, run on each change of the value (autoValidation).
             Scan = new ValidatableObject<string>(true);
             var isTextNotEmptyRule = new IsNotNullOrEmptyRule<string>();
             Scan.Validations.Add(isTextNotEmptyRule);

@@ -136,8 +136,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             _DoubleScanService = DoubleScanServiceFactory.New();
             _ItemService = ItemServiceFactory.New();
 
-            // Starts valid, so no error is shown before the first scan. The not-empty rule is
-            // applied only when Validate is called.
+            // Starts valid, so no error is shown before the first scan. With autoValidation the
+            // not-empty rule runs on each change of the value, and when Validate is called.
             Scan = new ValidatableObject<string>(true);
             IValidationRule<string> isNotNullOrEmptyRule = new IsNotNullOrEmptyRule<string>();
 

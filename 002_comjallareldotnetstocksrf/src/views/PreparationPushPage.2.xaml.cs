@@ -59,7 +59,7 @@ namespace com.jallarel.dotnet.stocksrf.views
             AddToGrid(headerGrid, sheetLayout, 0, 1);
 
             var lineLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
-            var customerLabel = CreateLabel(new Binding("PreparationSheetLine.BonPreparation.Client.NomAdressShort"), "LabelValueStyle", LayoutOptions.Start);
+            var customerLabel = CreateLabel(new Binding("PreparationSheetLine.BonPreparation.CustomerAddressShort"), "LabelValueStyle", LayoutOptions.Start);
             customerLabel.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
             customerLabel.LineBreakMode = LineBreakMode.NoWrap;
             customerLabel.MaxLines = 1;

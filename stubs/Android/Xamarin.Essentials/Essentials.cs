@@ -65,7 +65,18 @@ namespace Xamarin.Essentials
 
     public static class DeviceInfo
     {
-        /// <summary>Android 9 (API 28): FileAccessServiceAndroid then uses its plain-path implementation.</summary>
-        public static Version Version { get; } = new Version(9, 0);
+        static readonly string[] Versions = { "5.0", "5.1", "6.0", "7.0", "7.1", "8.0", "8.1", "9.0", "10.0", "11.0", "12.0", "12.1", "13.0", "14.0", "15.0" };
+
+        /// <summary>The Android version of the device's API level, the same setting as Build.VERSION.SdkInt (the file sdk_int
+        /// in the device folder; 28, Android 9, when absent): below 10, FileAccessServiceAndroid uses its plain-path implementation.</summary>
+        public static Version Version
+        {
+            get
+            {
+                var file = Path.Combine(DeviceFolder.Root, "sdk_int");
+                int api = File.Exists(file) ? int.Parse(File.ReadAllText(file).Trim()) : 28;
+                return Version.Parse(Versions[Math.Max(0, Math.Min(api - 21, Versions.Length - 1))]);
+            }
+        }
     }
 }
