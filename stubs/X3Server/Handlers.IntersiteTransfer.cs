@@ -110,7 +110,6 @@ namespace X3Server
             var lines = PalletStock(e1["XSITE"], scan);
             if (lines.Count == 0) return Refuse("Palette " + scan + " inconnue sur le site " + e1["XSITE"]);
             var header = Header(e1);
-            header["columns"] = Data["transactions"]["12 TRI"]["columns"].DeepClone(); // Header's merge appends arrays to the default columns
             header["XLIB1"] = scan;
             header["XLIB2"] = lines[0]["location"];
             return Transaction(header, lines.Select(StockRow));

@@ -141,8 +141,27 @@ namespace X3Server
             return Ok(fields);
         }
 
+        // Checks a line added to the list against the data: the list and the site, the item, the location of the site, the
+        // item's lot and sublot known on the site (a lot of the lot master with a site is known on that site only), the pallet
+        // (in the site's stock, an overpacking of the site, or an SSCC that the stand-in issued) and the status. An empty
+        // location, lot, sublot or pallet is not checked; the first mismatch is refused with its message.
         [In("XLISNUM,XFCY,XPALNUM,XCTRNUM,XITMREF,XLOC,XLOT,XSLO,XSERNUM,XSTA")]
-        static JObject XVALINFOS(JObject e1, JArray e2) => Ok();
+        static JObject XVALINFOS(JObject e1, JArray e2)
+        {
+            string site = (string)e1["XFCY"] ?? "", item = (string)e1["XITMREF"] ?? "", location = (string)e1["XLOC"] ?? "", lot = (string)e1["XLOT"] ?? "",
+                sublot = (string)e1["XSLO"] ?? "", pallet = (string)e1["XPALNUM"] ?? "", status = (string)e1["XSTA"] ?? "";
+            var lots = Data["lots"].Where(l => (string)l["item"] == item && (string)l["lot"] == lot && ((string)l["site"] ?? site) == site).ToList();
+            if (Site(site) == null) return Refuse("Site " + site + " inconnu");
+            if ((string)Inventory((string)e1["XLISNUM"])?["site"] != site) return Refuse("Liste " + e1["XLISNUM"] + " inconnue sur le site " + site);
+            if (Item(item) == null) return Refuse("Article " + item + " inconnu");
+            if (location != "" && !Data["locations"].Any(l => (string)l["site"] == site && (string)l["code"] == location)) return Refuse("Emplacement " + location + " inconnu sur le site " + site);
+            if (lot != "" && lots.Count == 0) return Refuse("Lot " + lot + " de l'article " + item + " inconnu sur le site " + site);
+            if (sublot != "" && !lots.Any(l => (string)l["sublot"] == sublot)) return Refuse("Sous-lot " + sublot + " du lot " + lot + " inconnu");
+            if (pallet != "" && !Data["stock"].Any(s => (string)s["site"] == site && (string)s["pallet"] == pallet) && (string)Overpacking(pallet)?["site"] != site && !Issued(pallet))
+                return Refuse("Palette " + pallet + " inconnue sur le site " + site);
+            if (!Data["statuses"].Any(x => (string)x["code"] == status)) return Refuse("Statut " + status + " inconnu");
+            return Ok();
+        }
 
         [In("XLOC,XSTOFCY,XITMREF,XQTY,XPCU,XTYP")]
         static JObject XCTLLOC(JObject e1, JArray e2) =>

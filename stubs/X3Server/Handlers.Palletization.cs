@@ -22,7 +22,6 @@ namespace X3Server
             if (rows.Count == 0) rows.Add(StockRow(null));
             foreach (var row in rows) { row["XCOLONNE1"] = "[F]XPP2"; row["XCOLONNE2"] = "[F]XPCKLIN"; }
             var header = Header(e1);
-            header["columns"] = Data["transactions"]["10 " + e1["XOPTION"]]["columns"].DeepClone(); // Header's merge appends arrays to the default columns
             header["XLIB1"] = scan;
             header["XLIB2"] = (string)overpacking?["packaging"] ?? "";
             return Transaction(header, rows);

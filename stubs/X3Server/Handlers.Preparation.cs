@@ -1,8 +1,9 @@
 // Stand-in of the ERP (X3) server for StockRF: the preparation handlers (menus 008 by scan / 009 by list, modes free, push
 // and cancellation: preparation locations, sheets and their lines, sheet locks, stock to pick, validation, pallets in
-// progress, cancellation of a prepared pallet), from data.json's key preparations ({ number, site, customer, customerName,
-// postalCode, city, delivery, shipDate, deliveryDate, preparer, comment, footer, state 1 to prepare / 2 in progress /
-// 3 prepared, pallet in progress, lines: [{ line, order, item, unit, quantity and prepared (in unit), location, lot, stock ids }] }).
+// progress, the pallet choice of an option with a pallet-number format, cancellation of a prepared pallet), from data.json's
+// key preparations ({ number, site, customer, customerName, postalCode, city, delivery, shipDate, deliveryDate, preparer,
+// comment, footer, state 1 to prepare / 2 in progress / 3 prepared, pallet in progress, lines: [{ line, order, item, unit,
+// quantity and prepared (in unit), location, lot, stock ids }] }) and the open overpackings (Handlers.Palletization.cs).
 // Prepared stock lines carry the sheet, its line and the location they came from (from).
 using System.Collections.Generic;
 using System.Linq;
@@ -72,7 +73,9 @@ namespace X3Server
             return Ok(fields);
         }
 
-        // The lines left to prepare; a prepared sheet is refused (the app then goes back to the list).
+        // The lines left to prepare; a prepared sheet is refused (the app then goes back to the list). The SSCC settings
+        // (XIMPDEBFIN, XTFDEBRPT, XTFRPTSSC, XTFFCTSSC: pallet-number format, which offers the pallet choice) are the
+        // option's, as in XTRANSACRF's header; XTF128 is the option's parameter.
         [In("XSITE,XPRHNUM,XROLE,XOPTION")]
         static JObject XSLIGBPRE(JObject e1, JArray e2)
         {
@@ -91,8 +94,10 @@ namespace X3Server
                 };
             }).ToList();
             var o = OptionParams(e1);
+            var h = Header(e1);
             return Ok(new { XLIGPRE = p["lines"].Count(l => ToPrepare(l) <= 0).ToString(), XLIGTOT = p["lines"].Count().ToString(), XTF = (string)e1["XOPTION"], XPARAMDET = "1",
-                XTF128 = (string)o?["XTF128"] ?? "1", XIMPDEBFIN = "0", XTFDEBRPT = "", XTFRPTSSC = "", XTFFCTSSC = "", XTFBTNDEBFIN = "1" },
+                XTF128 = (string)o?["XTF128"] ?? "1", XIMPDEBFIN = (string)h["XIMPDEBFIN"], XTFDEBRPT = (string)h["XTFDEBRPT"], XTFRPTSSC = (string)h["XTFRPTSSC"],
+                XTFFCTSSC = (string)h["XTFFCTSSC"], XTFBTNDEBFIN = "1" },
                 PrepGrid(LineColumns, rows, new JObject { ["XPRELIN"] = "0" }));
         }
 
@@ -147,7 +152,9 @@ namespace X3Server
         static JObject XTRANSACRF_3(JObject e1) => XTRANSACRF_2(e1);
 
         // Moves each E2 stock line (XQTYENT in XPCUDES) to XEMPDEST on pallet XSSCCDEST and adds it to the line's prepared
-        // quantity. Refused (code 1) when a quantity exceeds the stock; code 99 tells that the sheet is now prepared.
+        // quantity. With a chosen pallet XPALNUM (overpacking, recorded open for the sheet if new), XSSCCDEST goes onto it,
+        // or the stock itself without XSSCCDEST. Refused (code 1) when a quantity exceeds the stock; code 99 tells that the
+        // sheet is now prepared.
         [In("XUSER,XSITE,XZONE,XPRHNUM,XPRELIN,XEMPDEST,XSSCCDEST,XCONTEX,XIMPRIME,XTRANSACRF,XPALNUM", "XSTOCOU,XQTYENT,XPCU,XPCUDES")]
         static JObject XSVALPREP(JObject e1, JArray e2)
         {
@@ -171,10 +178,19 @@ namespace X3Server
                 }
                 moved["from"] = moved["location"];
                 moved["location"] = e1["XEMPDEST"];
-                moved["pallet"] = e1["XSSCCDEST"] ?? "";
+                moved["pallet"] = string.IsNullOrEmpty((string)e1["XSSCCDEST"]) ? (string)e1["XPALNUM"] ?? "" : e1["XSSCCDEST"];
                 moved["sheet"] = p["number"];
                 moved["line"] = line["line"];
                 line["prepared"] = Num(Dec(line["prepared"]) + qty / Coef((string)line["item"], (string)line["unit"]));
+            }
+            string chosen = (string)e1["XPALNUM"] ?? "", sscc = (string)e1["XSSCCDEST"] ?? "";
+            if (chosen != "")
+            {
+                var overpacking = Overpacking(chosen);
+                if (overpacking == null)
+                    ((JArray)Data["overpackings"]).Add(overpacking = new JObject { ["sscc"] = chosen, ["site"] = e1["XSITE"], ["packaging"] = "", ["state"] = "open", ["document"] = p["number"], ["content"] = new JArray() });
+                if (sscc != "" && sscc != chosen && !overpacking["content"].Any(c => (string)c["sscc"] == sscc))
+                    ((JArray)overpacking["content"]).Add(new JObject { ["sscc"] = sscc, ["packaging"] = "" });
             }
             p["state"] = p["lines"].All(l => ToPrepare(l) <= 0) ? "3" : "2";
             return (string)p["state"] == "3" ? new JObject { ["S1"] = new JObject { ["XCODRET"] = "99", ["XMESRET"] = "Bon de préparation " + p["number"] + " entièrement préparé" } } : Ok();
@@ -236,7 +252,8 @@ namespace X3Server
                 XPOSCOD = (string)p["postalCode"], XCTY = (string)p["city"], XLOCPRO = (string)stock[0]["from"] }, sheets.Select(s => new { XLISPRH = s }));
         }
 
-        // Cancels a prepared pallet: its stock goes to XEMPDES (or back where it came from) and leaves the sheet's prepared quantities.
+        // Cancels a prepared pallet: its stock goes to XEMPDES (or back where it came from) without the pallet, and leaves the
+        // sheet's prepared quantities; the sheet no longer has it in progress, nor an overpacking in its content.
         [In("XUSER,XFCY,XPALNUM,XEMPDES,XTF128")]
         static JObject XANUPALPRE(JObject e1, JArray e2)
         {
@@ -249,9 +266,36 @@ namespace X3Server
                 line["prepared"] = Num(Dec(line["prepared"]) - Dec(s["quantity"]) / Coef((string)line["item"], (string)line["unit"]));
                 p["state"] = p["lines"].Any(l => Dec(l["prepared"]) > 0) ? "2" : "1";
                 s["location"] = string.IsNullOrEmpty((string)e1["XEMPDES"]) ? s["from"] : e1["XEMPDES"];
+                s["pallet"] = "";
                 s.Remove("sheet"); s.Remove("line"); s.Remove("from");
+                if ((string)p["pallet"] == (string)e1["XPALNUM"]) p["pallet"] = "";
             }
+            foreach (var c in Data["overpackings"].SelectMany(o => o["content"]).Where(c => (string)c["sscc"] == (string)e1["XPALNUM"]).ToList()) c.Remove();
             return Ok();
+        }
+
+        // The open overpackings in progress for the sheet line's context: recorded for the sheet, its delivery or the
+        // line's order, or holding stock prepared for a sheet of the customer; one row per sub-pallet (one without XPP2
+        // for an overpacking that holds none).
+        [In("XTRANSAC,XPREPA,XPRHNUM,XSDHNUM,XBPC,XSOHNUM,XFOR")]
+        static JObject XSSCCSCRIT(JObject e1, JArray e2)
+        {
+            var documents = new[] { (string)e1["XPRHNUM"], (string)e1["XSDHNUM"], (string)e1["XSOHNUM"] }.Where(d => !string.IsNullOrEmpty(d)).ToList();
+            var customerPallets = Data["stock"].Where(s => s["sheet"] != null && Data["preparations"].Any(p => (string)p["number"] == (string)s["sheet"]
+                && (string)p["customer"] == (string)e1["XBPC"])).Select(s => (string)s["pallet"]).Where(x => x != "").ToList();
+            var rows = Data["overpackings"].Where(o => (string)o["state"] == "open" && (documents.Contains((string)o["document"])
+                    || customerPallets.Contains((string)o["sscc"]) || o["content"].Any(c => customerPallets.Contains((string)c["sscc"]))))
+                .SelectMany(o => (o["content"].Any() ? o["content"] : new JArray(new JObject { ["sscc"] = "", ["packaging"] = "" }))
+                    .Select(c => new { XPP1 = (string)o["sscc"], XPACK = (string)o["packaging"], XPP2 = (string)c["sscc"], XPACKLIN = (string)c["packaging"] }));
+            return Ok(null, rows);
+        }
+
+        // Whether the SSCC scanned as a new pallet is already used: a pallet of the stock or an overpacking.
+        [In("XPP1")]
+        static JObject XSSCCTLSTK(JObject e1, JArray e2)
+        {
+            string sscc = (string)e1["XPP1"] ?? "";
+            return Ok(new { XERR = sscc != "" && (Data["stock"].Any(s => (string)s["pallet"] == sscc) || Overpacking(sscc) != null) ? "2" : "1" });
         }
     }
 }

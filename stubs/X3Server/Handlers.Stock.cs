@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace X3Server
@@ -33,7 +34,7 @@ namespace X3Server
         static JObject XVISUSTK(JObject e1, JArray e2)
         {
             var header = Header(e1);
-            header["columns"] = new JArray(header["columns"].Where(c => c.Count() > 2));
+            header["columns"] = new JArray(header["columns"].Where(c => c.Count() > 2 && ((string)c[2]).StartsWith("X"))); // stock fields only: this grid binds no formula
             return Transaction(header, StockLines((string)e1["XSITE"], (string)e1["XITMREF"]).Select(StockRow));
         }
 
@@ -89,18 +90,27 @@ namespace X3Server
             var counter = Data["sscc"];
             int next = int.Parse((string)counter["next"]);
             counter["next"] = (next + 1).ToString();
-            string digits = ((string)counter["prefix"]).PadRight(8, '0') + next.ToString("D9");
+            return Sscc(next);
+        }
+
+        static string Sscc(int number)
+        {
+            string digits = ((string)Data["sscc"]["prefix"]).PadRight(8, '0') + number.ToString("D9");
             int sum = digits.Reverse().Select((d, i) => (d - '0') * (i % 2 == 0 ? 3 : 1)).Sum();
             return digits + (10 - sum % 10) % 10;
         }
 
+        // Whether the SSCC is one that NewSscc issued.
+        static bool Issued(string sscc) => Enumerable.Range(1, int.Parse((string)Data["sscc"]["next"]) - 1).Any(n => Sscc(n) == sscc);
+
         // The H-TR fields of transactions."default", overridden by transactions."<role> <option>"; XTF defaults to the option.
-        // "columns" ([title, width, R-STK field shown]) is the grid layout that Transaction consumes.
+        // "columns" ([title, width, R-STK field shown or formula]) is the grid layout that Transaction consumes; an option's
+        // own "columns" replace the default ones.
         static JObject Header(JObject e1)
         {
             var header = (JObject)Data["transactions"]["default"].DeepClone();
             header["XTF"] = header["XTFLIB"] = e1["XOPTION"];
-            header.Merge(Data["transactions"][e1["XROLE"] + " " + e1["XOPTION"]] ?? new JObject());
+            header.Merge(Data["transactions"][e1["XROLE"] + " " + e1["XOPTION"]] ?? new JObject(), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
             return header;
         }
 
@@ -145,7 +155,8 @@ namespace X3Server
 
         // The reply: the header fields (S1) and the rows as a GRID (S2), laid out by the header's "columns": row i carries
         // the title and width of column i (header-only rows are added while columns outnumber rows), and XCOLONNEn the
-        // row's field of the n-th column that names one (a row that already has XCOLONNEn keeps it, e.g. formulas of row 0).
+        // row's field of the n-th column that names one, or the column's formula when it names no field (X...): the app
+        // binds it itself, e.g. QTE_PREV to the picked quantity (a row that already has XCOLONNEn keeps it, e.g. formulas of row 0).
         static JObject Transaction(JObject header, IEnumerable<JObject> rows)
         {
             var columns = (JArray)header["columns"];
@@ -158,7 +169,8 @@ namespace X3Server
                 list[i]["XLIBELLES"] = i < columns.Count ? columns[i][0] : "";
                 list[i]["XLARGEURS"] = i < columns.Count ? columns[i][1] : "0";
                 for (int n = 1; n <= 10; n++)
-                    if (list[i]["XCOLONNE" + n] == null) list[i]["XCOLONNE" + n] = n <= shown.Count && list[i]["XSTOCOU"].ToString() != "0" ? list[i][shown[n - 1]] : "";
+                    if (list[i]["XCOLONNE" + n] == null)
+                        list[i]["XCOLONNE" + n] = n <= shown.Count && list[i]["XSTOCOU"].ToString() != "0" ? shown[n - 1].StartsWith("X") ? list[i][shown[n - 1]] : shown[n - 1] : "";
             }
             return Ok(header, list);
         }

@@ -83,7 +83,6 @@ namespace X3Server
             var lines = Data["stock"].Cast<JObject>().Where(s => (string)s["site"] == site && (string)s["pallet"] == scan).ToList();
             if (lines.Count == 0) return Refuse("Palette " + scan + " inconnue sur le site " + site);
             var header = Header(e1);
-            header["columns"] = Data["transactions"]["11 CAM"]["columns"].DeepClone(); // Header's merge appends arrays to the default columns
             header["XLIB1"] = scan;
             header["XLIB2"] = lines[0]["location"];
             return Transaction(header, lines.Select(StockRow));

@@ -114,5 +114,25 @@ namespace StockRF.Tests
                 Assert.Equal(new[] { "3", "376123450000000016", "L2401", "2" }, new[] { (string)added["line"], (string)added["pallet"], (string)added["lot"], (string)added["counted"]["C0"] });
             }
         }
+
+        [Fact]
+        public void An_added_line_with_a_lot_unknown_on_the_site_is_refused_by_the_server()
+        {
+            using (var device = new Device())
+            {
+                OpenList(device, "A02");
+                device.Run("tap", "ButtonAdd");
+                device.Run("type", "ItemEntry", "ART001");
+                device.Run("type", "PalletEntry", "376123450000000016");
+                device.Terminal.Run("type " + (device.Terminal.Find("Statut") + 1) + " A");
+                device.Run("type", "BatchEntry", "L2403"); // a lot of the item, known on FR012 only
+                device.Run("type", "QuantityEntry", "2");
+                Assert.Contains("Alert: Erreur - Lot L2403 de l'article ART001 inconnu sur le site FR011", device.Run("tap", "OkButtonStyle"));
+                device.Terminal.Run("answer accept");
+
+                Assert.Contains("run XVALINFOS", device.ServerLog);
+                Assert.DoesNotContain(device.Data()["inventories"].First(i => (string)i["list"] == "LIS001")["lines"], l => (string)l["lot"] == "L2403");
+            }
+        }
     }
 }

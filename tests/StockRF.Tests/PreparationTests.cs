@@ -107,8 +107,39 @@ namespace StockRF.Tests
                 var data = device.Data();
                 Assert.Equal("1", (string)Sheet(data, "PRP0002")["state"]);
                 Assert.Equal("0", (string)Sheet(data, "PRP0002")["lines"][0]["prepared"]);
-                var back = data["stock"].Cast<JObject>().Single(s => (string)s["pallet"] == "376123450000000030");
-                Assert.Equal("A01 12 ", back["location"] + " " + back["quantity"] + " " + back["sheet"]);
+                Assert.Equal("", (string)Sheet(data, "PRP0002")["pallet"]);
+                Assert.DoesNotContain(data["stock"], s => (string)s["pallet"] == "376123450000000030");
+                var back = data["stock"].Cast<JObject>().Single(s => (string)s["item"] == "ART002" && (string)s["location"] == "A01");
+                Assert.Equal("12  ", back["quantity"] + " " + back["pallet"] + " " + back["sheet"]);
+            }
+        }
+
+        [Fact]
+        public void With_a_pallet_number_format_the_line_is_prepared_onto_a_pallet_in_progress_chosen_for_the_sheet()
+        {
+            using (var device = new Device())
+            {
+                Open(device, "Préparation par liste", "Préparation liste libre");
+                device.Run("tap", "DetailButtonStyle");
+                string detail = device.Run("type", "ScanEntry", "ART001");
+                Assert.Contains("(PreparationDetailPage)", detail);
+                Assert.Contains("(Article | Emplacement | Lot | Sous-lot | Statut | Quantité | Unité | Prélevé)", detail);
+                Assert.Contains("ART001 | A01 | L2401 |  | A | 200 | UN | 2 CAR", detail);
+
+                string pallets = device.Run("tap", "CreatePalletButtonStyle");
+                Assert.Contains("(PreparationPalletizationPage)", pallets);
+                Assert.Contains("1 rows (Palette | Conditionnement)\n    1. 376123450000009019 | PAL100", pallets);
+                device.Run("type", "ScanEntry", "376123450000000016");
+                Assert.Contains("Palette déjà utilisée", device.Run("tap", "OkButtonStyle"));
+                device.Terminal.Run("answer accept");
+                device.Run("select", "MainDataGrid", "1");
+                Assert.Contains("(PreparationDetailPage)", device.Run("tap", "OkButtonStyle"));
+                Assert.Contains("1/2", device.Run("type", "ScanEntry", "PREP1"));
+
+                var data = device.Data();
+                var prepared = data["stock"].Cast<JObject>().Single(s => (string)s["sheet"] == "PRP0001");
+                Assert.Equal("PREP1 376123450000009019 200", prepared["location"] + " " + prepared["pallet"] + " " + prepared["quantity"]);
+                Assert.Equal("2", (string)Sheet(data, "PRP0001")["lines"][0]["prepared"]);
             }
         }
 
