@@ -18,11 +18,7 @@ namespace StockRF.Device
             return folder;
         }
 
-        public static string Read(string name, string otherwise)
-        {
-            var file = System.IO.Path.Combine(StockRF.AndroidStandIn.DeviceFolder.Root, name);
-            return File.Exists(file) ? File.ReadAllText(file).Trim() : otherwise;
-        }
+        public static string Read(string name, string otherwise) => StockRF.AndroidStandIn.DeviceFolder.Read(name, otherwise);
     }
 
     /// <summary>The main thread: work posted from anywhere runs on the thread that runs the loop.</summary>

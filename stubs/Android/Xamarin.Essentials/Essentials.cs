@@ -18,6 +18,13 @@ namespace StockRF.AndroidStandIn
             Directory.CreateDirectory(path);
             return path;
         }
+
+        /// <summary>A device setting: the trimmed text of the file of that name in the device folder, else otherwise.</summary>
+        public static string Read(string name, string otherwise)
+        {
+            var file = Path.Combine(Root, name);
+            return File.Exists(file) ? File.ReadAllText(file).Trim() : otherwise;
+        }
     }
 }
 
@@ -73,8 +80,7 @@ namespace Xamarin.Essentials
         {
             get
             {
-                var file = Path.Combine(DeviceFolder.Root, "sdk_int");
-                int api = File.Exists(file) ? int.Parse(File.ReadAllText(file).Trim()) : 28;
+                int api = int.Parse(DeviceFolder.Read("sdk_int", "28"));
                 return Version.Parse(Versions[Math.Max(0, Math.Min(api - 21, Versions.Length - 1))]);
             }
         }
