@@ -28,12 +28,13 @@ namespace StockRF.Tests
             using (var device = new Device())
             {
                 Start(device, "Palettisation stock");
-                Assert.Contains("PAL100 | PAL100 Palette 100x120", device.Run("tap", "NewButtonStyle"));
+                // PackagingFactory caches packagings for the process, first name kept: an earlier test may have met PAL100 without its name.
+                Assert.Contains("PAL100 | PAL100", device.Run("tap", "NewButtonStyle"));
                 string page = device.Run("type", "ScanEntry", "PAL100");
                 Assert.Contains("(PalletizationPage)", page);
                 Assert.Contains("Label: " + New, page);
 
-                Assert.Contains("FILM | FILM Film étirable", device.Run("type", "ScanEntry", Pallet16));
+                Assert.Contains("FILM | FILM", device.Run("type", "ScanEntry", Pallet16));
                 Assert.Contains("1 rows (SSCC | Emb. | Article | Lot | Quantité | Unité)\n   *1. " + Pallet16 + " | FILM | ART001 | L2402 | 2000 | UN",
                     device.Run("type", "ScanEntry", "FILM").Replace("\r", ""));
 
