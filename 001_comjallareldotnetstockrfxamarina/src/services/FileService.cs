@@ -32,6 +32,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
         {
             Context context = Android.App.Application.Context;
             Intent intent = new Intent(Android.Content.Intent.ActionUninstallPackage);
+            intent.AddFlags(Android.Content.ActivityFlags.NewTask);
             intent.SetData(Android.Net.Uri.Parse("package:" + AppInfo.PackageName));
             context.StartActivity(intent);
         }
@@ -44,7 +45,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
             {
                 // The filename is wrapped in single quotes and each embedded quote becomes '\'' so
                 // the shell passed to su sees the whole path as one argument, including spaces.
-                string command = "adb install -r '" + filename.Replace("'", "'\\''") + "'";
+                string command = "pm install -r '" + filename.Replace("'", "'\\''") + "'";
 
                 // WaitFor blocks the calling thread until the root shell exits; its exit code is
                 // not checked, so a failed install goes unreported.
