@@ -46,15 +46,15 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.webservices
     /// <returns>contenu du résultat</returns>
     public CServiceAdxResult getUsersColumnIndex( string aUserKey, int columnIndex, int aListSize )
     {
-      // Earlier keys are sent empty; the last one carries the user key, numbered columnIndex but
-      // stored at slot 3 rather than at columnIndex - 1.
+      // Earlier keys are sent empty; the last one carries the user key, numbered columnIndex and
+      // stored at slot columnIndex - 1.
       CServiceAdxKeys pKeys = new CServiceAdxKeys( columnIndex );
       // With columnIndex 0 the loop does not run and no key is set.
       for( int i = 0; i < columnIndex; i++ )
       {
         if( i == columnIndex - 1 )
         {
-          pKeys.set( 3, columnIndex.ToString(), aUserKey );
+          pKeys.set( i, columnIndex.ToString(), aUserKey );
         }
         else
         {
