@@ -43,8 +43,8 @@ namespace com.jallarel.dotnet.stocksrf {
                 Syncfusion.Licensing.SyncfusionLicenseProvider.RegisterLicense("<syncfusion-license-key>");
                 // Json parsers for the web services
                 WebServiceManager.SetWebServiceParser(WebServiceManager.FlowTypes.Json, new SubProgSimpleParamsParserJson(), new SubProgSimpleResultParserJson());
-                // Wait for status to be checked
-                VerticalApp.CheckStatus().GetAwaiter().GetResult();
+                // Start status check without blocking the UI thread
+                VerticalApp.CheckStatus();
 
                 // Default language
                 Config.SelectedLanguage = new LanguageConfig("fr-FR");
@@ -87,8 +87,8 @@ namespace com.jallarel.dotnet.stocksrf {
         public static void StaticOnInitialized() {
             try {
                 WebServiceManager.SetWebServiceParser(WebServiceManager.FlowTypes.Json, new SubProgSimpleParamsParserJson(), new SubProgSimpleResultParserJson());
-                // Wait for status to be checked
-                VerticalApp.CheckStatus().GetAwaiter().GetResult();
+                // Start status check without blocking the UI thread
+                VerticalApp.CheckStatus();
 
                 // Default language
                 Config.SelectedLanguage = new LanguageConfig("fr-FR");
