@@ -41,8 +41,8 @@ namespace com.jallarel.dotnet.stockrf.webservices {
                 rawParam.Append("<FLD NAME='" + SecurityElement.Escape(field.Key) + "'>" + SecurityElement.Escape(field.Value) + "</FLD>");
             }
 
-			// Table is also an entry of Tables, so that table is written twice: once here and
-			// again in the loop below.
+			// Table is also an entry of Tables, so that table is written here and skipped in
+			// the loop below.
 			if (simpleParameter.Table!=null) 
 			{
 				rawParam.Append("<TAB DIM='" + simpleParameter.Table.Dim.ToString() + "' ID='"+ SecurityElement.Escape(simpleParameter.Table.ID) +"' SIZE='" + simpleParameter.Table.Size.ToString() + "' >");
@@ -67,6 +67,10 @@ namespace com.jallarel.dotnet.stockrf.webservices {
 
 		    foreach (var table in simpleParameter.Tables)
             {
+                if (ReferenceEquals(table.Value, simpleParameter.Table))
+                {
+                    continue;
+                }
                 rawParam.Append("<TAB DIM='" + table.Value.Dim.ToString() + "' ID='" + SecurityElement.Escape(table.Value.ID) + "' SIZE='" + table.Value.Size.ToString() + "' >");
                 int lineCpt = 1;
                 foreach (X3TableLine theTableLine in table.Value.Lines)
