@@ -84,6 +84,23 @@ namespace StockRF.Tests
         }
 
         [Fact]
+        public void An_access_url_typed_without_its_scheme_logs_in_over_http()
+        {
+            using (var device = new Device())
+            {
+                OpenConfig(device);
+                device.Run("tap", "ButtonEditAccessList");
+                device.Terminal.Run("tap " + (device.Terminal.Find("Label: X3") - 1));
+                device.Run("type", "UrlEntry", "127.0.0.1:" + device.Port);
+                device.Run("tap", "SaveButtonStyle");
+                device.Run("tap", "EndButtonStyle");
+                device.Run("tap", "SaveButtonStyle");
+
+                Assert.Contains("(MenuPage)", device.Login("JDOE", "jdoe"));
+            }
+        }
+
+        [Fact]
         public void Languages_are_added_and_deleted_and_the_login_picker_lists_them()
         {
             using (var device = new Device())

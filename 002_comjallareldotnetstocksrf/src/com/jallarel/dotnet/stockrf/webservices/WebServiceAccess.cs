@@ -44,7 +44,6 @@ namespace com.jallarel.dotnet.stockrf.webservices
 			string pPassword)
 			: this(pUrl, pAlias)
 		{
-			this.m_Url = pUrl;
 			this.m_Alias = pAlias;
 		    this.m_PoolId = pPoolId;
 			this.m_Login = pLogin;
