@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using System.Threading.Tasks;
 using com.jallarel.dotnet.stockrf.webservices;
 using com.jallarel.dotnet.stocksrf.dialogs.viewmodels;
@@ -86,14 +88,21 @@ namespace com.jallarel.dotnet.stocksrf.dialogs
 			var tcs = new TaskCompletionSource<bool>();
 			Task.Factory.StartNew(()=>
 			{
-				DialogParameters parameters = SetTitleAndMessageParameters(title, message);
-
-				dialogService.ShowDialog(QuestionDialogName, parameters, (result) =>
+				try
 				{
-					// SetResult throws if this callback runs a second time for the same task.
-					tcs.SetResult(result.Parameters.GetValue<bool>(ResultConfirmedKey));
-				});
-			});
+					DialogParameters parameters = SetTitleAndMessageParameters(title, message);
+
+					dialogService.ShowDialog(QuestionDialogName, parameters, (result) =>
+					{
+						// SetResult throws if this callback runs a second time for the same task.
+						tcs.SetResult(result.Parameters.GetValue<bool>(ResultConfirmedKey));
+					});
+				}
+				catch (Exception ex)
+				{
+					tcs.TrySetException(ex);
+				}
+			}, CancellationToken.None, TaskCreationOptions.None, CallerScheduler());
 
 			return tcs.Task;
 
@@ -113,13 +122,20 @@ namespace com.jallarel.dotnet.stocksrf.dialogs
 			var tcs = new TaskCompletionSource<DialogViewModel.Results>();
 			Task.Factory.StartNew(()=>
 			{
-				DialogParameters parameters = SetTitleAndMessageParameters(title, message);
-
-				dialogService.ShowDialog(QuestionDialogName, parameters, (result) =>
+				try
 				{
-					tcs.SetResult(result.Parameters.GetValue<DialogViewModel.Results>(ResultResultKey));
-				});
-			});
+					DialogParameters parameters = SetTitleAndMessageParameters(title, message);
+
+					dialogService.ShowDialog(QuestionDialogName, parameters, (result) =>
+					{
+						tcs.SetResult(result.Parameters.GetValue<DialogViewModel.Results>(ResultResultKey));
+					});
+				}
+				catch (Exception ex)
+				{
+					tcs.TrySetException(ex);
+				}
+			}, CancellationToken.None, TaskCreationOptions.None, CallerScheduler());
 
 			return tcs.Task;
 		}
@@ -129,14 +145,21 @@ namespace com.jallarel.dotnet.stocksrf.dialogs
 			var tcs = new TaskCompletionSource<bool>();
 			Task.Factory.StartNew(()=>
 			{
-				DialogParameters parameters = SetTitleAndMessageParameters("titre", message);
-
-				dialogService.ShowDialog(QuestionDialogName, parameters, (result) =>
+				try
 				{
-					tcs.SetResult(result.Parameters.GetValue<bool>(ResultConfirmedKey));
-				});
+					DialogParameters parameters = SetTitleAndMessageParameters("titre", message);
 
-			});
+					dialogService.ShowDialog(QuestionDialogName, parameters, (result) =>
+					{
+						tcs.SetResult(result.Parameters.GetValue<bool>(ResultConfirmedKey));
+					});
+				}
+				catch (Exception ex)
+				{
+					tcs.TrySetException(ex);
+				}
+
+			}, CancellationToken.None, TaskCreationOptions.None, CallerScheduler());
 
 
 			return tcs.Task;
@@ -145,6 +168,13 @@ namespace com.jallarel.dotnet.stocksrf.dialogs
 		public static Task<DialogViewModel.Results> AskYesOrNoAsync(this IDialogService dialogService, string message)
 		{
 			return AskYesOrNoAsync(dialogService, translations.Common.ResourceManager.GetString("Question", Config.SelectedLanguage), message);
+		}
+
+		private static TaskScheduler CallerScheduler()
+		{
+			return SynchronizationContext.Current != null
+				? TaskScheduler.FromCurrentSynchronizationContext()
+				: TaskScheduler.Default;
 		}
 
 		/// <summary>
