@@ -215,21 +215,20 @@ namespace com.jallarel.dotnet.stocksrf.models
         }
 
         /// <summary>
-        /// Always returns 1 whatever the argument, including itself or null, so sorting with this
-        /// default gives no meaningful order; subclasses override it.
+        /// Orders rows by line number, with null sorting first; subclasses override it.
         /// </summary>
         public virtual int CompareTo(ElementTransactionRF pOther)
         {
-            return 1;
+            return pOther == null ? 1 : LineNumber.CompareTo(pOther.LineNumber);
         }
 
         /// <summary>
-        /// Always false, even for the same instance; list lookups by equality never match unless a
+        /// True only for the same instance; list lookups by equality match that instance unless a
         /// subclass overrides this.
         /// </summary>
         public virtual bool Equals(ElementTransactionRF pOther)
         {
-            return false;
+            return ReferenceEquals(this, pOther);
         }
 
         /// <summary>
