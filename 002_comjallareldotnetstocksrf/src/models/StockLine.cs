@@ -334,10 +334,10 @@ namespace com.jallarel.dotnet.stocksrf.models
             this.m_QuantiteAllouee = pQuantiteAllouee;
 
             // Aligns the batch item with the given item so that both sides agree. If the batch has
-            // no item, Equals throws.
+            // no item, it is given the line's item.
             if (m_Article != null && m_Lot != null)
             {
-                if (m_Lot.Article.Equals(pArticle) == false)
+                if (m_Lot.Article == null || m_Lot.Article.Equals(pArticle) == false)
                 {
                     m_Lot.Article = m_Article;
                 }
