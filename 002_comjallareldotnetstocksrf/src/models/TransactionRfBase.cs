@@ -299,9 +299,9 @@ namespace com.jallarel.dotnet.stocksrf.models
         public static ModesSurConditionnement GetModesSurConditionnementFromInt(int mode)
         {
             switch (mode) { 
-                case 1: return ModesSurConditionnement.Annulation;
-                case 2: return ModesSurConditionnement.SurConditionnement;
-                default: return ModesSurConditionnement.Annulation ;
+                case 1: return ModesSurConditionnement.SurConditionnement;
+                case 2: return ModesSurConditionnement.Annulation;
+                default: return ModesSurConditionnement.SurConditionnement ;
             }
         }
 
