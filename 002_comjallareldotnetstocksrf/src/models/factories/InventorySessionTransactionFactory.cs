@@ -175,18 +175,21 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
 			List<int> colonnesLargeur = new List<int>();
 			List<ElementTransactionRF> elements = new List<ElementTransactionRF>();
 			int numeroLigne = 0;
-			// The first table line also supplies the column header texts. An empty table fails at
-			// the index before the null check below runs.
+			// The first table line also supplies the column header texts. A missing or empty table
+			// leaves the header list empty.
 			X3Table table = webService.GetTable();
 			List<string> entetesColonnes = new List<string>();
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE1"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE2"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE3"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE4"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE5"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE6"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE7"));
-			entetesColonnes.Add(table.Lines[0].Get("XCOLONNE8"));
+			if (table != null && table.Lines.Count > 0)
+			{
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE1"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE2"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE3"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE4"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE5"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE6"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE7"));
+				entetesColonnes.Add(table.Lines[0].Get("XCOLONNE8"));
+			}
 			if (table != null)
 			{
 				foreach (X3TableLine x3TableLine in table.Lines)
