@@ -205,10 +205,9 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
 
             //On récupère les entêtes de colonnes présentes
             List<String> enteteForMCT = new List<string>();
-            // The first row's column values are read as headers, which assumes the table has at
-            // least one line; an empty Lines collection throws here. The collected list is not
-            // used further on.
-            if (table != null)
+            // The first row's column values are read as headers when the table has at least one
+            // line. The collected list is not used further on.
+            if (table != null && table.Lines.Count > 0)
             {
                 enteteForMCT.Add(table.Lines[0].Get("XCOLONNE1"));
                 enteteForMCT.Add(table.Lines[0].Get("XCOLONNE2"));
