@@ -169,9 +169,9 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             List<ElementTransactionRF> lTransacParams = new List<ElementTransactionRF>();
             X3Table table = ws.GetTable();
             List<string> colTitresFormula = new List<string>();
-            // Column title formulas come from the first row only, so an empty Lines collection
-            // would throw here rather than give an empty list.
-            if (table != null)
+            // Column title formulas come from the first row only; an empty Lines collection
+            // gives an empty list.
+            if (table != null && table.Lines.Count > 0)
             {
                 colTitresFormula.Add(table.Lines[0].Get("XCOLONNE1"));
                 colTitresFormula.Add(table.Lines[0].Get("XCOLONNE2"));
