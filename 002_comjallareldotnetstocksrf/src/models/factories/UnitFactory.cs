@@ -142,9 +142,9 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                 return m_Units;
             }
 
-            // The empty dictionary is assigned before the call, so if the web service fails later
-            // calls get an empty list and never retry.
-            m_Units = new Dictionary<string, Unit>();
+            // The list is built locally and only kept once fully loaded, so if the web service
+            // fails later calls retry.
+            var units = new Dictionary<string, Unit>();
             var parameters = new SubProgSimpleParams();
 
             var wws = new WebService("XUNITS", parameters);
@@ -160,13 +160,15 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                     // CreateNew on the current factory applies.
                     Unit tmpUnit = m_CurrentFactory.CreateNew(line.Get("XUNIT"), line.Get("XUNITDES"), line.GetInt32("XTYPE"),
                                                               line.GetInt32("XTYPCOND"), line.GetInt32("XNBDECIM"));
-                    // A duplicate unit code from the server throws ArgumentException and leaves
-                    // the list partly filled.
-                    m_Units.Add(tmpUnit.Code, tmpUnit);
+                    // A duplicate unit code from the server throws ArgumentException and nothing
+                    // is kept.
+                    units.Add(tmpUnit.Code, tmpUnit);
                 }
+
+                m_Units = units;
             }
 
-            return m_Units;
+            return units;
         }
     }
 }
