@@ -473,11 +473,11 @@ namespace com.jallarel.dotnet.stocksrf.services
 				{
 					if (transferablePallets.ContainsKey(codePalette))
 					{
-						transferablePallets[codePalette] += quantiteATraiterOuDisponible;
+						transferablePallets[codePalette] += quantiteATraiterOuDisponibleUniteStock;
 					}
 					else
 					{
-						transferablePallets.Add(codePalette, quantiteATraiterOuDisponible);
+						transferablePallets.Add(codePalette, quantiteATraiterOuDisponibleUniteStock);
 					}
 				}
 				else
