@@ -312,8 +312,9 @@ namespace com.jallarel.dotnet.stocksrf.services
             WebService wsPalletizationControlDestination = new WebService("XCTLCDTLOC", param);
             VerticalApp.WebServiceServerManager.Execute(wsPalletizationControlDestination);
             // A destination is kept only when the remote function returns a non-empty value.
-            // Values from an earlier scan are not cleared, so an older destination can make this
-            // return true.
+            // Values from an earlier scan are cleared first, so only this scan decides the result.
+            DestinationLocation = null;
+            DestinationOverpacking = null;
             if (!String.IsNullOrEmpty(wsPalletizationControlDestination.GetField("XLOCDES")))
             {
                 DestinationLocation = LocationFactory.New(wsPalletizationControlDestination.GetField("XLOCDES"));
