@@ -588,7 +588,7 @@ namespace com.jallarel.dotnet.stocksrf.services
             {
                 var palletCode = line.StockLine.Palette.Code;
                 // Pallet totals add the picked quantity, or the available one when nothing was
-                // picked, in the line's own unit; lines over availability get an error and are
+                // picked, in the stock unit; lines over availability get an error and are
                 // left out.
                 var pickedQuantity = line.GetPickedQuantityOrDisponibleQuantity();
                 var pickedQuantityInStockUnit = line.GetPickedQuantityOrDisponibleQuantityInStockUnit();
@@ -596,11 +596,11 @@ namespace com.jallarel.dotnet.stocksrf.services
                 {
                     if (transferablePallets.ContainsKey(palletCode))
                     {
-                        transferablePallets[palletCode] += pickedQuantity;
+                        transferablePallets[palletCode] += pickedQuantityInStockUnit;
                     }
                     else
                     {
-                        transferablePallets.Add(palletCode, pickedQuantity);
+                        transferablePallets.Add(palletCode, pickedQuantityInStockUnit);
                     }
                 }
                 else
@@ -750,7 +750,7 @@ namespace com.jallarel.dotnet.stocksrf.services
                     // Prepared quantity is expressed in the sheet line's unit. Picking example: 3
                     // picked of coefficient 4 on a line of coefficient 12 gives 1.
                     pickedQuantity = this.IsPicking ? (pickedStockLine.PickedQuantity * pickedStockLine.PickedUnit.Coefficient) / preparationSheetLine.CoeffConditionnementStock : pickedStockLine.StockLine.QuantiteConditionnement * pickedStockLine.StockLine.CoeffConditionnementStock / preparationSheetLine.CoeffConditionnementStock;
-                    x3TableLine.Add("XPCUDES", pickedStockLine.PickedUnit.Code);
+                    x3TableLine.Add("XPCUDES", pickedStockLine.PickedUnit != null ? pickedStockLine.PickedUnit.Code : pickedStockLine.StockLine.UniteConditionnement.Code);
                     subProgSimpleParams.Table.Add(x3TableLine);
                     quantityPrepared += pickedQuantity;
                 }
