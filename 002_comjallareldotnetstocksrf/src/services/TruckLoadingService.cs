@@ -271,7 +271,10 @@ namespace com.jallarel.dotnet.stocksrf.services
 
             foreach (TruckLoadingLine truckLoadingLine in linesToCharge)
             {
-                this.PalletTruckLoading(truckLoadingLine);
+                if (!this.PalletTruckLoading(truckLoadingLine))
+                {
+                    throw new Exception(Common.ResourceManager.GetString("IncorrectOrAlreadyLoadedPallet", (CultureInfo)Config.SelectedLanguage));
+                }
             }
         }
 
