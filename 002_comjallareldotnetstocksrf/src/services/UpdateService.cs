@@ -57,8 +57,7 @@ namespace com.jallarel.dotnet.stocksrf.services
 	    {
             try
             {
-                FileToDownload = "https://files.example/sample/archive/master.zip";
-                DestinationFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments) + "/TestDownloadAPK.apk";
+                FileToDownload = url;
 
                 var request = await _client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, token);
 
@@ -77,6 +76,7 @@ namespace com.jallarel.dotnet.stocksrf.services
                 var canSendProgress = totalData != -1 && progress != null;
 
                 var path = Path.Combine(_fileService.GetStorageFolderPath(), fileName);
+                DestinationFile = path;
 
                 using (var fileStream = OpenStream(path))
                 {
@@ -114,13 +114,13 @@ namespace com.jallarel.dotnet.stocksrf.services
             }
             catch (Exception)
             {
-
+                throw;
             } 
         }
 
         protected virtual System.IO.Stream OpenStream(string path)
         {
-            return new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None, bufferSize);
+            return new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None, bufferSize);
         }
 
         public virtual async Task<int> DownloadUpdate(IProgress<DownloadBytesProgress> progressReporter)
