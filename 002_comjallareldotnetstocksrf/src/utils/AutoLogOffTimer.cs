@@ -31,15 +31,17 @@ namespace com.jallarel.dotnet.stocksrf.utils
         protected virtual bool SetIdle()
         {
 
-            bool IsIdleAuthorised = true;
-            Task.Run(async () =>
+            _IdleSeconds += 5;
+            bool IsIdleAuthorised = _IdleSeconds < _AuthorisedIdleSeconds;
+            if (!IsIdleAuthorised)
             {
-                await _PageDialogService.DisplayAlertAsync("DECO AUTO", "DECO AUTO", "ok").ContinueWith(t =>
+                _IdleSeconds = 0;
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    return true;
+                    await _PageDialogService.DisplayAlertAsync("DECO AUTO", "DECO AUTO", "ok");
                 });
-            });
-            return false;
+            }
+            return true;
         }
 
 
