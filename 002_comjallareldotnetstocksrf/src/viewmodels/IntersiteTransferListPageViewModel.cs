@@ -272,10 +272,14 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         }
         protected virtual void SelectLineByDefault()
         {
-            // On an empty list SelectedLine keeps whatever value it had before.
+            // On an empty list SelectedLine is cleared.
             if (!Lines.Count.Equals(0))
             {
                 SelectedLine = Lines.First();
+            }
+            else
+            {
+                SelectedLine = null;
             }
         }
         protected virtual void LoadIntersiteTransfer(IntersiteTransfer pIntersiteTransfer)
