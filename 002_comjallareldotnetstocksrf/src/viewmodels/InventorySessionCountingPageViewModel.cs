@@ -209,6 +209,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         protected virtual async Task TryToLoadInventorySessionListAndNavigateBackToStartFunction()
         {
+            var backRoute = _InventorySessionService.NavigationBackfromCounting;
             try
             {
                 await GetInventorySessionListTransaction();
@@ -227,7 +228,14 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // Runs whether or not the list loaded. On failure, SetNavigationBackToMenu has
                 // already lengthened the route, so the same call goes one page further back.
-                await NavigateBackToStartFunction();
+                try
+                {
+                    await NavigateBackToStartFunction();
+                }
+                finally
+                {
+                    _InventorySessionService.NavigationBackfromCounting = backRoute;
+                }
             }
         }
 
@@ -285,8 +293,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         protected virtual void SetNavigationBackToMenu()
         {
-            // This appends GoBack1Page to the route kept on the shared service, so the change
-            // outlives this page and each failed load adds one more step.
+            // This appends GoBack1Page to the route kept on the shared service; the caller puts
+            // the original route back once it has navigated.
             _InventorySessionService.NavigationBackfromCounting += NavigationUris.GoBack1Page;
         }
         #endregion
