@@ -1217,6 +1217,11 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         {
             if (!string.IsNullOrEmpty(batchCode))
             {
+                if (Batch != null && batchCode.Equals(Batch.Numero) && string.Equals(Batch.SousLot, SubBatchText))
+                {
+                    return true;
+                }
+
                 if (BatchExists(batchCode))
                 {
                     SubBatchText = Batch.SousLot;
