@@ -453,7 +453,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 					idSscc2 = true;
 				}
 				Pallet = PalletFactory.New(User.Current.Site, idSscc2, _InventorySessionService.InventorySessionTransaction.EtatDebutSSCC, 1);
-				if(ControleSSCC())
+				if(!ControleSSCC())
 				{
 					PalletText = Pallet.Code;
 				}
@@ -636,8 +636,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 		/// <summary>
 		/// A unit already counted on the line takes precedence over the stock line's packaging
 		/// unit. The match is made by Code against UnitList, so the picker receives the same
-		/// instance it lists. If no unit with that code is in the list, the picked unit becomes
-		/// null.
+		/// instance it lists. If no unit with that code is in the list, the default unit itself
+		/// is kept.
 		/// </summary>
 		public void SetDefaultPickedUnit()
 		{
@@ -650,7 +650,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			{
 				unitPickedByDefault = InventorySessionLine.InventoryUnit;
 			}
-			InventoryPickedUnit = UnitList.FirstOrDefault<Unit>((Unit u) => u.Code.Equals(unitPickedByDefault.Code));
+			InventoryPickedUnit = UnitList.FirstOrDefault<Unit>((Unit u) => u.Code.Equals(unitPickedByDefault.Code)) ?? unitPickedByDefault;
 		}
 
 		public void SetDefaultPickedQuantity()
@@ -820,7 +820,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			String libNumSerie = string.Empty;
 			Unit unit = null;
 
-			if (!String.IsNullOrEmpty(Pallet.Code))
+			if (!String.IsNullOrEmpty(Pallet?.Code))
 			{
 				pallet = PalletFactory.New(Pallet.Code, User.Current.Site);
 			}
@@ -857,7 +857,10 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			{
 				InventorySessionLineNew.StockLine.Emplacement = location;
 			}
-			InventorySessionLineNew.StockLine.Lot.SousLot = SubBatchText;
+			if (InventorySessionLineNew.StockLine.Lot != null)
+			{
+				InventorySessionLineNew.StockLine.Lot.SousLot = SubBatchText;
+			}
 			InventorySessionLineNew.StockLine.NumeroSerie = SerialText;
 
 			InventorySessionLineNew.StockLine.Statut = status;
