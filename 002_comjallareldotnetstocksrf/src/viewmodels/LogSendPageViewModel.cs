@@ -156,10 +156,10 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 		{
 			try
 			{
-				await Task.Run(() =>
+				await Device.InvokeOnMainThreadAsync(() =>
 				{
-					// Runs on a thread-pool thread, so the property changes are raised off the
-					// calling thread.
+					// Runs on the main thread, so the property changes are raised where bound
+					// views can observe them.
 					SetProperties(parameters);
 				});
 			}
