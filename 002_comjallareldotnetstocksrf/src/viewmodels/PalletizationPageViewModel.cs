@@ -724,10 +724,10 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         {
             try
             {
-                // Both calls run before the result is checked. Either one throwing skips the
-                // message and the navigation.
+                // The pallet is cancelled only when the destination control succeeded. Either call
+                // throwing skips the message and the navigation.
                 bool isDestinationOk = await ControlDestination();
-                bool isCanceled = await CancelPalletization();
+                bool isCanceled = isDestinationOk && await CancelPalletization();
 
                 if(isDestinationOk && isCanceled)
                 {
@@ -911,7 +911,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                         {
                             await ReloadPalletization();
 
-                            Scan.Value = string.Empty;
+                            ResetScan();
                             SetFocusEntry((Entry)obj);
                             return;
                         }
