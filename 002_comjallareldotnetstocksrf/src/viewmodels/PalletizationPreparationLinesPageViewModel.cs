@@ -171,11 +171,14 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     if (parameters.ContainsKey(PalletizationService.PalletizationServiceKey))
                     {
                         _PalletizationService = parameters.GetValue<IPalletizationService>(PalletizationService.PalletizationServiceKey);
-                        // Runs inside Task.Run, so the property setters here fire change
-                        // notifications off the calling thread.
-                        SetPropertiesFromStockPalletizationTransaction();
                     }
                 });
+                // Runs after the await, back on the calling thread, so the property setters here
+                // fire change notifications there.
+                if (parameters.ContainsKey(PalletizationService.PalletizationServiceKey))
+                {
+                    SetPropertiesFromStockPalletizationTransaction();
+                }
             }
             catch (Exception exception)
             {
