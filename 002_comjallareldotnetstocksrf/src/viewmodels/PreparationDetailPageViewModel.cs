@@ -43,7 +43,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             SelectPalletCommand = new DelegateCommand(DoSelectPalletCommand).ObservesCanExecute(() => CanNavigate);
             // Recovery needs both conditions. Prism re-evaluates CanExecute when either property
             // raises PropertyChanged.
-            RecoveryCommand = new DelegateCommand(DoRecoveryCommand).ObservesCanExecute(() => CanNavigate).ObservesCanExecute(() => CanAccessRecovery);
+            RecoveryCommand = new DelegateCommand(DoRecoveryCommand, () => CanNavigate && CanAccessRecovery).ObservesProperty(() => CanNavigate).ObservesProperty(() => CanAccessRecovery);
             EndCommand = new DelegateCommand(DoEndCommand).ObservesCanExecute(() => CanNavigate);
 
             // Must run before initialization, because SetPropertiesFromPreparationTransaction
