@@ -86,7 +86,15 @@ namespace Prism.Commands
 
         public DelegateCommand(Action<T> executeMethod) => _execute = executeMethod;
 
+        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod) : this(executeMethod) => _canExecute = parameter => canExecuteMethod((T)parameter);
+
         public override void Execute(object parameter) => _execute((T)parameter);
+
+        public DelegateCommand<T> ObservesProperty<TProperty>(Expression<Func<TProperty>> propertyExpression)
+        {
+            Observe(propertyExpression);
+            return this;
+        }
 
         public DelegateCommand<T> ObservesCanExecute(Expression<Func<bool>> canExecuteExpression)
         {

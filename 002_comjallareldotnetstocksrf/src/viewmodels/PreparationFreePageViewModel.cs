@@ -275,8 +275,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             NotFoundCommand = new DelegateCommand(DoNotFoundCommand).ObservesCanExecute(() => CanNavigate);
             // Refreshes when CanNavigate or IsStartSsccCommandEnabled changes, so
             // SetSsccCommandAccesses updates the button immediately.
-            StartSsccCommand = new DelegateCommand<object>(DoStartSsccCommand).ObservesCanExecute(() => CanNavigate).ObservesCanExecute(() => IsStartSsccCommandEnabled);
-            EndSsccCommand = new DelegateCommand<object>(DoEndSsccCommand).ObservesCanExecute(() => CanNavigate).ObservesCanExecute(() => IsEndSsccCommandEnabled);
+            StartSsccCommand = new DelegateCommand<object>(DoStartSsccCommand, o => CanNavigate && IsStartSsccCommandEnabled).ObservesProperty(() => CanNavigate).ObservesProperty(() => IsStartSsccCommandEnabled);
+            EndSsccCommand = new DelegateCommand<object>(DoEndSsccCommand, o => CanNavigate && IsEndSsccCommandEnabled).ObservesProperty(() => CanNavigate).ObservesProperty(() => IsEndSsccCommandEnabled);
             EndCommand = new DelegateCommand(DoEndCommand).ObservesCanExecute(() => CanNavigate);
             ScanEntryFocusedCommand = new DelegateCommand<object>(DoScanEntryFocusedCommand);
             ScanEntryCompletedCommand = new DelegateCommand<object>(DoScanEntryCompletedCommand);
