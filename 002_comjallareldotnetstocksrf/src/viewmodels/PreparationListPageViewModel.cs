@@ -350,13 +350,17 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // If locking throws, the error is shown and RouteToPreparationPushOrFree is
                 // skipped, so no entry page opens.
+                Boolean isLocked = false;
                 try
                 {
                     await LockPreparation();
+                    isLocked = true;
                     await RouteToPreparationPushOrFree();
                 }
                 catch (Exception exc)
                 {
+                    if (isLocked)
+                        await UnlockPreparation();
                     await PageDialogService.DisplayAlertAsync(Common.Error, exc.Message, Common.OK);
                 }
             }
@@ -403,6 +407,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     await NavigateToPreparationPushPage();
                     break;
                 default:
+                    await UnlockPreparation();
                     await PageDialogService.DisplayAlertAsync("", translations.message.InvalidInputMode, Common.OK);
                     break;
             }
