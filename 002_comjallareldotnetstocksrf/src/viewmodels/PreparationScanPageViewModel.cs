@@ -270,6 +270,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
             Scan.Value = string.Empty;
             PreparationComment = string.Empty;
+            IsCommentVisible = false;
         }
 
         /// <summary>
@@ -375,6 +376,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     {
                         Scan.Value = string.Empty;
                         PreparationComment = string.Empty;
+                        IsCommentVisible = false;
 
                         if (obj != null)
                             SetFocusEntry((Entry)obj);
