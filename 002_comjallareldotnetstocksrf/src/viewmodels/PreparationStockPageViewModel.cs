@@ -234,7 +234,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         protected virtual bool IsScanValid()
         {
-            return Scan.Validate();
+            return Scan.Validate() && (ScanIsPalletCode(Scan.Value) || ScanIsLocationCode(Scan.Value));
         }
 
         protected virtual bool ScanIsPalletCode(string scan)
