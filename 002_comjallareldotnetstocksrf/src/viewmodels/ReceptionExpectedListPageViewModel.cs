@@ -198,6 +198,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 // unchanged.
                 _ReceptionService.ReceptionExpectedListTransaction =
                     ReceptionExpectedTransactionFactory.GetReceptionExpectedListTransaction(true, IsFilteredOne);
+
+                LoadLines();
             });
         }
 
