@@ -434,6 +434,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             try
             {
                 await NavigateBack();
+                return;
             }
             catch (Exception ex)
             {
