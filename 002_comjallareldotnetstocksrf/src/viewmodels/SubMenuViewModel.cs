@@ -91,8 +91,11 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels {
                 NavigationManager.CurrentOption = optionRF;
                 //DÃ©clenche l'indicateur d'activitÃ©
                 IsBusy = true;
-                await NavigationManager.CurrentFunction();
-                IsBusy = false;
+                try {
+                    await NavigationManager.CurrentFunction();
+                } finally {
+                    IsBusy = false;
+                }
             }
         }
 
