@@ -148,10 +148,20 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
 
             try
             {
-                // Insert always adds a new row; an existing file with the same name is not
-                // replaced, and the media store may give the new entry a different name. A failed
-                // insert leaves nothing written.
-                uri = downloadsContentResolver.Insert(MediaStore.Downloads.ExternalContentUri, values);
+                // An existing file with the same name is reused and overwritten; otherwise a new
+                // row is inserted. A failed lookup or insert leaves nothing written.
+                using (var existingCursor = GetDownloadsCursor(downloadsContentResolver, MediaStore.Downloads.ExternalContentUri, filename))
+                {
+                    if ((existingCursor != null) && existingCursor.MoveToFirst())
+                    {
+                        var existingId = existingCursor.GetLong(existingCursor.GetColumnIndexOrThrow(MediaStore.Downloads.InterfaceConsts.Id));
+                        uri = ContentUris.WithAppendedId(MediaStore.Downloads.ExternalContentUri, existingId);
+                    }
+                    else
+                    {
+                        uri = downloadsContentResolver.Insert(MediaStore.Downloads.ExternalContentUri, values);
+                    }
+                }
             }
             catch (Exception)
             {
@@ -162,7 +172,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
             {
                 // A row inserted but not written stays as an empty entry, since write errors are
                 // swallowed.
-                using (var streamWriter = new StreamWriter(downloadsContentResolver.OpenOutputStream(uri)))
+                using (var streamWriter = new StreamWriter(downloadsContentResolver.OpenOutputStream(uri, "wt")))
                 {
                     streamWriter.Write(content);
                     streamWriter.Close();

@@ -264,6 +264,7 @@ namespace Android.Content
 
         public Stream OpenInputStream(Uri uri) => File.OpenRead(FileOf(uri));
         public Stream OpenOutputStream(Uri uri) => File.Create(FileOf(uri));
+        public Stream OpenOutputStream(Uri uri, string mode) => mode == "wt" ? File.Create(FileOf(uri)) : throw new NotSupportedException(mode);
 
         class Cursor : Android.Database.ICursor
         {
