@@ -30,6 +30,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
             Intent intent = new Intent("android.intent.action.UNINSTALL_PACKAGE");
             // Targets this app's own package, so it asks to uninstall the running app.
             intent.SetData(Android.Net.Uri.Parse("package:" + AppInfo.PackageName));
+            intent.AddFlags(ActivityFlags.NewTask);
 
             context.StartActivity(intent);
         }
@@ -41,7 +42,7 @@ namespace com.jallarel.dotnet.stockrf.xamarin.android.services
 
             // Single quotes in the path are closed, escaped and reopened, so a name such as
             // it's.apk stays one shell argument.
-            var command = "adb install -r '" + filename.Replace("'", "'\\''") + "'";
+            var command = "pm install -r '" + filename.Replace("'", "'\\''") + "'";
             // Runs as root through su and blocks until the command ends; without root the install
             // does not happen.
             Java.Lang.Runtime.GetRuntime().Exec(new[] { "su", "-c", command }).WaitFor();
