@@ -355,10 +355,10 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             // Colonnes
 
             List<string> headerFields = new List<string>();
-            // Headings are taken from the first table line. A non-null table with no lines makes
-            // Lines[0] throw. These values are not used afterwards, because the transaction
-            // receives the two instruction labels as its header instead.
-            if (table != null)
+            // Headings are taken from the first table line, when there is one. These values are
+            // not used afterwards, because the transaction receives the two instruction labels as
+            // its header instead.
+            if (table != null && table.Lines.Count > 0)
             {
                 headerFields.Add(table.Lines[0].Get("XCOLONNE1"));
                 headerFields.Add(table.Lines[0].Get("XCOLONNE2"));

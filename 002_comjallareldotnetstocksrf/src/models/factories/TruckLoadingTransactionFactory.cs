@@ -188,10 +188,9 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
 
             var xtable = wws.GetTable();
 
-            // Header labels come from the first table row only; a non-null table with no rows
-            // would fail on Lines[0].
+            // Header labels come from the first table row only, when there is one.
             List<string> _HeaderFields = new List<string>();
-            if (xtable != null)
+            if (xtable != null && xtable.Lines.Count > 0)
             {
                 // This list is built but not passed on; the header argument of New below is the
                 // list of libelle1 and libelle2.
