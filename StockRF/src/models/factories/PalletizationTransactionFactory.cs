@@ -83,10 +83,10 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             ws = new WebService("XTRANSACRF", alParam);
             VerticalApp.WebServiceServerManager.Execute(ws);
             string codeFonction, libelleFonction;
-            TransactionRfBase.OriginesScan __originesScan;
-            TransactionRfBase.TypesOperation __typesOperation;
+            TransactionRfBase.OriginesScan originesScan;
+            TransactionRfBase.TypesOperation typesOperation;
             bool bHaveCode128;
-            TransactionRfBase.MouvementValidationTypes __typesMouvementValidation;
+            TransactionRfBase.MouvementValidationTypes typesMouvementValidation;
             string libel1, libel2, messageRetour;
             TransactionRfBase.ParamImpressionSSCC impressionSSCC;
             bool generateColisage;
@@ -103,33 +103,33 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                 messageRetour = ws.MessageRetour;
                 codeFonction = ws.GetField("XTF");
                 libelleFonction = ws.GetField("XTFLIB");
-                __originesScan = TransactionRfBase.GetOriginFromInt(ws.GetInt32("XTFORI"));
-                __typesOperation = TransactionRfBase.GetTypesOperationFromInt(ws.GetInt32("XTFOPE"));
+                originesScan = TransactionRfBase.GetOriginFromInt(ws.GetInt32("XTFORI"));
+                typesOperation = TransactionRfBase.GetTypesOperationFromInt(ws.GetInt32("XTFOPE"));
                 bHaveCode128 = ws.GetBoolean("XTF128");
-                string __stockStatusOriginCode = ws.GetField("XTFSTAORI");
-                string __stockStatusDestinationCode = ws.GetField("XTFSTADES");
-                int __operationModeFlag = ws.GetInt32("XTFMOD");
-                int __updateStockDirectionValue = ws.GetInt32("XTFIDT");
-                __typesMouvementValidation = TransactionRfBase.GetMouvementValidationTypeFromInt(ws.GetInt32("XTFVAL"));
-                bool __printOnValidationFlag = ws.GetBoolean("XTFEDTAUT");
-                bool __unpackOnValidationFlag = ws.GetBoolean("XTFDCDAUT");
-                bool __automaticTransfertFlag = ws.GetBoolean("XTFTRFGLB");
-                bool __uniqueLineTransfertFlag = ws.GetBoolean("XTFTRF1VN");
-                bool __multiSsccFlag = ws.GetBoolean("XTFMULSSCC");
-                string __transactionCode = ws.GetField("TRSCOD");
-                string __taskCode = ws.GetField("PRECOD");
-                bool __unitChangingFlag = ws.GetBoolean("XTFCHGUNIT");
+                string stockStatusOriginCode = ws.GetField("XTFSTAORI");
+                string stockStatusDestinationCode = ws.GetField("XTFSTADES");
+                int operationModeFlag = ws.GetInt32("XTFMOD");
+                int updateStockDirectionValue = ws.GetInt32("XTFIDT");
+                typesMouvementValidation = TransactionRfBase.GetMouvementValidationTypeFromInt(ws.GetInt32("XTFVAL"));
+                bool printOnValidationFlag = ws.GetBoolean("XTFEDTAUT");
+                bool unpackOnValidationFlag = ws.GetBoolean("XTFDCDAUT");
+                bool automaticTransfertFlag = ws.GetBoolean("XTFTRFGLB");
+                bool uniqueLineTransfertFlag = ws.GetBoolean("XTFTRF1VN");
+                bool multiSsccFlag = ws.GetBoolean("XTFMULSSCC");
+                string transactionCode = ws.GetField("TRSCOD");
+                string taskCode = ws.GetField("PRECOD");
+                bool unitChangingFlag = ws.GetBoolean("XTFCHGUNIT");
                 libel1 = ws.GetField("XLIB1");
                 libel2 = ws.GetField("XLIB2");
-                int __numberOfLinesToPick = ws.GetInt32("XTFNBCPT");
-                int __numberOfPreparedLines = ws.GetInt32("XTFNBRCP");
-                int __addLines = ws.GetInt32("XTFADDLIN");
-                string __stockStatusDefautCode = ws.GetField("XTFSTADFT");
+                int numberOfLinesToPick = ws.GetInt32("XTFNBCPT");
+                int numberOfPreparedLines = ws.GetInt32("XTFNBRCP");
+                int addLines = ws.GetInt32("XTFADDLIN");
+                string stockStatusDefautCode = ws.GetField("XTFSTADFT");
 
                 // The created status is discarded; only the side effect of the factory call, if
                 // any, remains.
-                StockStatusFactory.New(__stockStatusDefautCode, string.Empty);
-                string __reportingCode = ws.GetField("XTFDEBRPT");
+                StockStatusFactory.New(stockStatusDefautCode, string.Empty);
+                string reportingCode = ws.GetField("XTFDEBRPT");
                 impressionSSCC = TransactionRfBase.GetParamImpressionSSCCFromInt(ws.GetInt32("XIMPDEBFIN"));
                 generateColisage = ws.GetBoolean("XTFPKD");
                 optionPalettisationEnCours = ws.GetField("XTFFCTSSC");
@@ -137,15 +137,15 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                 modeControleGlobal = ws.GetBoolean("XTFCTLGLB");
             modePalettisation = TransactionRfBase.GetModeOverPackingFromInt(ws.GetInt32("XTFMODPAL"));
                 etatSsccConditionnement = ws.GetField("XTFRPTSSC");
-                TransactionRfBase.ModesNvSSCCDeconditionnement __modeNouvelSscDeconditionnement = TransactionRfBase.GetModesNvSSCCDeconditionnementFromInt(ws.GetInt32("XTFDCDMOD"));
-                TransactionRfBase.ModesDeSaisie __modeDeSaisie = TransactionRfBase.GetModesDeSaisieFromInt(ws.GetInt32("XTFMODSAI"));
-                int __typePromotionFlag = ws.GetInt32("XTYPQTY");
-                int __originQuantitiesFlag = ws.GetInt32("XINIQTY");
-                int __promotionLineFlag = ws.GetInt32("XPRHLIN");
-                int __invisibleLinesNumber = ws.GetInt32("XNBLIGINV");
-                int __inisibleLinesNumber = ws.GetInt32("XNBLIGCPT");
-                string __friendlyFctString = ws.GetField("XTFFCYD");
-                bool __autoPathFlag = ws.GetBoolean("XTFAUTPTH");
+                TransactionRfBase.ModesNvSSCCDeconditionnement modeNouvelSscDeconditionnement = TransactionRfBase.GetModesNvSSCCDeconditionnementFromInt(ws.GetInt32("XTFDCDMOD"));
+                TransactionRfBase.ModesDeSaisie modeDeSaisie = TransactionRfBase.GetModesDeSaisieFromInt(ws.GetInt32("XTFMODSAI"));
+                int typePromotionFlag = ws.GetInt32("XTYPQTY");
+                int originQuantitiesFlag = ws.GetInt32("XINIQTY");
+                int promotionLineFlag = ws.GetInt32("XPRHLIN");
+                int invisibleLinesNumber = ws.GetInt32("XNBLIGINV");
+                int countedLinesNumber = ws.GetInt32("XNBLIGCPT");
+                string friendlyFctString = ws.GetField("XTFFCYD");
+                bool autoPathFlag = ws.GetBoolean("XTFAUTPTH");
             }
             catch (FormatException exception)
             {
@@ -195,9 +195,9 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                         Item item;
                         Location sourceLocation;
                         Unit stockUnit;
-                        decimal __manufacturingUnitConversionRatio;
+                        decimal manufacturingUnitConversionRatio;
                         Unit packingUnit;
-                        string __ssccOfStockedMaterial;
+                        string ssccOfStockedMaterial;
                         string libel3;
                         string libel4;
                         string libel5;
@@ -212,28 +212,28 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                             stockLineStockNumber = tableLine.GetInt64("XSTOCOU");
                             pallet = PalletFactory.New(tableLine.Get("XPALNUM"), User.Current.Site);
                             sourceLocation = LocationFactory.New(tableLine.Get("XLOC"));
-                            StockStatus __stockStatus = StockStatusFactory.New(tableLine.Get("XSTA"), string.Empty);
-                            decimal __stockQuantityInUnit = tableLine.GetDecimal("XQTYUS");
-                            decimal __stockQuantityInPacking = tableLine.GetDecimal("XQTYUC");
-                            decimal __stockQuantityTotal = tableLine.GetDecimal("XQTYALL");
-                            decimal __availableQuantity = tableLine.GetDecimal("XQTYDISPO");
-                            decimal __ssccQuantity = tableLine.GetDecimal("XQTYSSCC");
-                            __manufacturingUnitConversionRatio = tableLine.GetDecimal("XCOEFF");
-                            string __stockUnitCode = tableLine.Get("XSTU");
-                            stockUnit = UnitFactory.Get(__stockUnitCode);
-                            packingUnit = UnitFactory.Get(tableLine.Get("XPCU"), __manufacturingUnitConversionRatio);
-                            bool __itemManagedInPackings = tableLine.GetBoolean("XITMSSCC");
-                            item = ItemFactory.New(tableLine.Get("XITMREF"), tableLine.Get("XITMDES"), packingUnit, __itemManagedInPackings);
+                            StockStatus stockStatus = StockStatusFactory.New(tableLine.Get("XSTA"), string.Empty);
+                            decimal stockQuantityInUnit = tableLine.GetDecimal("XQTYUS");
+                            decimal stockQuantityInPacking = tableLine.GetDecimal("XQTYUC");
+                            decimal stockQuantityTotal = tableLine.GetDecimal("XQTYALL");
+                            decimal availableQuantity = tableLine.GetDecimal("XQTYDISPO");
+                            decimal ssccQuantity = tableLine.GetDecimal("XQTYSSCC");
+                            manufacturingUnitConversionRatio = tableLine.GetDecimal("XCOEFF");
+                            string stockUnitCode = tableLine.Get("XSTU");
+                            stockUnit = UnitFactory.Get(stockUnitCode);
+                            packingUnit = UnitFactory.Get(tableLine.Get("XPCU"), manufacturingUnitConversionRatio);
+                            bool itemManagedInPackings = tableLine.GetBoolean("XITMSSCC");
+                            item = ItemFactory.New(tableLine.Get("XITMREF"), tableLine.Get("XITMDES"), packingUnit, itemManagedInPackings);
                             item.UniteStock = stockUnit;
-                            DateTime __shelfLifeDate = DateConvert.StringToDate(tableLine.Get("XSHLDAT"));
-                            Batch batch = BatchFactory.New(tableLine.Get("XLOT"), tableLine.Get("XSLOT"), __shelfLifeDate, item);
-                            string __serialNumber = tableLine.Get("XSERNUM");
-                            __ssccOfStockedMaterial = tableLine.Get("XCTRNUM");
-                            string __manufcturingReferenceNumber = tableLine.Get("XREFSRF");
+                            DateTime shelfLifeDate = DateConvert.StringToDate(tableLine.Get("XSHLDAT"));
+                            Batch batch = BatchFactory.New(tableLine.Get("XLOT"), tableLine.Get("XSLOT"), shelfLifeDate, item);
+                            string serialNumber = tableLine.Get("XSERNUM");
+                            ssccOfStockedMaterial = tableLine.Get("XCTRNUM");
+                            string manufacturingReferenceNumber = tableLine.Get("XREFSRF");
                             int stockItemNumber = tableLine.GetInt32("XITMNUM");
-                            string __controlLocationCode = tableLine.Get("XLOCPRO");
-                            Location __controlLocation = LocationFactory.New(__controlLocationCode);
-                            bool __mustControlStock = tableLine.GetBoolean("XEXCLU");
+                            string controlLocationCode = tableLine.Get("XLOCPRO");
+                            Location controlLocation = LocationFactory.New(controlLocationCode);
+                            bool mustControlStock = tableLine.GetBoolean("XEXCLU");
                             #endregion Construction de StockLineSourceToProcess
 
                             #region Construction de ElementTransactionRF
@@ -290,7 +290,7 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
                             }
                             else
                             {
-                                SubPacking subPacking = SubPackingFactory.New(overpacking, __ssccOfStockedMaterial, PackagingFactory.New(tableLine.Get("XPCKLIN")));
+                                SubPacking subPacking = SubPackingFactory.New(overpacking, ssccOfStockedMaterial, PackagingFactory.New(tableLine.Get("XPCKLIN")));
                                 ElementTransactionRF elementTrans = new ElementTransactionRF(libel3, libel4, libel5, libel6, libel7, libel8, libel9, libel10, null, null, subPacking);
                                 lTransacParams.Add(elementTrans);
                                 overpacking.Emplacement = sourceLocation;
@@ -308,8 +308,8 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             headerFields.Add(libel1);
             headerFields.Add(libel2);
             PalletizationTransaction transaction = New(codeFonction, libelleFonction, NavigationManager.CurrentOption, 
-                                                       __typesOperation, __originesScan, bHaveCode128, libelles, largeursColonne,
-                                                       __typesMouvementValidation, impressionSSCC, headerFields, lTransacParams, 
+                                                       typesOperation, originesScan, bHaveCode128, libelles, largeursColonne,
+                                                       typesMouvementValidation, impressionSSCC, headerFields, lTransacParams, 
                                                        TransactionRfBase.TableTypes.Parameters);
 
             transaction.EtatSsccConditionnement = etatSsccConditionnement;
@@ -342,15 +342,15 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             List<int> largeursColonne = new List<int>();
             string codeFonction;
             string libelleFonction = "";
-            TransactionRfBase.TypesOperation __typesOperation;
-            TransactionRfBase.OriginesScan __originesScan;
+            TransactionRfBase.TypesOperation typesOperation;
+            TransactionRfBase.OriginesScan originesScan;
             bool bHaveCode128 = false;
             codeFonction = ws.GetField("XTF");
             libelleFonction = ws.GetField("XTFLIB");
-            __typesOperation = TransactionRfBase.GetTypesOperationFromInt(ws.GetInt32("XTFOPE"));
-            __originesScan = TransactionRfBase.GetOriginFromInt(ws.GetInt32("XTFORI"));
+            typesOperation = TransactionRfBase.GetTypesOperationFromInt(ws.GetInt32("XTFOPE"));
+            originesScan = TransactionRfBase.GetOriginFromInt(ws.GetInt32("XTFORI"));
             bHaveCode128 = ws.GetBoolean("XTF128");
-            TransactionRfBase.MouvementValidationTypes __typesMouvementValidation = TransactionRfBase.GetMouvementValidationTypeFromInt(ws.GetInt32("XTFVAL"));
+            TransactionRfBase.MouvementValidationTypes typesMouvementValidation = TransactionRfBase.GetMouvementValidationTypeFromInt(ws.GetInt32("XTFVAL"));
             // This call returns no SSCC print setting, so printing is always off for reloaded
             // preparations.
             TransactionRfBase.ParamImpressionSSCC impressionSSCC = TransactionRfBase.ParamImpressionSSCC.Aucune; // valeur par défaut
@@ -462,8 +462,8 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             // Header shows the document code and counts as "total / palletized", for example "12 /
             // 5".
             headerFields.Add(totalLines + " / " + totalPalletizedLines);
-            PalletizationTransaction transaction2 = New(codeFonction, libelleFonction, NavigationManager.CurrentOption, __typesOperation, __originesScan, bHaveCode128, libelles, largeursColonne,
-                __typesMouvementValidation, impressionSSCC, headerFields, lTransacParams, TransactionRfBase.TableTypes.List);
+            PalletizationTransaction transaction2 = New(codeFonction, libelleFonction, NavigationManager.CurrentOption, typesOperation, originesScan, bHaveCode128, libelles, largeursColonne,
+                typesMouvementValidation, impressionSSCC, headerFields, lTransacParams, TransactionRfBase.TableTypes.List);
             transaction2.Document = document;
             transaction2.NumberOfLinesToPalletize = totalLines;
             transaction2.NumberOfLinesPalletized = totalPalletizedLines;
