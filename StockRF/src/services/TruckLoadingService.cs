@@ -266,14 +266,14 @@ namespace com.jallarel.dotnet.stocksrf.services
 
             if (linesToCharge == null || linesToCharge.Count.Equals(0))
             {
-                throw new Exception(Common.ResourceManager.GetString("IncorrectOrAlreadyLoadedPallet", (CultureInfo)Config.SelectedLanguage));
+                throw new Exception(Common.ResourceManager.GetString("IncorrectOrAlreadyLoadedPallet", Config.SelectedLanguage));
             }
 
             foreach (TruckLoadingLine truckLoadingLine in linesToCharge)
             {
                 if (!this.PalletTruckLoading(truckLoadingLine))
                 {
-                    throw new Exception(Common.ResourceManager.GetString("IncorrectOrAlreadyLoadedPallet", (CultureInfo)Config.SelectedLanguage));
+                    throw new Exception(Common.ResourceManager.GetString("IncorrectOrAlreadyLoadedPallet", Config.SelectedLanguage));
                 }
             }
         }

@@ -17,7 +17,7 @@ namespace com.jallarel.dotnet.stocksrf.translations
         /// <summary>
         /// Unlike Translate, this reads only Common and fills no placeholders.
         /// </summary>
-        public string this[string text] => Common.ResourceManager.GetString(text, (CultureInfo)Config.SelectedLanguage);
+        public string this[string text] => Common.ResourceManager.GetString(text, Config.SelectedLanguage);
 
         public event PropertyChangedEventHandler PropertyChanged = null;
 
@@ -51,7 +51,7 @@ namespace com.jallarel.dotnet.stocksrf.translations
             {
                 try
                 {
-                    message = this.Translate(resourceManager, messageKey, (CultureInfo)Config.SelectedLanguage);
+                    message = this.Translate(resourceManager, messageKey, Config.SelectedLanguage);
                     message = TranslateReplace(message, replaceList);
                     return message;
                 }

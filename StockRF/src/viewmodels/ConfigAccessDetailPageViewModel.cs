@@ -153,8 +153,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         /// <summary>
@@ -174,8 +174,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         /// <summary>
@@ -216,7 +216,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         /// <summary>
@@ -248,7 +248,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // ex.Message is the validation message or "Accès non paramétré" from
                 // ControlWebServiceAccess, or the message of a save or navigation failure.
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         /// <summary>
@@ -274,7 +274,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // This branch shows a dialog but does not throw, so the caller still navigates
                 // back afterwards.
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), "Données incorrectes", Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), "Données incorrectes", Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 

@@ -112,8 +112,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -132,8 +132,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         #endregion
@@ -162,7 +162,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         #region Navigation
@@ -232,7 +232,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync("", exception.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync("", exception.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -248,7 +248,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync("", exception.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync("", exception.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -272,7 +272,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync("", exception.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync("", exception.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         #endregion
@@ -285,9 +285,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         protected virtual async Task<bool> IsAccessDeleteConfirmed(WebServiceAccess access)
         {
             return await PageDialogService.DisplayAlertAsync(
-                                message.ResourceManager.GetString("Confirmation", (CultureInfo)Config.SelectedLanguage),
-                                access.Alias + Environment.NewLine + Environment.NewLine + message.ResourceManager.GetString("DoYouWantToDeleteIt", (CultureInfo)Config.SelectedLanguage),
-                                Common.ResourceManager.GetString("Yes", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("No", (CultureInfo)Config.SelectedLanguage));
+                                message.ResourceManager.GetString("Confirmation", Config.SelectedLanguage),
+                                access.Alias + Environment.NewLine + Environment.NewLine + message.ResourceManager.GetString("DoYouWantToDeleteIt", Config.SelectedLanguage),
+                                Common.ResourceManager.GetString("Yes", Config.SelectedLanguage), Common.ResourceManager.GetString("No", Config.SelectedLanguage));
         }
 
         /// <summary>
@@ -304,7 +304,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             else
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), message.ResourceManager.GetString("NoLineSelected", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), message.ResourceManager.GetString("NoLineSelected", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         #endregion

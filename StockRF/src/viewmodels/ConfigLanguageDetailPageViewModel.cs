@@ -77,8 +77,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // The alert text uses the culture of Config.SelectedLanguage, not the language
                 // picked on this page.
-                this.LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
-                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                this.LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
+                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -95,8 +95,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                this.LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
-                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                this.LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
+                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -123,7 +123,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -147,7 +147,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -166,7 +166,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             else
             {
-                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), "Données incorrectes", Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await this.PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), "Données incorrectes", Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 

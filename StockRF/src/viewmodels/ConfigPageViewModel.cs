@@ -161,11 +161,11 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
                 await PageDialogService.DisplayAlertAsync(
-                    Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage),
+                    Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage),
                     e.Message,
-                    Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -185,11 +185,11 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
                 await PageDialogService.DisplayAlertAsync(
-                    Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage),
+                    Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage),
                     e.Message,
-                    Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -220,9 +220,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage),
+                    Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage),
                     e.Message,
-                    Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -284,9 +284,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
+                    Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
                     e.Message,
-                    Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -301,9 +301,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
+                    Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
                     e.Message,
-                    Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -324,9 +324,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
+                    Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
                     e.Message,
-                    Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 

@@ -107,8 +107,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception ex)
             {
                 // Both the log and the alert use the text for the language selected in Config.
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         #endregion
@@ -158,7 +158,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             return false;
@@ -172,7 +172,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 

@@ -180,26 +180,26 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                         else
                         {
                             await PageDialogService.DisplayAlertAsync(
-                                translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
-                                translations.message.ResourceManager.GetString("NoLinesToBeTreated", (CultureInfo)Config.SelectedLanguage),
-                                translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                                translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
+                                translations.message.ResourceManager.GetString("NoLinesToBeTreated", Config.SelectedLanguage),
+                                translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                         }
                     }
                 }
                 else
                 {
                     await PageDialogService.DisplayAlertAsync(
-                        translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
-                        translations.message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage),
-                        translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                        translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
+                        translations.message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage),
+                        translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 }
             }
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                   translations.Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage),
+                   translations.Common.ResourceManager.GetString("Information", Config.SelectedLanguage),
                    e.Message,
-                   translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                   translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             // Runs after every outcome, including a caught exception, so a stale second scan is
@@ -217,9 +217,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    translations.Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage),
+                    translations.Common.ResourceManager.GetString("Information", Config.SelectedLanguage),
                     e.Message,
-                    translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
 
                 // Set before the finally block navigates, so the failure route is in place.
                 SetNavigationBackToMenu();
@@ -262,7 +262,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
             // Navigation paramz
             NavigationParameters navigationParams = new NavigationParameters();
-            navigationParams.Add(InventorySessionService.InventorySessionServiceKey, (object)_InventorySessionService);
+            navigationParams.Add(InventorySessionService.InventorySessionServiceKey, _InventorySessionService);
 
             await NavigationService.NavigateAsync(
                 NavigationUris.InventorySessionDetailPage,
@@ -272,7 +272,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         protected async Task NavigateBackToStartFunction()
         {
             NavigationParameters navigationParams = new NavigationParameters();
-            navigationParams.Add(InventorySessionService.InventorySessionServiceKey, (object)_InventorySessionService);
+            navigationParams.Add(InventorySessionService.InventorySessionServiceKey, _InventorySessionService);
 
             await NavigationService.NavigateAsync(
                 _InventorySessionService.NavigationBackfromCounting,
@@ -309,12 +309,12 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                LogException(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
+                LogException(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
 
                 await PageDialogService.DisplayAlertAsync(
-                    translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage),
+                    translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage),
                     e.Message,
-                    translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -352,12 +352,12 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                LogException(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
+                LogException(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
 
                 await PageDialogService.DisplayAlertAsync(
-                    translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage),
+                    translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage),
                     e.Message,
-                    translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -402,9 +402,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
+                    translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
                     e.Message,
-                    translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
 
                 // Refocuses the scan entry after an error so the operator can rescan at once. obj
                 // is the command parameter and must be an Entry.
@@ -427,9 +427,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception e)
             {
                 await PageDialogService.DisplayAlertAsync(
-                    translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage),
+                    translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage),
                     e.Message,
-                    translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -467,9 +467,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             if (!string.IsNullOrEmpty(message))
             {
                 await PageDialogService.DisplayAlertAsync(
-                    translations.Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage),
+                    translations.Common.ResourceManager.GetString("Information", Config.SelectedLanguage),
                     message,
-                    translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
     }

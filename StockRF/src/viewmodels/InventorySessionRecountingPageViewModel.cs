@@ -226,7 +226,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -248,12 +248,12 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 }
                 else
                 {
-                    await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), Message.ResourceManager.GetString("NoLinesToBeTreated", (CultureInfo)Config.SelectedLanguage), Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), Message.ResourceManager.GetString("NoLinesToBeTreated", Config.SelectedLanguage), Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 }
             }
             else
             {
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), Message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage), Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), Message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage), Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -285,7 +285,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -300,7 +300,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
             finally
             {
@@ -398,8 +398,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                LogException(Translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception);
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception);
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -421,8 +421,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                LogException(Translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception);
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception);
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -516,7 +516,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exception)
             {
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), exception.Message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -563,7 +563,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             // A null or empty message shows no dialog.
             if (!string.IsNullOrEmpty(message))
             {
-                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage), message, Translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Translations.Common.ResourceManager.GetString("Information", Config.SelectedLanguage), message, Translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
     }

@@ -92,7 +92,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 }
                 else
                 {
-                    throw new Exception(translations.message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage));
+                    throw new Exception(translations.message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage));
                 }
             }
             catch (Exception ex)
@@ -151,8 +151,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -169,8 +169,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -221,7 +221,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 }
                 catch (Exception ex)
                 {
-                    await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 }
             }
         }

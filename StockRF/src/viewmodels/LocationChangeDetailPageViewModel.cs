@@ -270,8 +270,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
          {
             // An initialisation failure is logged and shown, and the page stays open with whatever
             // fields were already set.
-            LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
-            await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+            LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
+            await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
          }
       }
       public override void OnNavigatedTo(INavigationParameters parameters)
@@ -356,7 +356,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             else
             {
-               await PageDialogService.DisplayAlertAsync("", _LocationChangeService.FirstControlMessage, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+               await PageDialogService.DisplayAlertAsync("", _LocationChangeService.FirstControlMessage, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
          }
          catch (Exception)
@@ -374,17 +374,17 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
          switch (_LocationChangeService.LocationChangeTransaction.Option.StatutBlocageMouvementQuantitySuperieure)
          {
             case OptionRF.StatutBlocage.Blocage:
-               await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("SampleSuperiorToTheAvailableQuantity", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+               await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("SampleSuperiorToTheAvailableQuantity", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                isPickingQuantityOk = false;
                break;
             case OptionRF.StatutBlocage.Avertissement:
-               isPickingQuantityOk = await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("SampleSuperiorToTheAvailableQuantity", (CultureInfo)Config.SelectedLanguage) + "\n\n" + message.ResourceManager.GetString("AreYouSure", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("Yes", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("No", (CultureInfo)Config.SelectedLanguage));
+               isPickingQuantityOk = await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("SampleSuperiorToTheAvailableQuantity", Config.SelectedLanguage) + "\n\n" + message.ResourceManager.GetString("AreYouSure", Config.SelectedLanguage), Common.ResourceManager.GetString("Yes", Config.SelectedLanguage), Common.ResourceManager.GetString("No", Config.SelectedLanguage));
                break;
             case OptionRF.StatutBlocage.Libre:
                isPickingQuantityOk = true;
                break;
             default:
-               await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("SampleSuperiorToTheAvailableQuantity", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+               await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("SampleSuperiorToTheAvailableQuantity", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                isPickingQuantityOk = false;
                break;
          }
@@ -414,15 +414,15 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
          SubBatch = _PickedStockLine.StockLine.Lot?.SousLot;
          Serial = _PickedStockLine.StockLine.NumeroSerie;
          Unit = _PickedStockLine.StockLine.UniteConditionnement;
-         PalletLabel = Common.ResourceManager.GetString("Pallet", (CultureInfo)Config.SelectedLanguage);
-         ItemLabel = Common.ResourceManager.GetString("product", (CultureInfo)Config.SelectedLanguage);
-         LocationLabel = Common.ResourceManager.GetString("location", (CultureInfo)Config.SelectedLanguage);
-         StatusLabel = Common.ResourceManager.GetString("status", (CultureInfo)Config.SelectedLanguage);
-         BatchLabel = Common.ResourceManager.GetString("Lot", (CultureInfo)Config.SelectedLanguage);
-         SubBatchLabel = Common.ResourceManager.GetString("SubLot", (CultureInfo)Config.SelectedLanguage);
-         SerialLabel = Common.ResourceManager.GetString("serial", (CultureInfo)Config.SelectedLanguage);
-         UnitLabel = Common.ResourceManager.GetString("Unit", (CultureInfo)Config.SelectedLanguage);
-         QuantityLabel = Common.ResourceManager.GetString("quantity", (CultureInfo)Config.SelectedLanguage);
+         PalletLabel = Common.ResourceManager.GetString("Pallet", Config.SelectedLanguage);
+         ItemLabel = Common.ResourceManager.GetString("product", Config.SelectedLanguage);
+         LocationLabel = Common.ResourceManager.GetString("location", Config.SelectedLanguage);
+         StatusLabel = Common.ResourceManager.GetString("status", Config.SelectedLanguage);
+         BatchLabel = Common.ResourceManager.GetString("Lot", Config.SelectedLanguage);
+         SubBatchLabel = Common.ResourceManager.GetString("SubLot", Config.SelectedLanguage);
+         SerialLabel = Common.ResourceManager.GetString("serial", Config.SelectedLanguage);
+         UnitLabel = Common.ResourceManager.GetString("Unit", Config.SelectedLanguage);
+         QuantityLabel = Common.ResourceManager.GetString("quantity", Config.SelectedLanguage);
       }
 
       public virtual void SetUnitList()
@@ -496,7 +496,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             label = PickedStockLine.StockLine.QuantiteUCString;
             if (PickedStockLine.StockLine.UniteConditionnement != null && PickedStockLine.StockLine.Article.UniteStock != null)
             {
-               label = label + " (" + Common.ResourceManager.GetString("CoefficientAbrev", (CultureInfo)Config.SelectedLanguage) + " : " + PickedStockLine.StockLine.UniteConditionnement.Coefficient.ToString() + " " + PickedStockLine.StockLine.Article.UniteStock.Code + ")";
+               label = label + " (" + Common.ResourceManager.GetString("CoefficientAbrev", Config.SelectedLanguage) + " : " + PickedStockLine.StockLine.UniteConditionnement.Coefficient.ToString() + " " + PickedStockLine.StockLine.Article.UniteStock.Code + ")";
             }
          }
          return label;

@@ -147,8 +147,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			}
 			catch (Exception ex)
 			{
-				LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-				await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+				LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+				await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
 			}
 		}
 
@@ -165,8 +165,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			}
 			catch (Exception ex)
 			{
-				LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-				await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+				LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+				await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			}
 			catch (Exception ex)
 			{
-				await PageDialogService.DisplayAlertAsync("Erreur en transfert des fichiers logs", ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+				await PageDialogService.DisplayAlertAsync("Erreur en transfert des fichiers logs", ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
 			}
 		}
 
@@ -216,7 +216,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 			}
 			catch (Exception)
 			{
-				await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), "Erreur en suppression des fichiers", Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+				await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), "Erreur en suppression des fichiers", Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
 		virtual protected Task<bool> IsDeleteConfirmed()
 		{
-			return PageDialogService.DisplayAlertAsync(string.Empty, "Effacer les fichiers logs sélectionnés ?", Common.ResourceManager.GetString("Yes", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("No", (CultureInfo)Config.SelectedLanguage));
+			return PageDialogService.DisplayAlertAsync(string.Empty, "Effacer les fichiers logs sélectionnés ?", Common.ResourceManager.GetString("Yes", Config.SelectedLanguage), Common.ResourceManager.GetString("No", Config.SelectedLanguage));
 		}
 
 		virtual protected void DeleteSelectedFiles()

@@ -417,8 +417,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // Initialization errors are logged and shown, and the page stays open with
                 // whatever state was already set.
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -473,7 +473,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             await NavigateBack();
@@ -777,13 +777,13 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     isScanValidated = false;
                     // Reached with an empty scan, for example when returning from stock selection
                     // without a code.
-                    await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("missingScan", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("missingScan", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 }
             }
             catch (Exception ex)
             {
                 isScanValidated = false;
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             // True when the cancel was confirmed, or when the prepare path raised no exception,
@@ -805,7 +805,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -878,7 +878,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 isCancelled = false;
                 LogService.Error(ex, ex.Message);
-                await PageDialogService.DisplayAlertAsync("", ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync("", ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             return isCancelled;
@@ -886,12 +886,12 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         protected virtual async Task<bool> ConfirmCancelPallet()
         {
-            return await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("PalletAlreadyPrepared", (CultureInfo)Config.SelectedLanguage),
-                                                        message.ResourceManager.GetString("PalletAlreadyPrepared", (CultureInfo)Config.SelectedLanguage)
+            return await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("PalletAlreadyPrepared", Config.SelectedLanguage),
+                                                        message.ResourceManager.GetString("PalletAlreadyPrepared", Config.SelectedLanguage)
                                                             + Environment.NewLine + Environment.NewLine
-                                                            + message.ResourceManager.GetString("CancelThePalletModifications", (CultureInfo)Config.SelectedLanguage),
-                                                        Common.ResourceManager.GetString("Yes", (CultureInfo)Config.SelectedLanguage),
-                                                        Common.ResourceManager.GetString("No", (CultureInfo)Config.SelectedLanguage));
+                                                            + message.ResourceManager.GetString("CancelThePalletModifications", Config.SelectedLanguage),
+                                                        Common.ResourceManager.GetString("Yes", Config.SelectedLanguage),
+                                                        Common.ResourceManager.GetString("No", Config.SelectedLanguage));
         }
 
         protected virtual async Task LoadAndNavigateToPreparationDetailToCancelPallet()
@@ -944,7 +944,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             else
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), message.ResourceManager.GetString("PTLineNotFound", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), message.ResourceManager.GetString("PTLineNotFound", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -953,7 +953,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             string message = GetTransactionMessage();
             if (!String.IsNullOrEmpty(message))
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage), message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Information", Config.SelectedLanguage), message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -978,7 +978,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 isPrepared = false;
 
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             return isPrepared;
@@ -1000,15 +1000,15 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch(Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
         protected virtual async Task<bool> IsNotFoundActionConfirmed()
         {
-            string confirmLabel = Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage);
-            string actionConfirmationResult = await PageDialogService.DisplayActionSheetAsync(message.ResourceManager.GetString("ConfirmStockNotFound", (CultureInfo)Config.SelectedLanguage),
-                                                                                              Common.ResourceManager.GetString("Cancel", (CultureInfo)Config.SelectedLanguage),
+            string confirmLabel = Common.ResourceManager.GetString("OK", Config.SelectedLanguage);
+            string actionConfirmationResult = await PageDialogService.DisplayActionSheetAsync(message.ResourceManager.GetString("ConfirmStockNotFound", Config.SelectedLanguage),
+                                                                                              Common.ResourceManager.GetString("Cancel", Config.SelectedLanguage),
                                                                                               confirmLabel);
 
             // Only the OK label confirms. Cancel returns a different label.
@@ -1050,7 +1050,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -1065,12 +1065,12 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                 }
                 else
                 {
-                    await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("ItemNotDefined", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                    await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("ItemNotDefined", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 }
             }
             else
             {
-                await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("NoLineSelected", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync("", message.ResourceManager.GetString("NoLineSelected", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -1097,7 +1097,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception ex)
             {
                 LogError(ex.Message, ex);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -1150,7 +1150,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected virtual async Task PrintSsccStart()
@@ -1208,7 +1208,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception exc)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), exc.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), exc.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -1223,7 +1223,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 SetFocusEntry((Entry)obj);
             }
         }

@@ -134,8 +134,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -151,8 +151,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                LogException(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e);
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e);
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -254,7 +254,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch(Exception e)
             {
-                await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 
@@ -323,7 +323,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     break;
                 default:
                     await PageDialogService.DisplayAlertAsync(string.Empty,
-                        message.ResourceManager.GetString("InvalidInputMode", (CultureInfo)Config.SelectedLanguage), Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                        message.ResourceManager.GetString("InvalidInputMode", Config.SelectedLanguage), Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                     break;
             }
         }
@@ -385,7 +385,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 _PreparationService.ManageAppUnlock(_PreparationService.PreparationSheet);
                 Scan.Value = string.Empty;
                 PreparationComment = string.Empty;
@@ -410,7 +410,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception e)
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Error", Config.SelectedLanguage), e.Message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 return false;
             }
         }
@@ -436,7 +436,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
             if (!isPreparationAccessible)
             {
-                await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage), ErrorMessage, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage), ErrorMessage, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
 
             return isPreparationAccessible;
@@ -473,7 +473,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             var message = GetTransactionMessage();
             if (!string.IsNullOrEmpty(message))
             {
-                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage), message, Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(Common.ResourceManager.GetString("Information", Config.SelectedLanguage), message, Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
 

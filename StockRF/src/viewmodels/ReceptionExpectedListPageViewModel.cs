@@ -180,7 +180,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 if (parameters.ContainsKey(ReceptionExpectedService.ReceptionExpectedServiceKey) == true)
                 {
-                    _ReceptionService = (IReceptionExpectedService)parameters.GetValue<IReceptionExpectedService>(ReceptionExpectedService.ReceptionExpectedServiceKey);
+                    _ReceptionService = parameters.GetValue<IReceptionExpectedService>(ReceptionExpectedService.ReceptionExpectedServiceKey);
                     SetPropertiesFromReceptionTransaction();
                 }
             });

@@ -67,7 +67,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
 
         public ReceptionExpectedScanPageViewModel(INavigationService navigationService, IPageDialogService dialogService): base(navigationService, dialogService)
         {
-            Title = translations.Menu.ResourceManager.GetString("ReceptionExpected", (CultureInfo)Config.SelectedLanguage);
+            Title = translations.Menu.ResourceManager.GetString("ReceptionExpected", Config.SelectedLanguage);
             Scan = new validation.ValidatableObject<string>(true);
             var isScanValidRule = new validation.IsNotNullOrEmptyRule<string>();
             Scan.Validations.Add(isScanValidRule);
@@ -116,8 +116,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         public async override void OnNavigatedTo(INavigationParameters parameters)
@@ -133,8 +133,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         #endregion
@@ -228,7 +228,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 // Failures after a successful load (location update, message, navigation) end
                 // here. The scan is cleared, but focus is not restored.
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 Scan.Value = string.Empty;
             }
         }
@@ -240,7 +240,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected async virtual Task<bool> IsScanValid()
@@ -260,7 +260,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             if (!isScanValid)
             {
-                await PageDialogService.DisplayAlertAsync(translations.message.ResourceManager.GetString("IncorrectScan", (CultureInfo)Config.SelectedLanguage), ErrorMessage, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.message.ResourceManager.GetString("IncorrectScan", Config.SelectedLanguage), ErrorMessage, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
             return isScanValid;
         }
@@ -269,7 +269,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             var message = GetTransactionMessage();
             if (!string.IsNullOrEmpty(message))
             {
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage), message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Information", Config.SelectedLanguage), message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected virtual string GetTransactionMessage()
@@ -287,7 +287,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             else if (IsReceivingLocationDifferentOfSelectedLocation())
             {
                 // Yes applies the selected location to the transaction.
-                if (await PageDialogService.DisplayAlertAsync(string.Empty, translations.Common.ResourceManager.GetString("TheExpectedReceivingLocationIsDifferentFromTheSelectedLocation", (CultureInfo)Config.SelectedLanguage) + "\n" + translations.Common.ResourceManager.GetString("ChangeTheExpectedReceivingLocation", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("Yes", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("No", (CultureInfo)Config.SelectedLanguage)))
+                if (await PageDialogService.DisplayAlertAsync(string.Empty, translations.Common.ResourceManager.GetString("TheExpectedReceivingLocationIsDifferentFromTheSelectedLocation", Config.SelectedLanguage) + "\n" + translations.Common.ResourceManager.GetString("ChangeTheExpectedReceivingLocation", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("Yes", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("No", Config.SelectedLanguage)))
                 {
                     await SetReceptionExpectedReceivingLocation(_ReceptionService.Location);
                 }

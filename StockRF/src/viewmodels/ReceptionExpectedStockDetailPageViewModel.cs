@@ -311,8 +311,8 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                LogException(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex);
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("NavigationError", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                LogException(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex);
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("NavigationError", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected virtual async Task NavigateBack()
@@ -385,7 +385,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             catch (Exception ex)
             {
                 LogError(nameof(GetGS1Informations), ex);
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected virtual bool IsScanCompleted()
@@ -408,7 +408,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected virtual async Task TryToReloadReceptionExpectedAndNavigateBack()
@@ -419,7 +419,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
                 // Navigates back even when the reload fails, after showing the error.
                 await NavigateBackWithParameters();
             }
@@ -438,7 +438,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
             await NavigateBack();
         }
@@ -459,7 +459,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             }
             catch (Exception ex)
             {
-                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+                await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), ex.Message, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             }
         }
         protected virtual async Task<Pallet> GeneratePallet(Site site, bool imprime, string etatImpression, int nombreEditions) 
@@ -488,7 +488,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 return false;
             }
-            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Information", (CultureInfo)Config.SelectedLanguage), _ReceptionExpectedService.LastMessage, translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Information", Config.SelectedLanguage), _ReceptionExpectedService.LastMessage, translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             return true;
         }
         #endregion
@@ -510,7 +510,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 return true;
             }
-            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectStatus", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectStatus", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             return false;
         }
         protected virtual async Task<bool> ControlLocation(string locationCode)
@@ -519,7 +519,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 return true;
             }
-            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectLocation", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectLocation", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             return false;
         }
         protected virtual async Task<bool> ControlUnit(string unitCode)
@@ -528,7 +528,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 return true;
             }
-            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectUnit", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectUnit", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             return false;
         }
         protected virtual async Task<bool> ControlQuantity(decimal quantity)
@@ -537,7 +537,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
             {
                 return true;
             }
-            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectQuantity", (CultureInfo)Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", (CultureInfo)Config.SelectedLanguage));
+            await PageDialogService.DisplayAlertAsync(translations.Common.ResourceManager.GetString("Error", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("IncorrectQuantity", Config.SelectedLanguage), translations.Common.ResourceManager.GetString("OK", Config.SelectedLanguage));
             return false;
         }
         #endregion

@@ -105,7 +105,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     {
                         // Message text comes from the resource file in the language picked in
                         // Config.
-                        ErrorMessage = message.ResourceManager.GetString("LoginChangeOk", (CultureInfo)Config.SelectedLanguage);
+                        ErrorMessage = message.ResourceManager.GetString("LoginChangeOk", Config.SelectedLanguage);
                         NewSiteCode = User.Current.Site.Code;
                         NewZone = User.Current.Site.Zone;
                         Scan = string.Empty;
@@ -115,7 +115,7 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                     {
                         // The exception text is appended to the translated prefix with no
                         // separator.
-                        ErrorMessage = message.ResourceManager.GetString("LoginChangeError", (CultureInfo)Config.SelectedLanguage) + ex.Message;
+                        ErrorMessage = message.ResourceManager.GetString("LoginChangeError", Config.SelectedLanguage) + ex.Message;
                         Logger.Info(ex.Message);
                     }
                 }

@@ -152,11 +152,11 @@ namespace com.jallarel.dotnet.stocksrf.models.factories
             }
             catch (ErrorWebServiceException wse)
             {
-                throw new Exception(message.ResourceManager.GetString("ErrorWSAuth", (CultureInfo)Config.SelectedLanguage), wse);
+                throw new Exception(message.ResourceManager.GetString("ErrorWSAuth", Config.SelectedLanguage), wse);
             }
             catch (Exception e)
             {
-                throw new Exception(message.ResourceManager.GetString("ErrorWSAuth", (CultureInfo)Config.SelectedLanguage), e);
+                throw new Exception(message.ResourceManager.GetString("ErrorWSAuth", Config.SelectedLanguage), e);
             }
         }
     }
