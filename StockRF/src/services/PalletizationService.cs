@@ -270,9 +270,9 @@ namespace com.jallarel.dotnet.stocksrf.services
         public virtual void DeletePalletization()
         {
             OverPackingService.DeleteAllSubpackings(OverPacking);
-            // Here the save happens only when not in global control and not in overpacking mode,
-            // the reverse of DeleteSubpackingLine.
-            if (!PalletizationTransaction.ModeControleGlobal && !IsOverpackingMode())
+            // Saved at once only when not in global control and in overpacking mode, as in
+            // DeleteSubpackingLine.
+            if (!PalletizationTransaction.ModeControleGlobal && IsOverpackingMode())
             {
                 SavePalletization();
                 IsPalletizationModified = false;
