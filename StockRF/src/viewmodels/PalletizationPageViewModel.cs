@@ -724,8 +724,9 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
         {
             try
             {
-                // The pallet is cancelled only when the destination control succeeded. Either call
-                // throwing skips the message and the navigation.
+                // The pallet is cancelled only when the destination control succeeded; a destination
+                // it does not recognise is told to the user. Either call throwing skips the messages
+                // and the navigation.
                 bool isDestinationOk = await ControlDestination();
                 bool isCanceled = isDestinationOk && await CancelPalletization();
 
@@ -740,6 +741,10 @@ namespace com.jallarel.dotnet.stocksrf.viewmodels
                                                           Translations.Common.OK);
 
                     await NavigateBackToOptions();
+                }
+                else if (!isDestinationOk)
+                {
+                    await PageDialogService.DisplayAlertAsync(string.Empty, Translations.message.IncorrectDestination, Translations.Common.OK);
                 }
             }
             catch(Exception ex)
