@@ -3,6 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace com.jallarel.dotnet.stocksrf
 {
+    // Learn more about making custom code visible in the Xamarin.Forms previewer
+    // by visiting https://aka.ms/xamarinforms-previewer	
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VerticalStyles : ResourceDictionary
     {
